@@ -1,0 +1,8 @@
+namespace Albevan.HCNetSDK;
+
+/// <summary>
+/// No members; implements IBehaviorAnalysisModule only.
+/// </summary>
+public class BehaviorAnalysisModule : IBehaviorAnalysisModule
+{
+}

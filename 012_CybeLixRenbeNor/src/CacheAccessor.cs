@@ -1,0 +1,27 @@
+using Setting;
+using Albevan.HCNetSDK;
+
+namespace CybeLix.RenbeNor
+{
+    public class CacheAccessor
+    {
+        public bool ETouchInited
+        {
+            get; set;
+        }
+        /// <summary>
+        /// 屏幕类型
+        /// </summary>
+        public ScreenType CurScreenType { get; set; } = SettingConfig.ScreenType == (int)ScreenType.Six ? ScreenType.Five : ScreenType.Two;
+
+        /// <summary>
+        /// 码流类型
+        /// </summary>
+        public StreamType CurStreamType { get; set; } = SettingConfig.DefinitionType == (int)RenbeNor.VideoStreamType.Smooth ? StreamType.ChildStream : StreamType.MainStream;
+
+        /// <summary>
+        /// 影像类型 实时 回放 筛选回放 截图回放
+        /// </summary>
+        public VideoType CurVideoType { get; set; } = VideoType.Real;
+    }
+}

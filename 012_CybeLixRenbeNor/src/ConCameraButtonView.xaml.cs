@@ -1,0 +1,26 @@
+using RenbeNor.Domain;
+using RenbeNor.Policy.Extensions;
+using Albevan.Privacy.WPF;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows;
+using CybeLix.RenbeNor;
+using ETouchPlayer;
+
+
+namespace CybeLix.RenbeNor
+{
+    /// <summary>
+    /// ConCameraButtonView.xaml 的交互逻辑
+    /// </summary>
+    public partial class ConCameraButtonView : UserControl
+    {
+        /// <summary>
+        /// Code-behind for the consultation camera's toggle button view.
+        /// </summary>
+        public ConCameraButtonView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace CybeLix.RenbeNor;
+
+public partial class FindPasswordView : UserControl
+{
+  
+    public FindPasswordView()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,14 @@
+using MELRAVO.IM.Conversation.Demo.Events;
+
+namespace CybeLix.RenbeNor
+{
+    /// <summary>
+    /// Marker message with no payload.
+    /// </summary>
+    public class SaveLocalSceneMsg : IMessenger
+    {
+        public SaveLocalSceneMsg()
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using MELRAVO.IM.Conversation.Demo.Events;
+
+namespace CybeLix.RenbeNor
+{
+    /// <summary>
+    /// Marker message with no payload.
+    /// </summary>
+    public class UpdateFriendInfoMsg : IMessenger
+    {
+        public UpdateFriendInfoMsg() { }
+    }
+}

@@ -1,0 +1,10 @@
+namespace CybeLix.RenbeNor
+{
+    /// <summary>
+    /// Marker message; it does not implement IMessenger.
+    /// </summary>
+    public class VoiceRejectMsg
+    {
+        public VoiceRejectMsg() { }
+    }
+}

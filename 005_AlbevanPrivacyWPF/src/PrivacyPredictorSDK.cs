@@ -1,3 +1,4 @@
+using System.IO;
 using SixLabors.ImageSharp;
 using YoloV8.Predict;
 using Extensions = YoloV8.Predict.Extensions;

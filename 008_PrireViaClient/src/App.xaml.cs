@@ -35,8 +35,8 @@ namespace PrireVia.Client
                 if(vm != null)
                 {
                     vm.AppName = e.Args[1];
-                    vm.Version = e.Args[2];
-                    vm.CurVersion = e.Args[3];
+                    vm.Version = e.Args[3];
+                    vm.CurVersion = e.Args[2];
                     vm.DownloadUrl = e.Args[4];
                     if (e.Args.Length > 5)
                         vm.NewInfo = e.Args[5];

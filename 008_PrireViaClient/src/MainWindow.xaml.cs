@@ -10,5 +10,10 @@ namespace PrireVia.Client
             InitializeComponent();
         }
 
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            (DataContext as MainWindowViewModel)?.WindowLoadedCommand.Execute(null);
+        }
+
     }
 }

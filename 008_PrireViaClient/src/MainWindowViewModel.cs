@@ -66,7 +66,7 @@ namespace PrireVia.Client
                 {
                     App.Current.Dispatcher.Invoke(() =>
                     {
-                        DownloadCompelet();
+                        DownloadCompelet(d.IsFaulted);
                     });
                 });
             }
@@ -77,15 +77,18 @@ namespace PrireVia.Client
             await Task.CompletedTask;
         }
 
-        private void DownloadCompelet()
+        private void DownloadCompelet(bool failed)
         {
             var msg = App.Current.ServiceProvider.GetService<MessageWindow>();
-            var confirm = msg.Confirm("下载完成，是否安装？");
+            if (failed)
+                msg.Alert("下载失败");
+            var confirm = !failed && msg.Confirm("下载完成，是否安装？");
             if (confirm)
             {
                 ProcessStartInfo startInfo = new ProcessStartInfo();
                 startInfo.FileName = _savePath;
                 startInfo.Verb = "runas";
+                startInfo.UseShellExecute = true;
                 try
                 {
                     Process.Start(startInfo);

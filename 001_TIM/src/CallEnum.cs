@@ -24,7 +24,14 @@ namespace TIM
         /// 视频
         /// </summary>
         [Description("视频")]
-        VideoCall = 2
+        VideoCall = 2,
+
+        // 主程序的写法：语音回拨与语音通话同为语音；会诊（主动请求）进视频房间
+        Audio = AudioCall,
+        VoiceCall = AudioCall,
+        Video = VideoCall,
+        Consultation = VideoCall,
+        kTIMCallType_Active = VideoCall,
     }
 
     /// <summary>
@@ -116,6 +123,20 @@ namespace TIM
         /// </summary>
         [Description("OR、MC拒绝操作ETouch")]
         ETOUCH_REJECT=23,
+
+        // 主程序的写法，按处理方法的含义对应
+        kTIMCallStatus_Request = DIALING,
+        Request = DIALING,
+        Calling = DIALING,
+        kTIMCallStatus_Cancel = CANCEL,
+        Cancel = CANCEL,
+        kTIMCallStatus_Reject = REJECT,
+        TimeOut = SPONSOR_TIMEOUT,
+        kTIMCallStatus_Reply_Busy = LINE_BUSY,
+        KTIMCallStatus_Notify_Free = CHANGE,
+        kTIMCallStatus_Confirm = ETOUCH_CLOSE,
+        kTIMCallStatus_Agree = ETOUCH_AGREE,
+        kTIMCallStatus_ETouchReject = ETOUCH_REJECT,
     }
 
     /// <summary>

@@ -48,7 +48,7 @@ namespace TIM
         /// 好友资料
         /// </summary>
         [JsonProperty("friend_profile_user_profile")]
-        public FriendProfileUserProfile Friend_Profile_User_Profile { get; set; }
+        public UserProfile Friend_Profile_User_Profile { get; set; }
 
         /// <summary>
         /// 自定义数据

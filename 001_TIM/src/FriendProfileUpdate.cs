@@ -5,7 +5,7 @@ namespace TIM
     /// <summary>
     /// 更新好友资料
     /// </summary>
-    public class FriendProfileUpdate
+    public class ProfileInfoItem
     {
         /// <summary>
         /// The ID of the friend whose item is being updated.

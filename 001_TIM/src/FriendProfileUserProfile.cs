@@ -6,7 +6,7 @@ namespace TIM
     /// <summary>
     /// A friend's user profile as received in JSON. Enum fields map to the SDK's TIM enums.
     /// </summary>
-    public class FriendProfileUserProfile
+    public class UserProfile
     {
         /// <summary>
         /// 加好友验证方式

@@ -2,7 +2,6 @@ namespace TIM
 {
     using Newtonsoft.Json.Linq;
     using System.Collections.Generic;
-    using Evvonex.RTM.IM_SDK.Model;
 
     /// <summary>
     /// The list is filled only for add events; for delete and update events it may be empty.

@@ -1,4 +1,3 @@
-using Evvonex.RTM.IM_SDK.Model;
 using System.Collections.Generic;
 
 namespace TIM

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Evvonex.RTM.IM_SDK.Model;
 
 namespace TIM
 {

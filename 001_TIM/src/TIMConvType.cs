@@ -27,5 +27,8 @@ namespace TIM
         /// </summary>
         [Description("系统会话")]
         kTIMConv_System = 3,
+        TIM_C2C = kTIMConv_C2C,
+        TIM_GROUP = kTIMConv_Group,
+        V2TIM_GROUP = kTIMConv_Group,
     }
 }

@@ -31,5 +31,7 @@ namespace TIM
         /// </summary>
         [Description("声音")]
         kTIMDownload_Sound = 3,
+        TIM_FILE = kTIMDownload_File,
+        TIM_VIDEO = kTIMDownload_Video,
     }
 }

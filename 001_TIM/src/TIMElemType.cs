@@ -20,5 +20,10 @@ namespace TIM
         kTIMElem_Video = 9,        ///< 视频消息， v3.0之后支持。该格式应为mp4格式，支持状况可依客户端决定
         kTIMElem_FriendChange = 10, ///< 关系链人数变更通知， v3.2 之后支持。SDK 主动拉取关系链人数，开发者无需处理，[参考](https://cloud.tencent.com/document/product/269/32458#TIMFriendshipChangedElem)
         kTIMElem_ProfileChange = 11, ///< 资料变更通知，v3.2 之后支持。SDK 主动拉取资料人数，开发者无需处理，[参考](https://cloud.tencent.com/document/product/269/32458#TIMProfileChangedElem)
+        TIM_ELEM_TYPE_TEXT = kTIMElem_Text,
+        TIM_ELEM_TYPE_IMAGE = kTIMElem_Image,
+        TIM_ELEM_TYPE_SOUND = kTIMElem_Sound,
+        TIM_ELEM_TYPE_CUSTOM = kTIMElem_Custom,
+        TIM_ELEM_TYPE_VIDEO = kTIMElem_Video,
     }
 }

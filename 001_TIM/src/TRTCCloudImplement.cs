@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using System;
 using System.Threading.Tasks;
-using Evvonex.RTM.IM_SDK.Model;
 using ManageLiteAV;
 
 namespace TIM

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using RenbeNor.Domain.Conduit;
 
 namespace RenbeNor.Domain
 {

@@ -70,7 +70,7 @@ namespace AudioCore
 
         public void Resume()
         {
-            wavePlayer?.Resume();
+            wavePlayer?.Play();
         }
 
         /// <summary>

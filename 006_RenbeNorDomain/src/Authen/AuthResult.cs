@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using RenbeNor.Domain.Consulation;
 
 namespace RenbeNor.Domain.Authen
 {

@@ -1,0 +1,16 @@
+using Newtonsoft.Json;
+
+namespace TIM
+{
+    /// <summary>
+    /// 用户资料的自定义字段
+    /// </summary>
+    public class UserProfileCustemStringInfo
+    {
+        [JsonProperty("user_profile_custom_string_info_key")]
+        public string User_Profile_Custom_String_Info_Key { get; set; }
+
+        [JsonProperty("user_profile_custom_string_info_value")]
+        public string User_Profile_Custom_String_Info_Value { get; set; }
+    }
+}

@@ -123,7 +123,7 @@ namespace RepositoryService
             catch (System.Exception ex)
             {
                 _logger.Error("GetScoreList:" + ex.Message);
-                return null;
+                return new BaseDataResponse<PageResponse<ConsultatPoint>>(ex.Message);
             }
         }
 

@@ -106,7 +106,7 @@ namespace RepositoryService
             }
         }
 
-        public async Task<BaseDataResponse<System.Collections.Generic.List<DeviceModel>>> GetDeviceListByCatheterIdAsync(int catheterId, DeviceType deviceType = DeviceType.Detector)
+        public async Task<BaseDataResponse<System.Collections.Generic.List<DeviceModel>>> GetDeviceListByCatheterIdAsync(int catheterId, DeviceType deviceType = DeviceType.BackDevice)
         {
             try
             {

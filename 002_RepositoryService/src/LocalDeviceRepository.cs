@@ -49,6 +49,10 @@ namespace RepositoryService
             try
             {
                 _locker.Wait();
+                if (localDevice is null || localDevice.Count() <= 0)
+                {
+                    return false;
+                }
                 if (System.IO.File.Exists(dbPath))
                 {
                     System.IO.File.Delete(dbPath);
@@ -56,10 +60,6 @@ namespace RepositoryService
                 _connStr = $"Filename={dbPath}; Password={_pwd}";
                 return await Task.Run(() =>
                 {
-                    if (localDevice is null || localDevice.Count() <= 0)
-                    {
-                        return false;
-                    }
                     using var db = new LiteDatabase(_connStr, LiteDB.BsonMapper.Global);
                     var dbCollection = db.GetCollection<LocalDeviceModel>("DeviceModel", BsonAutoId.ObjectId);
                     return dbCollection.Upsert(localDevice) > 0;

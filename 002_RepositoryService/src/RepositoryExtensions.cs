@@ -28,7 +28,7 @@ namespace RepositoryService
                 if (_needDecrypt)
                 {
                     JToken resJson = JToken.Parse(data);
-                    if (resJson != null && resJson["data"]!= null)
+                    if (resJson != null && resJson["data"]!= null && resJson["data"].Type != JTokenType.Null)
                     {
                         JToken decryptData = JToken.Parse(Decrypt(resJson["data"].ToString()));
                         resJson["data"] = decryptData;

@@ -8,8 +8,8 @@ using System.Threading.Tasks;
 namespace RepositoryService
 {
     /// <summary>
-    /// Client for signal-light authorization and operation records; most failures come back as a
-    /// failed response, but the two record listings return null.
+    /// Client for signal-light authorization and operation records; failures come back as a
+    /// failed response.
     /// </summary>
     public class SignalManageRepository: ISignalManageRepository
     {
@@ -108,9 +108,7 @@ namespace RepositoryService
             catch (Exception e)
             {
                 _logger.Error("ListAudioRecordAsync:" + e.Message);
-                // Returns null rather than a failed response, so callers must null-check before
-                // reading the result.
-                return null;
+                return new BaseDataResponse<PageResponse<TrackCatheterEvent>>(e.Message);
             }
         }
 
@@ -145,10 +143,9 @@ namespace RepositoryService
             }
             catch (Exception e)
             {
-                // Errors here are logged under the voice-listing name, and null is returned as in
-                // that method.
+                // Errors here are logged under the voice-listing name.
                 _logger.Error("ListAudioRecordAsync:" + e.Message);
-                return null;
+                return new BaseDataResponse<PageResponse<TrackDeviceEvent>>(e.Message);
             }
         }
     }

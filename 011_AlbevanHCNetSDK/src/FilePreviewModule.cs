@@ -1,5 +1,3 @@
-using Albevan.HCNetSDK.Models;
-
 namespace Albevan.HCNetSDK;
 
 /// <summary>
@@ -33,7 +31,10 @@ public class FilePreviewModule(IErrorService errorService) : RemoteBackPlayModul
         // from there.
         _fileEndCallback = fileEndNotifyAction;
         _deccbFunCallBack = deccBFUN;
-        return await PlayAsync(filePath);
+        var doResult = await PlayAsync(filePath);
+        // A failed start frees the port, so the module does not report playing.
+        if (!doResult.Success) await ClosePreviewAsync();
+        return doResult;
     }
 
     /// <summary>

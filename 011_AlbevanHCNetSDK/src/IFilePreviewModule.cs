@@ -1,4 +1,4 @@
-using PlayCtrlSDK;
+using static Albevan.HCNetSDK.PlayCtrlSDK;
 using System;
 using System.Threading.Tasks;
 

@@ -1,4 +1,4 @@
-using SadpSDK;
+using static Albevan.HCNetSDK.SadpSDK;
 using System.Threading.Tasks;
 
 namespace Albevan.HCNetSDK

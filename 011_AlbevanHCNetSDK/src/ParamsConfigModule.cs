@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 using Albevan.HCNetSDK;
-using Albevan.Measure.Services;
 
 namespace Albevan.HCNetSDK;
 

@@ -310,7 +310,7 @@ namespace Albevan.HCNetSDK
                     return errorService.GetError();
                 }
 
-                return new HikDoResult(outByteArray);
+                return new HikDoResult(outByteArray[..(int)temp]);
             });
         }
 

@@ -26,15 +26,16 @@ namespace Albevan.HCNetSDK
                 var prevInfo = CreatePreviewInfo(channel, streamType, linkMode);
                 //设置解码回调
                 _deccbFunCallBack = deccBFUN;
-                // Decoder callback must be set before streaming starts, because the header packet
-                // may arrive at once.
+                // Decoder callback and port must be set before streaming starts, because the header
+                // packet may arrive at once; DataCallBack then opens the stream on this port.
+                PlayCtrlSDK.PlayM4_GetPort(ref _rendPort);
                 _playHandle = CHCNetSDK.NET_DVR_RealPlay_V40(loginId, ref prevInfo, _readPlayDataCallBack,IntPtr.Zero);
                 if (_playHandle < 0)
                 {
-                    return errorService.GetError();
+                    var error = errorService.GetError();
+                    PlayCtrlSDK.PlayM4_FreePort(_rendPort);
+                    return error;
                 }
-
-                PlayCtrlSDK.PlayM4_GetPort(ref _rendPort);
 
                 return new HikDoResult(_playHandle);
             }).ConfigureAwait(false);

@@ -1,0 +1,9 @@
+namespace Albevan.HCNetSDK
+{
+    /// <summary>
+    /// 报警模块
+    /// </summary>
+    public interface IAlertModule
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Albevan.HCNetSDK
+{
+    /// <summary>
+    /// 解码器模块
+    /// </summary>
+    public interface IDecoderModule
+    {
+    }
+}

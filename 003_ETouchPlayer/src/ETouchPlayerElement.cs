@@ -15,6 +15,9 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using LorvaVel;
+using Albevan.FFMPEG;
+
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
 
 namespace ETouch.Player
 {
@@ -49,7 +52,7 @@ namespace ETouch.Player
 
         private Image _avFrameImage;
         private WriteableBitmap _writeableBitmap;
-        private AvPixelFormatConverter _vfc;
+        private AVPixelFormatConverter _vfc;
         private AVFrame _avframe;
         private GCHandle _av_frame_handle;
 
@@ -699,10 +702,10 @@ namespace ETouch.Player
         /// <param name="height"></param>
         private void CreatePixelConverter(int width, int height)
         {
-            var dstPixelSize = new AvPixelSize(width, height);
+            var dstPixelSize = new AVPixelSize(width, height);
             // The source and destination sizes are the same, so this only changes format from
             // YUV420P to BGRA.
-            _vfc = new AvPixelFormatConverter(dstPixelSize, AVPixelFormat.AV_PIX_FMT_YUV420P, dstPixelSize, AVPixelFormat.AV_PIX_FMT_BGRA);
+            _vfc = new AVPixelFormatConverter(dstPixelSize, AVPixelFormat.AV_PIX_FMT_YUV420P, dstPixelSize, AVPixelFormat.AV_PIX_FMT_BGRA);
             _avframe = new AVFrame
             {
                 data = new FFmpeg.AutoGen.Abstractions.byte_ptr8(),

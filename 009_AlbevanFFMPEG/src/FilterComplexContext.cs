@@ -57,9 +57,10 @@ namespace Albevan.FFMPEG
             //Connect the filters; in this case the source to the filter graph and the filter chain to the sink.
             AVFilterInOut* input1 = _input;
             // Parsing links the description's open pads to the sink input and the given outputs.
-            // It updates both lists through these local copies, so the field keeps its original
-            // pointer.
+            // It frees the entries it links and leaves the rest in these local copies, so the field
+            // takes what is left and Dispose never frees the linked entry twice.
             var code = avfilter_graph_parse_ptr(_filterGraph, filterDes, &input1, &output, null).ThrowExceptionIfError();
+            _input = input1;
             Serilog.Log.Debug("InitFilter avfilter_graph_parse_ptr:{0}", code);
             // Configuration checks the links and formats of the whole graph. It must succeed
             // before frames are pushed or pulled.
@@ -71,7 +72,7 @@ namespace Albevan.FFMPEG
         {
             // KEEP_REF makes the source take a new reference, so the caller still owns the frame
             // and must unref it itself.
-            int ret = av_buffersrc_add_frame_flags(buffersrc_cxt, &aVFrame, (int)AV_BUFFERSRC_FLAG_KEEP_REF).ThrowExceptionIfError(); ;
+            int ret = av_buffersrc_add_frame_flags(buffersrc_cxt, &aVFrame, (int)AvBuffersrcFlag.AV_BUFFERSRC_FLAG_KEEP_REF).ThrowExceptionIfError(); ;
             Serilog.Log.Debug($"PushToFilterGraph av_buffersrc_add_frame_flags:{ret}");
         }
         /// <summary>

@@ -147,7 +147,7 @@ namespace Albevan.FFMPEG
         public unsafe void PushFrameToFilterGraph(int inputIndex, AVFrame aVFrame)
         {
             // The return code is only printed and never checked, so a failed push is not raised.
-            int ret = av_buffersrc_add_frame_flags(_buffersrc_cxts[inputIndex], &aVFrame, (int)AV_BUFFERSRC_FLAG_KEEP_REF); ;
+            int ret = av_buffersrc_add_frame_flags(_buffersrc_cxts[inputIndex], &aVFrame, (int)AvBuffersrcFlag.AV_BUFFERSRC_FLAG_KEEP_REF); ;
             Console.WriteLine($"av_buffersrc_add_frame_flags:{ret}");
         }
         /// <summary>

@@ -22,13 +22,37 @@ namespace Albevan.FFMPEG
         private readonly int _ySize;
         /// <summary>
         /// The codec, context, format context and stream are native pointers that belong to this
-        /// instance. Only the codec context and the stream are freed in Disposing.
+        /// instance. Disposing frees the codec context and the format context with its stream.
         /// </summary>
         private unsafe AVCodec* _pCodec;
         private unsafe AVCodecContext* _pCodecContext;
         private unsafe AVFormatContext* _pFormatContext;
         private unsafe AVStream* _pStream;
         #endregion
+        /// <summary>
+        /// Opens fileName for MP4 output: finds the encoder, creates the format context and the
+        /// stream, opens the codec and writes the header. Frames are YUV420P of pixelSize.
+        /// </summary>
+        public unsafe Mp4Encode(string fileName, AVPixelSize pixelSize, int fps = 25)
+        {
+            _pixelSize = pixelSize;
+            _linesizeY = pixelSize.Width;
+            _linesizeU = pixelSize.Width / 2;
+            _linesizeV = pixelSize.Width / 2;
+            _ySize = _linesizeY * pixelSize.Height;
+            _uSize = _linesizeU * pixelSize.Height / 2;
+            InitCodec();
+            AVFormatContext* formatContext = null;
+            avformat_alloc_output_context2(&formatContext, null, "mp4", fileName).ThrowExceptionIfError();
+            _pFormatContext = formatContext;
+            InitAVStream(fps);
+            InitCodecContext(fps);
+            if (((*(*_pFormatContext).oformat).flags & ffmpeg.AVFMT_NOFILE) == 0)
+            {
+                avio_open(&_pFormatContext->pb, fileName, ffmpeg.AVIO_FLAG_WRITE).ThrowExceptionIfError();
+            }
+            avformat_write_header(_pFormatContext, null).ThrowExceptionIfError();
+        }
         ~Mp4Encode()
         {
             Disposing(false);
@@ -36,7 +60,7 @@ namespace Albevan.FFMPEG
         private unsafe void InitCodec()
         {
             VideoCodec codecId = VideoCodec.H264;
-            _pCodec = avcodec_find_encoder(codecId);
+            _pCodec = avcodec_find_encoder((AVCodecID)codecId);
             if (_pCodec == null)
             {
                 throw new InvalidOperationException("Codec not found.");
@@ -204,7 +228,7 @@ namespace Albevan.FFMPEG
                         finish = true;
                     }
                     // 编码器处理完毕
-                    else if (result == AVERROR(ffmpeg.AVERROR_EOF))
+                    else if (result == ffmpeg.AVERROR_EOF)
                     {
                         valid = false;
                         finish = true;
@@ -266,9 +290,11 @@ namespace Albevan.FFMPEG
                 if (isDisposed)
                     return;
                 isDisposed = dispose;
-                avcodec_close(_pCodecContext);
-                av_free(_pCodecContext);
-                av_free(_pStream);
+                AVCodecContext* codecContext = _pCodecContext;
+                avcodec_free_context(&codecContext);
+                // The stream belongs to the format context and is freed with it.
+                avio_closep(&_pFormatContext->pb);
+                avformat_free_context(_pFormatContext);
                 GC.Collect();
                 GC.SuppressFinalize(this);
             }

@@ -59,6 +59,11 @@ namespace LorvaVel
         private static readonly string _userId;     
 
         /// <summary>
+        /// FFmpeg holds only a function pointer, so the log delegate is kept here for the GC.
+        /// </summary>
+        private static av_log_set_callback_callback _logCallback;
+
+        /// <summary>
         /// This runs once, on first use of the class. Any exception here makes that use and every
         /// later use throw TypeInitializationException.
         /// </summary>
@@ -123,7 +128,7 @@ namespace LorvaVel
             {
                 ffmpeg.av_log_set_level(ffmpeg.AV_LOG_VERBOSE);
                 // do not convert to local function
-                av_log_set_callback_callback logCallback = (p0, level, format, vl) =>
+                _logCallback = (p0, level, format, vl) =>
                 {
                     // A custom callback replaces FFmpeg's default one, which did this level
                     // filtering, so the check is repeated here.
@@ -141,7 +146,7 @@ namespace LorvaVel
                     // Every forwarded line is logged at Warn, whatever its FFmpeg level.
                     LogHelper.Warn(line);
                 };
-                ffmpeg.av_log_set_callback(logCallback);
+                ffmpeg.av_log_set_callback(_logCallback);
             }
         }
 
@@ -173,7 +178,7 @@ namespace LorvaVel
         public static async ValueTask<int> InitAsync(string? url = "")
         {
             string url2 = string.IsNullOrEmpty(url) ? _touchOption?.SignalrUrl : url;
-            return await _signalrNative.StartAsync(url2 + "?userId=" + _userId);
+            return await _signalrNative.StartAsync(url2 + "?userId=" + _userId) == ErrorCode.Success ? ErrorCode.Success : -1;
         }
 
         /// <summary>

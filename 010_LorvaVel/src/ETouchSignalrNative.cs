@@ -100,10 +100,6 @@ namespace LorvaVel
                 _hubConnection = null;
             }
 
-            // The SDP and ICE forwarders are public and are set by the caller, so they are cleared
-            // here even when no connection exists.
-            this.OnReceiveRemoteIceMsgCallback = null;
-            this.OnReceiveRemoteSdpMsgCallback = null;
             return 0;
         }
 
@@ -127,22 +123,16 @@ namespace LorvaVel
             await _hubConnection.SendAsync("SendGetDeviceListAsync");
         }
 
-        /// <summary>
-        /// Only the method name is sent; deviceId is not passed to the hub.
-        /// </summary>
         internal async Task GetComPortNamesAsync(string deviceId, Func<string[], Task> callBack)
         {
             _onDeviceComPortListCallBack = callBack;
-            await _hubConnection.SendAsync("SendDevicePortAsync");
+            await _hubConnection.SendAsync("SendDevicePortAsync", deviceId);
         }
 
-        /// <summary>
-        /// Only the method name is sent; deviceId is not passed to the hub.
-        /// </summary>
         internal async Task GetDeviceConfAsync(string deviceId, Func<string, Task> callBack)
         {
             _onDeviceConfInfoCallBack = callBack;
-            await _hubConnection.SendAsync("GetDeviceConfAsync");
+            await _hubConnection.SendAsync("GetDeviceConfAsync", deviceId);
         }
 
         internal async Task RestartServerAsync(string deviceId)

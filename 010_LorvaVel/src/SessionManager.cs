@@ -48,12 +48,11 @@ namespace LorvaVel
         }
 
         /// <summary>
-        /// Drops the map without disposing the sessions. After this, only Count stays usable and
-        /// returns null.
+        /// Empties the map without disposing the sessions, so the manager can be used again.
         /// </summary>
         public void Dispose()
         {
-            sessionDic = null;
+            sessionDic.Clear();
         }
     }
 }

@@ -1,15 +1,15 @@
-namespace LorvaVel
+namespace Albevan.FFMPEG
 {
     /// <summary>
     /// 分辨率
     /// </summary>
-    public struct AvPixelSize
+    public struct AVPixelSize
     {
         /// <summary>
         /// Values are stored as given, with no check for zero or negative sizes; a default instance
         /// is 0 by 0.
         /// </summary>
-        public AvPixelSize(int width, int height)
+        public AVPixelSize(int width, int height)
         {
             this.width = width;
             this.height = height;

@@ -144,7 +144,7 @@ namespace TIM
         {
             //先执行完成回调，再释放对象
             if (needCallBack && mWavWriter != null)
-                _soundRecordCallback?.OnStopRecordingCallabck(mWavWriter.Filename, mWavWriter.Length, mWavWriter.TotalTime.Seconds); 
+                _soundRecordCallback?.OnStopRecordingCallabck(mWavWriter.Filename, mWavWriter.Length, (int)mWavWriter.TotalTime.TotalSeconds); 
 
             //释放对象
             if (mWavIn != null)

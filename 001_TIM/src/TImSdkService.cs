@@ -125,8 +125,10 @@ namespace TIM
         /// <returns></returns>
         public DoTIMResult InitTImSdk(int sdkAppID)
         {
-            // The SDK configuration is applied first, and TIMInit is not attempted if that call
-            // returns a non-zero code.
+            // The callbacks are created first, since SetTImConfig and AddListenerCallback pass
+            // them. The SDK configuration is applied next, and TIMInit is not attempted if that
+            // call returns a non-zero code.
+            InitCallbackDelegate();
             DoTIMResult result = SetTImConfig();
             if (result.Code == 0)
             {
@@ -134,13 +136,9 @@ namespace TIM
                 // values of that type.
                 string jsonsdkconfig = JsonConvert.SerializeObject(new SdkConfig());
                 int hr = NativeTIM.TIMInit(sdkAppID, jsonsdkconfig);
-                // Delegates are created and listeners registered only when TIMInit succeeds. On
-                // failure, the native callback fields in NativeTIM are left as they were.
+                // Listeners are registered only when TIMInit succeeds.
                 if (hr == (int)TIMEROORCODE.ERR_SUCC)
                 {
-                    // This must run before AddListenerCallback, which passes the NativeTIM
-                    // delegate fields that this method fills.
-                    InitCallbackDelegate();
                     AddListenerCallback();
                 }
                 return GetTIMResult<TIMResult>(hr);
@@ -290,6 +288,14 @@ namespace TIM
         private void OnTIMConvGetLocalConvListCallBack(uint code, string desc, IntPtr jsonParams, IntPtr user_data)
         {
             string result = this.MarshalNativeToManaged(jsonParams);
+            if (code == (int)TIMEROORCODE.ERR_SUCC && !string.IsNullOrEmpty(result))
+            {
+                var list = JsonConvert.DeserializeObject<List<ConvInfo>>(result);
+                if (list != null && list.Count > 0)
+                {
+                    tIMConvCallback?.OnNewConvNotify(TIMConvEvent.kTIMConvEvent_Add, list);
+                }
+            }
         }
         #endregion
 
@@ -344,9 +350,17 @@ namespace TIM
         /// </summary>
         public DoTIMResult TIMLogout()
         {
-            // Logout reuses the login callback delegate, so OnTIMLoginCallback fires for both
-            // login and logout results and cannot tell them apart.
-            return GetTIMResult<TIMResult>(NativeTIM.TIMLogout(NativeTIM.onTIMLoginCallbackDelegate, (IntPtr)0));
+            return GetTIMResult<TIMResult>(NativeTIM.TIMLogout(onTIMLogoutCallbackDelegate, (IntPtr)0));
+        }
+
+        /// <summary>
+        /// 登出回调，与登录回调分开
+        /// </summary>
+        private NativeTIM.OnTIMLoginCallbackDelegate onTIMLogoutCallbackDelegate;
+
+        private void OnTIMLogoutCallbackEvent(uint code, string desc, string json_params, IntPtr user_data)
+        {
+            Console.WriteLine("OnTIMLogoutCallbackEvent:code:" + code + ";desc:" + desc);
         }
 
         private void OnTIMLoginCallbackEvent(uint code, string desc, string json_params, IntPtr user_data)
@@ -807,6 +821,7 @@ namespace TIM
             //账号登录
 
             NativeTIM.onTIMLoginCallbackDelegate = new NativeTIM.OnTIMLoginCallbackDelegate(OnTIMLoginCallbackEvent);
+            onTIMLogoutCallbackDelegate = new NativeTIM.OnTIMLoginCallbackDelegate(OnTIMLogoutCallbackEvent);
             //添加监听器
             NativeTIM.tIMRecvNewMsgCallbackDelegate = new NativeTIM.TIMRecvNewMsgCallbackDelegate(OnTIMRecvNewMsgCallbackEvent);
             // The same handler is bound to the receive and remove delegates, so both paths run the
@@ -934,6 +949,7 @@ namespace TIM
         private void OnTIMUserSigExpiredCallbackEvent(IntPtr jsonIdentifierArray, IntPtr user_data)
         {
             Console.WriteLine("OnTIMUserSigExpiredCallbackEvent:");
+            tIMLoginCallabck?.OnTIMUserSigExpiredCallback();
         }
         //消息上传进度
         private void OnIMMsgElemUploadProgressCallbackEvent(IntPtr jsonMsg, uint index, uint cur_size, uint total_size, IntPtr user_data)
@@ -1095,10 +1111,9 @@ namespace TIM
             if (size == 0)
                 return "";
 
-            // Copies size minus one bytes. For example, a 5-byte buffer before its terminator
-            // yields 4 bytes decoded as UTF-8.
-            var bytes = new byte[size - 1];
-            Marshal.Copy(pNativeData, bytes, 0, size - 1);
+            // size counts the bytes before the terminator, so all of them are copied.
+            var bytes = new byte[size];
+            Marshal.Copy(pNativeData, bytes, 0, size);
 
             return Encoding.UTF8.GetString(bytes);
         }

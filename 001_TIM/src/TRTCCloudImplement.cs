@@ -630,13 +630,13 @@ namespace TIM
         }
 
         /// <summary>
-        /// Disposes, then destroys the shared SDK instance, then unregisters this object.
+        /// Disposes, unregisters this object, then destroys the shared SDK instance.
         /// </summary>
         public void Destroy()
         {
             Dispose();
-            ITRTCCloud.destroyTRTCShareInstance();
             this.mTRTCCloud.removeCallback(this);
+            ITRTCCloud.destroyTRTCShareInstance();
         }
 
         /// <summary>
@@ -763,8 +763,8 @@ namespace TIM
         /// </summary>
         public void EnterVoiceRoomMR(int sdkAppId, uint roomId, string userId, string userSign)
         {
-            // The _trtcAppScene field is not set here, so onEnterRoom uses whatever scene an
-            // earlier EnterRoom stored.
+            // The scene is recorded so onEnterRoom keeps local video muted for voice rooms.
+            _trtcAppScene = TRTCAppScene.TRTCAppSceneAudioCall;
             SetQosParam();
             SetTrtcParams(sdkAppId, roomId, userId, userSign);
             //蓝牙耳机

@@ -10,13 +10,9 @@ namespace ManageLiteAV
         private readonly List<ITRTCCloudCallback> callbacks = new List<ITRTCCloudCallback>();
         private readonly Dictionary<string, ITRTCVideoRenderCallback> renders = new Dictionary<string, ITRTCVideoRenderCallback>();
         private readonly HashSet<string> views = new HashSet<string>();
-        private ITRTCVideoRenderCallback localRender;
         private Task queue = Task.CompletedTask;
-        private bool destroyed, localAudio, audioMuted, videoMuted, allRemoteAudioMuted, preview, recvAudio = true, recvVideo = true;
-        private TRTCVideoEncParam encParam;
-        private TRTCNetworkQosParam qosParam;
+        private bool destroyed;
         internal uint RoomId;
-        internal string UserId;
 
         public static ITRTCCloud getTRTCShareInstance()
         {
@@ -34,7 +30,9 @@ namespace ManageLiteAV
             }
         }
 
-        internal static ITRTCCloud InRoom(uint roomId) => share != null && share.RoomId == roomId ? share : null;
+        internal static ITRTCCloud Current => share;
+
+        internal static ITRTCCloud InRoom(uint roomId) => share != null && share.RoomId == roomId && roomId != 0 ? share : null;
 
         private void Check()
         {
@@ -44,7 +42,7 @@ namespace ManageLiteAV
         /// <summary>Runs a callback on the SDK thread, in the order raised.</summary>
         internal void Raise(Action<ITRTCCloudCallback> action)
         {
-            queue = queue.ContinueWith(_ =>
+            lock (TRTCRoomService.Gate) queue = queue.ContinueWith(_ =>
             {
                 ITRTCCloudCallback[] list;
                 lock (TRTCRoomService.Gate) list = callbacks.ToArray();
@@ -52,10 +50,15 @@ namespace ManageLiteAV
             });
         }
 
+        /// <summary>Hands a remote frame to the render callback of a user whose view is started, in order with the callbacks.</summary>
         internal void Render(string userId, TRTCVideoFrame frame)
         {
-            if (!views.Contains(userId) || !renders.TryGetValue(userId, out var cb)) return;
-            queue = queue.ContinueWith(_ => cb.onRenderVideoFrame(userId, TRTCVideoStreamType.TRTCVideoStreamTypeBig, frame));
+            lock (TRTCRoomService.Gate) queue = queue.ContinueWith(_ =>
+            {
+                ITRTCVideoRenderCallback cb;
+                lock (TRTCRoomService.Gate) if (!views.Contains(userId) || !renders.TryGetValue(userId, out cb)) return;
+                cb.onRenderVideoFrame(userId, TRTCVideoStreamType.TRTCVideoStreamTypeBig, frame);
+            });
         }
 
         public void addCallback(ITRTCCloudCallback callback)
@@ -84,7 +87,6 @@ namespace ManageLiteAV
             {
                 Leave();
                 RoomId = param.roomId;
-                UserId = param.userId;
                 others = TRTCRoomService.Members(RoomId).ToArray();
             }
             Raise(c => c.onEnterRoom((int)Math.Max(1, watch.ElapsedMilliseconds)));
@@ -108,28 +110,28 @@ namespace ManageLiteAV
         private void Leave()
         {
             RoomId = 0;
-            UserId = null;
             views.Clear();
             renders.Clear();
         }
 
-        public void setVideoEncoderParam(ref TRTCVideoEncParam param) { Check(); encParam = param; }
-        public void setNetworkQosParam(ref TRTCNetworkQosParam param) { Check(); qosParam = param; }
-        public void setDefaultStreamRecvMode(bool autoRecvAudio, bool autoRecvVideo) { Check(); recvAudio = autoRecvAudio; recvVideo = autoRecvVideo; }
-        public void callExperimentalAPI(string jsonStr) { Check(); }
-        public uint getCurrentSpeakerVolume() { Check(); return allRemoteAudioMuted ? 0u : 100u; }
-        public void muteLocalAudio(bool mute) { Check(); audioMuted = mute; }
-        public void muteLocalVideo(bool mute) { Check(); videoMuted = mute; }
-        public void muteAllRemoteAudio(bool mute) { Check(); allRemoteAudioMuted = mute; }
-        public void startLocalAudio() { Check(); localAudio = true; }
-        public void stopLocalAudio() { Check(); localAudio = false; }
-        public void startLocalPreview(IntPtr rendHwnd) { Check(); preview = true; }
-        public void stopLocalPreview() { Check(); preview = false; }
+        // Camera, microphone, speaker and encoder settings: no devices here, so these only check the instance is alive.
+        public void setVideoEncoderParam(ref TRTCVideoEncParam param) => Check();
+        public void setNetworkQosParam(ref TRTCNetworkQosParam param) => Check();
+        public void setDefaultStreamRecvMode(bool autoRecvAudio, bool autoRecvVideo) => Check();
+        public void callExperimentalAPI(string jsonStr) => Check();
+        public void muteLocalAudio(bool mute) => Check();
+        public void muteLocalVideo(bool mute) => Check();
+        public void muteAllRemoteAudio(bool mute) => Check();
+        public void startLocalAudio() => Check();
+        public void stopLocalAudio() => Check();
+        public void startLocalPreview(IntPtr rendHwnd) => Check();
+        public void stopLocalPreview() => Check();
+        public void setLocalVideoRenderCallback(TRTCVideoPixelFormat pixelFormat, TRTCVideoBufferType bufferType, ITRTCVideoRenderCallback callback) => Check();
 
-        public void setLocalVideoRenderCallback(TRTCVideoPixelFormat pixelFormat, TRTCVideoBufferType bufferType, ITRTCVideoRenderCallback callback)
+        public uint getCurrentSpeakerVolume()
         {
             Check();
-            localRender = callback;
+            return 100;
         }
 
         public void startRemoteView(string userId, IntPtr rendHwnd)

@@ -46,8 +46,7 @@ namespace ManageLiteAV
             {
                 if (connected == up) return;
                 connected = up;
-                var cloud = ITRTCCloud.getTRTCShareInstance();
-                if (cloud.RoomId != 0) cloud.Raise(c => { if (up) c.onConnectionRecovery(); else c.onConnectionLost(); });
+                ITRTCCloud.InRoom(ITRTCCloud.Current?.RoomId ?? 0)?.Raise(c => { if (up) c.onConnectionRecovery(); else c.onConnectionLost(); });
             }
         }
     }

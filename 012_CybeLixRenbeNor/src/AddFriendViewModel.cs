@@ -2,13 +2,9 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using TIM;
-using CybeLix.CustomCtlLibrary.Extensions;
-using CybeLix.RenbeNor.Extensions;
 using RenbeNor;
 using Caliburn.Micro;
 using RenbeNor.Domain;
-using CybeLix.RenbeNor.MessageView;
-using CybeLix.ModuleCore.EventAggregator;
 
 namespace CybeLix.RenbeNor
 {
@@ -29,7 +25,7 @@ namespace CybeLix.RenbeNor
             {
                 if (Equals(addFriendDataEntity, value)) return;
                 addFriendDataEntity = value;
-                OnPropertyChanged(nameof(AddFriendDataEntity));
+                NotifyOfPropertyChange(nameof(AddFriendDataEntity));
             }
         }
 
@@ -42,7 +38,7 @@ namespace CybeLix.RenbeNor
             {
                 if (isShow == value) return;
                 isShow = value;
-                OnPropertyChanged(nameof(IsShow));
+                NotifyOfPropertyChange(nameof(IsShow));
             }
         }
 
@@ -55,7 +51,7 @@ namespace CybeLix.RenbeNor
             {
                 if (string.Equals(processText, value, StringComparison.Ordinal)) return;
                 processText = value;
-                OnPropertyChanged(nameof(ProcessText));
+                NotifyOfPropertyChange(nameof(ProcessText));
             }
         }
 

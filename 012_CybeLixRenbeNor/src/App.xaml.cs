@@ -7,5 +7,10 @@ namespace CybeLix.RenbeNor
     /// </summary>
     public partial class App : Application
     {
+        public App()
+        {
+            // The bootstrapper takes Application.Current and starts the program on Startup.
+            new AppBootstrapper();
+        }
     }
 }

@@ -88,6 +88,14 @@ namespace CybeLix.RenbeNor
 
         }
 
+        /// <summary>
+        /// Caliburn's IoC (PortraitTrackAttribute's IoC.Get) resolves from the ABP container.
+        /// </summary>
+        protected override object GetInstance(Type service, string key)
+        {
+            return _abpApplication.Services.GetRequiredService(service);
+        }
+
         protected override void PrepareApplication()
         {
 

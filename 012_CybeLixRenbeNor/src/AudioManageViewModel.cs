@@ -61,7 +61,7 @@ namespace CybeLix.RenbeNor
                     return;
                 }
                 _allCatheters = value;
-                OnPropertyChanged(nameof(AllCatheters));
+                NotifyOfPropertyChange(nameof(AllCatheters));
             }
         }
 
@@ -79,7 +79,7 @@ namespace CybeLix.RenbeNor
                     return;
                 }
                 _allUsers = value;
-                OnPropertyChanged(nameof(AllUsers));
+                NotifyOfPropertyChange(nameof(AllUsers));
             }
         }
 
@@ -94,7 +94,7 @@ namespace CybeLix.RenbeNor
                     return;
                 }
                 _selectedCatheter = value;
-                OnPropertyChanged(nameof(SelectedCatheter));
+                NotifyOfPropertyChange(nameof(SelectedCatheter));
             }
         }
 

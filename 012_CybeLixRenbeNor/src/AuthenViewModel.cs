@@ -40,7 +40,7 @@ namespace CybeLix.RenbeNor
         /// <summary>
         /// 默认图
         /// </summary>
-        public string DefaultUrl { get => _defaultUrl; set { if (string.Equals(_defaultUrl, value, StringComparison.Ordinal)) return; _defaultUrl = value; OnPropertyChanged(nameof(DefaultUrl)); } }
+        public string DefaultUrl { get => _defaultUrl; set { if (string.Equals(_defaultUrl, value, StringComparison.Ordinal)) return; _defaultUrl = value; NotifyOfPropertyChange(nameof(DefaultUrl)); } }
 
         /// <summary>
         /// Placeholder image shown until a proof image is uploaded or loaded from the latest
@@ -57,48 +57,48 @@ namespace CybeLix.RenbeNor
         /// <summary>
         /// 提示消息
         /// </summary>
-        public string LastestAuthResultTip { get => _authMessage; set { if (string.Equals(_authMessage, value, StringComparison.Ordinal)) return; _authMessage = value; OnPropertyChanged(nameof(LastestAuthResultTip)); } }
+        public string LastestAuthResultTip { get => _authMessage; set { if (string.Equals(_authMessage, value, StringComparison.Ordinal)) return; _authMessage = value; NotifyOfPropertyChange(nameof(LastestAuthResultTip)); } }
 
         private string _authMessage;
 
         /// <summary>
         /// 医院信息
         /// </summary>
-        public Hospital Hospital { get => _hospital; set { if (Equals(_hospital, value)) return; _hospital = value; OnPropertyChanged(nameof(Hospital)); } }
+        public Hospital Hospital { get => _hospital; set { if (Equals(_hospital, value)) return; _hospital = value; NotifyOfPropertyChange(nameof(Hospital)); } }
 
         private Hospital _hospital;
         /// <summary>
         /// 城市
         /// </summary>
-        public City City { get => _city; set { if (Equals(_city, value)) return; _city = value; OnPropertyChanged(nameof(City)); } }
+        public City City { get => _city; set { if (Equals(_city, value)) return; _city = value; NotifyOfPropertyChange(nameof(City)); } }
 
         private City _city;
 
         /// <summary>
         /// 科室信息
         /// </summary>
-        public Discipline Discipline { get => _discipline; set { if (Equals(_discipline, value)) return; _discipline = value; OnPropertyChanged(nameof(Discipline)); } }
+        public Discipline Discipline { get => _discipline; set { if (Equals(_discipline, value)) return; _discipline = value; NotifyOfPropertyChange(nameof(Discipline)); } }
 
         private Discipline _discipline;
 
         /// <summary>
         /// 医生职称
         /// </summary>
-        public int DoctorTitle { get => _doctorTitle; set { if (_doctorTitle == value) return; _doctorTitle = value; OnPropertyChanged(nameof(DoctorTitle)); } }
+        public int DoctorTitle { get => _doctorTitle; set { if (_doctorTitle == value) return; _doctorTitle = value; NotifyOfPropertyChange(nameof(DoctorTitle)); } }
 
         private int _doctorTitle;
 
         /// <summary>
         /// 真实姓名
         /// </summary>
-        public string RealName { get => _reaLName; set { if (string.Equals(_reaLName, value, StringComparison.Ordinal)) return; _reaLName = value; OnPropertyChanged(nameof(RealName)); } }
+        public string RealName { get => _reaLName; set { if (string.Equals(_reaLName, value, StringComparison.Ordinal)) return; _reaLName = value; NotifyOfPropertyChange(nameof(RealName)); } }
 
         private string _reaLName;
 
         /// <summary>
         /// 正确提交按钮是否可用
         /// </summary>
-        public bool SubmitButtonIsEnable { get => submitButtonIsEnable; set { if (submitButtonIsEnable == value) return; submitButtonIsEnable = value; OnPropertyChanged(nameof(SubmitButtonIsEnable)); } }
+        public bool SubmitButtonIsEnable { get => submitButtonIsEnable; set { if (submitButtonIsEnable == value) return; submitButtonIsEnable = value; NotifyOfPropertyChange(nameof(SubmitButtonIsEnable)); } }
 
         private bool submitButtonIsEnable;
 
@@ -113,7 +113,7 @@ namespace CybeLix.RenbeNor
                 if (Equals(_authStatusCallBack, value))
                     return;
                 _authStatusCallBack = value;
-                OnPropertyChanged(nameof(AuthStatusCallBack));
+                NotifyOfPropertyChange(nameof(AuthStatusCallBack));
             }
         }
 

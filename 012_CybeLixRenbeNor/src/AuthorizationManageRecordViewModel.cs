@@ -22,7 +22,7 @@ namespace CybeLix.RenbeNor
                     return;
                 }
                 _datas = value;
-                OnPropertyChanged(nameof(Datas));
+                NotifyOfPropertyChange(nameof(Datas));
             }
         }
 

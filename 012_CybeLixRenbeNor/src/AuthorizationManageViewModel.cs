@@ -41,7 +41,7 @@ namespace CybeLix.RenbeNor
                     return;
                 }
                 _allUsers = value;
-                OnPropertyChanged(nameof(AllUsers));
+                NotifyOfPropertyChange(nameof(AllUsers));
             }
         }
 
@@ -56,7 +56,7 @@ namespace CybeLix.RenbeNor
                     return;
                 }
                 _searchText = value;
-                OnPropertyChanged(nameof(SearchText));
+                NotifyOfPropertyChange(nameof(SearchText));
             }
         }
 

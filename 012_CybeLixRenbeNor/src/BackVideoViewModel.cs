@@ -2,8 +2,6 @@ using Autofac;
 using Caliburn.Micro;
 using RenbeNor;
 using RenbeNor.Domain;
-using Infrastructure.Exceptions;
-using Infrastructure.Ioc;
 using Microsoft.Extensions.Logging;
 using NLog;
 using System;
@@ -12,15 +10,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using CybeLix.Domain.BaseEntities;
-using CybeLix.RenbeNor.Utils;
-using CybeLix.RenbeNor.Widgets;
-using CybeLix.Extensions;
-using Albevan.Extensions;
 using Albevan.HCNetSDK;
-using Albevan.Privacy.WPF.Utils;
-using Albevan.Privacy.WPF.Views;
-using CybeLix.RenbeNor.Message;
 
 namespace CybeLix.RenbeNor
 {

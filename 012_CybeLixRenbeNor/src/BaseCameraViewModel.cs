@@ -1,13 +1,10 @@
 using Autofac;
 using Caliburn.Micro;
-using RenbeNor.Common;
 using RenbeNor.Domain;
-using RenbeNor.Widgets;
 using GongSolutions.Wpf.DragDrop;
 using Infrastructure;
 using Microsoft.AspNetCore.SignalR.Client;
 using Newtonsoft.Json;
-using SunTaiLibrary;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,16 +14,10 @@ using System.Windows;
 using CybeLix.CustomCtlLibrary.Controls;
 using CybeLix.RenbeNor.EventBus;
 using CybeLix.RenbeNor;
-using CybeLix.RenbeNor.LocalConfig;
-using CybeLix.RenbeNor.UADAL;
-using CybeLix.RenbeNor.Utility;
-using CybeLix.RenbeNor.Widgets;
 using Albevan.HCNetSDK;
 using Brushes = System.Windows.Media.Brushes;
 using HorizontalAlignment = System.Windows.HorizontalAlignment;
 using VerticalAlignment = System.Windows.VerticalAlignment;
-using CybeLix.RenbeNor.WPF.Utility;
-using RenbeNor.Widgets.ViewModels;
 namespace CybeLix.RenbeNor
 {
     /// <summary>
@@ -47,7 +38,7 @@ namespace CybeLix.RenbeNor
             {
                 if (selectedFourScreenType == value) return;
                 selectedFourScreenType = value;
-                OnPropertyChanged(nameof(SelectedFourScreenType));
+                NotifyOfPropertyChange(nameof(SelectedFourScreenType));
             }
         }
         /// <summary>
@@ -81,7 +72,7 @@ namespace CybeLix.RenbeNor
             {
                 if (isShowScreenMarkView == value) return;
                 isShowScreenMarkView = value;
-                OnPropertyChanged(nameof(IsShowScreenMarkView));
+                NotifyOfPropertyChange(nameof(IsShowScreenMarkView));
             }
         }
         public TimeBar2ViewModel TimeBarModel
@@ -91,7 +82,7 @@ namespace CybeLix.RenbeNor
             {
                 if (Equals(timebarModel, value)) return;
                 timebarModel = value;
-                OnPropertyChanged(nameof(TimeBarModel));
+                NotifyOfPropertyChange(nameof(TimeBarModel));
             }
         }
         public bool IsShowTimeBar
@@ -101,7 +92,7 @@ namespace CybeLix.RenbeNor
             {
                 if (isShowTimeBar == value) return;
                 isShowTimeBar = value;
-                OnPropertyChanged(nameof(IsShowTimeBar));
+                NotifyOfPropertyChange(nameof(IsShowTimeBar));
             }
         }
 
@@ -112,7 +103,7 @@ namespace CybeLix.RenbeNor
             {
                 if (modeType == value) return;
                 modeType = value;
-                OnPropertyChanged(nameof(ModeType));
+                NotifyOfPropertyChange(nameof(ModeType));
             }
         }
         private List<BaseVideoViewModel> videoModels = new List<BaseVideoViewModel>();
@@ -123,7 +114,7 @@ namespace CybeLix.RenbeNor
             {
                 if (Equals(videoModels, value)) return;
                 videoModels = value;
-                OnPropertyChanged(nameof(VideoModels));
+                NotifyOfPropertyChange(nameof(VideoModels));
             }
         }
         private readonly CacheAccessor _cacheAccessor;
@@ -1008,9 +999,9 @@ namespace CybeLix.RenbeNor
                 // layout, including the big-pane and replay ones, is saved as a four-split screen.
                 model.ScreenType = screenType switch
                 {
-                    ScreenType.RealTimeFour => RenbeNor.Domain.ScreenType._4SplitScreen,
-                    ScreenType.RealTimeSix => RenbeNor.Domain.ScreenType._6SplitScreen,
-                    _ => RenbeNor.Domain.ScreenType._4SplitScreen
+                    ScreenType.RealTimeFour => global::RenbeNor.Domain.ScreenType._4SplitScreen,
+                    ScreenType.RealTimeSix => global::RenbeNor.Domain.ScreenType._6SplitScreen,
+                    _ => global::RenbeNor.Domain.ScreenType._4SplitScreen
                 };
 
                 var datas = Items.OfType<RealPreViewModel>().ToList();
@@ -1093,9 +1084,9 @@ namespace CybeLix.RenbeNor
                 Name = "恢复播放",
                 ScreenType = screenType switch
                 {
-                    ScreenType.RealTimeFour => RenbeNor.Domain.ScreenType._4SplitScreen,
-                    ScreenType.RealTimeSix => RenbeNor.Domain.ScreenType._6SplitScreen,
-                    _ => RenbeNor.Domain.ScreenType._4SplitScreen
+                    ScreenType.RealTimeFour => global::RenbeNor.Domain.ScreenType._4SplitScreen,
+                    ScreenType.RealTimeSix => global::RenbeNor.Domain.ScreenType._6SplitScreen,
+                    _ => global::RenbeNor.Domain.ScreenType._4SplitScreen
                 }
             };
 

@@ -1,24 +1,15 @@
 using Caliburn.Micro;
-using CybeLix.RenbeNor.Events;
 using Albevan.FFMPEG;
-using ObnoDexLibrary.Diagram;
 
 using FFmpeg.AutoGen.Abstractions;
 using Albevan.HCNetSDK;
-using MVersion;
-using ObnoDexLibrary.Log;
-using ObnoDexLibrary;
-using Albevan.FFMPEG.Enums;
 using Serilog;
 using Albevan.Abp.HCNetSDK;
-using CybeLix.RenbeNor.Rebroadcast.ViewForMeeting;
-using Albevan.HCNetSDK.PlayCtrlSDK;
+using static Albevan.HCNetSDK.PlayCtrlSDK;
 using System.Runtime.CompilerServices;
-using ObnoDexLibrary.Helper;
 using Newtonsoft.Json;
 using System.Windows;
 using System.Windows.Controls;
-using CybeLix.RenbeNor.Rebroadcast;
 using RenbeNor.Domain;
 using System.ComponentModel;
 namespace CybeLix.RenbeNor

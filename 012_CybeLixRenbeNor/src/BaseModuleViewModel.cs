@@ -67,7 +67,7 @@ namespace CybeLix.RenbeNor
                 if (badge.Equals(value))
                     return;
                 badge = value;
-                OnPropertyChanged(nameof(Badge));
+                NotifyOfPropertyChange(nameof(Badge));
             }
         }
 
@@ -82,7 +82,7 @@ namespace CybeLix.RenbeNor
                 if (span.Equals(value))
                     return;
                 span = value;
-                OnPropertyChanged(nameof(Span));
+                NotifyOfPropertyChange(nameof(Span));
             }
         }
 
@@ -97,7 +97,7 @@ namespace CybeLix.RenbeNor
                 if (showmenu.Equals(value))
                     return;
                 showmenu = value;
-                OnPropertyChanged(nameof(ShowMenu));
+                NotifyOfPropertyChange(nameof(ShowMenu));
             }
         }
 
@@ -112,7 +112,7 @@ namespace CybeLix.RenbeNor
                 if (_moduleSort.Equals(value))
                     return;
                 _moduleSort = value;
-                OnPropertyChanged(nameof(ModuleSort));
+                NotifyOfPropertyChange(nameof(ModuleSort));
             }
         }
 
@@ -129,7 +129,7 @@ namespace CybeLix.RenbeNor
                 if (string.Equals(_toolTip, value, StringComparison.Ordinal))
                     return;
                 _toolTip = value;
-                OnPropertyChanged(nameof(ToolTip));
+                NotifyOfPropertyChange(nameof(ToolTip));
             }
         }
 
@@ -146,7 +146,7 @@ namespace CybeLix.RenbeNor
                 if (Equals(_pathData, value))
                     return;
                 _pathData = value;
-                OnPropertyChanged(nameof(PathData));
+                NotifyOfPropertyChange(nameof(PathData));
             }
         }
 
@@ -161,7 +161,7 @@ namespace CybeLix.RenbeNor
                 if (_isWindow.Equals(value))
                     return;
                 _isWindow = value;
-                OnPropertyChanged(nameof(IsWindow));
+                NotifyOfPropertyChange(nameof(IsWindow));
             }
         }
 

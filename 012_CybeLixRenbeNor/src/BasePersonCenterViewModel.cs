@@ -24,7 +24,7 @@ public abstract class BasePersonCenterViewModel:Screen,IHavePathData
             }
 
             pathData = value;
-            OnPropertyChanged(nameof(PathData));
+            NotifyOfPropertyChange(nameof(PathData));
         }
     }
    
@@ -35,7 +35,7 @@ public abstract class BasePersonCenterViewModel:Screen,IHavePathData
         {
             if (canVisiblity == value) return;
             canVisiblity = value;
-            OnPropertyChanged();
+            NotifyOfPropertyChange();
         }
     }
 }

@@ -18,17 +18,13 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Volo.Abp.DependencyInjection;
-using XG.LorvaVel;
-using XGEPlayer;
 using CybeLix.CustomCtlLibrary;
 using CybeLix.RenbeNor.CameraModule.Data;
 using CybeLix.RenbeNor.EventBus;
-using CybeLix.RenbeNor.Utility;
-using CybeLix.RenbeNor.Utility.ImageUtils;
 using CybeLix.RenbeNor.VideoModule.NoSignal;
 using Albevan.FFMPEG;
 using Albevan.HCNetSDK;
-using Albevan.HCNetSDK.PlayCtrlSDK;
+using static Albevan.HCNetSDK.PlayCtrlSDK;
 namespace CybeLix.RenbeNor;
 
 public abstract class BaseVideoViewModel : Screen, IHaveDisplayName, IModeType, ITransientDependency, IDisposable
@@ -1087,7 +1083,7 @@ public abstract class BaseVideoViewModel : Screen, IHaveDisplayName, IModeType, 
                     // The copy length is the converter's output stride times the height. The
                     // bitmap was created with the first frame's size, so a later resolution change
                     // would overrun or underfill the back buffer.
-                    NativaMothod.NativaMothods.RtlMoveMemory(_nvrWriteableBitmap.BackBuffer, (IntPtr)outputFrame.data[0], outputFrame.linesize[0] * height);
+                    NativeMethods.RtlMoveMemory(_nvrWriteableBitmap.BackBuffer, (IntPtr)outputFrame.data[0], outputFrame.linesize[0] * height);
                     _nvrWriteableBitmap.AddDirtyRect(new Int32Rect(0, 0, width, height));
                     // Unlock is inside the try. If the copy throws, the bitmap stays locked, and
                     // every error here is swallowed.

@@ -29,7 +29,7 @@ namespace CybeLix.RenbeNor
                 if (string.Equals(loginMobile, value, StringComparison.Ordinal))
                     return;
                 loginMobile = value;
-                OnPropertyChanged();
+                NotifyOfPropertyChange();
             }
         }
         private string loginPassword;
@@ -41,7 +41,7 @@ namespace CybeLix.RenbeNor
                 if (string.Equals(loginPassword, value, StringComparison.Ordinal))
                     return;
                 loginPassword = value;
-                OnPropertyChanged();
+                NotifyOfPropertyChange();
             }
         }
 

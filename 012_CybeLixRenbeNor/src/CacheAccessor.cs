@@ -1,4 +1,4 @@
-using Setting;
+using static CybeLix.RenbeNor.Setting;
 using Albevan.HCNetSDK;
 
 namespace CybeLix.RenbeNor

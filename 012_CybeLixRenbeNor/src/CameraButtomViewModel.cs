@@ -2,12 +2,10 @@ using Autofac;
 using Caliburn.Micro;
 using RenbeNor.Domain;
 using RenbeNor.Domain;
-using RenbeNor.Modules.Rebroadcast.WPF;
-using RenbeNor.Modules.ScreenRecorder;
 using Infrastructure;
 using Newtonsoft.Json;
 using Serilog;
-using Setting;
+using static CybeLix.RenbeNor.Setting;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -19,10 +17,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using TIM;
-using CybeLix.Auth;
 using CybeLix.CustomCtlLibrary.Controls;
 using CybeLix.RenbeNor.EventBus;
-using static CybeLix.RenbeNor.CustomEvent;
 
 namespace CybeLix.RenbeNor
 {

@@ -16,7 +16,6 @@ using TIM;
 using Albevan.HCNetSDK;
 using CybeLix.RenbeNor.DicomModule;
 using CybeLix.RenbeNor.EventBus;
-using CybeLix.RenbeNor.IoTHttpService;
 
 namespace CybeLix.RenbeNor
 {

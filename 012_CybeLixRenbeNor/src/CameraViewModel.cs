@@ -9,18 +9,13 @@ using AutoMapper;
 using Caliburn.Micro;
 using RenbeNor;
 using RenbeNor.Domain;
-using RenbeNor.Domain.Api;
-using RenbeNor.Widgets;
-using RenbeNor.Widgets.ToolBar;
 using Infrastructure;
 using Newtonsoft.Json;
-using LorvaVel.Ext.Image;
 using CybeLix.RenbeNor.EventBus;
 using Albevan.Abp.HCNetSDK;
 using Albevan.Privacy.WPF;
 using CybeLix.CustomCtlLibrary;
 using CybeLix.RenbeNor;
-using ETouchPlayer;
 using Point = System.Windows.Point;
 using CybeLix.RenbeNor.CameraModule;
 namespace CybeLix.RenbeNor
@@ -226,7 +221,7 @@ namespace CybeLix.RenbeNor
             {
                 // A shortcut always opens live, whatever its own type: any type other than
                 // RealTimeFour maps to RealTimeSix.
-                if (shortItem.ScreenType == RenbeNor.Domain.ScreenType.RealTimeFour)
+                if (shortItem.ScreenType == global::RenbeNor.Domain.ScreenType.RealTimeFour)
                 {
                     await SelectScreenEvent(ScreenType.RealTimeFour);
                 }

@@ -18,7 +18,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 baseVideoViewModel = value;
-                OnPropertyChanged(nameof(BaseVideoViewModel));
+                NotifyOfPropertyChange(nameof(BaseVideoViewModel));
             }
         }
 

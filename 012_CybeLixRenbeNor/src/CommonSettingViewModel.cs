@@ -16,7 +16,7 @@ namespace CybeLix.RenbeNor
 	{
 		private readonly ILifetimeScope _lifetimeScope;
 		private readonly ISettingRepository _settingRepository;
-		private readonly RenbeNor.Domain.User _user;
+		private readonly global::RenbeNor.Domain.User _user;
 		private readonly IWindowManager _windowManager;
 		private readonly IEventAggregator _eventAggregator;
 		private Setting _setting;
@@ -144,7 +144,7 @@ namespace CybeLix.RenbeNor
 
 		public override int Index => 0;
 
-		public CommonSettingViewModel(ISettingRepository settingRepository, RenbeNor.Domain.User user, ILifetimeScope lifetimeScope, IWindowManager windowManager, IEventAggregator eventAggregator)
+		public CommonSettingViewModel(ISettingRepository settingRepository, global::RenbeNor.Domain.User user, ILifetimeScope lifetimeScope, IWindowManager windowManager, IEventAggregator eventAggregator)
 		{
 			_settingRepository = settingRepository;
 			_user = user;

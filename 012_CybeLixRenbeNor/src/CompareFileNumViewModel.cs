@@ -18,7 +18,7 @@ namespace CybeLix.RenbeNor
                     return;
                 }
                 totalNum = value;
-                OnPropertyChanged(nameof(TotalNum));
+                NotifyOfPropertyChange(nameof(TotalNum));
             }
         }
         int currentNum;
@@ -33,7 +33,7 @@ namespace CybeLix.RenbeNor
                     return;
                 }
                 currentNum = value;
-                OnPropertyChanged(nameof(CurrentNum));
+                NotifyOfPropertyChange(nameof(CurrentNum));
             }
         }
 

@@ -3,8 +3,6 @@ using Caliburn.Micro;
 using System.Windows;
 using System.Windows.Controls;
 using CybeLix.CustomCtlLibrary;
-using CybeLix.Entitys;
-using CybeLix.Tools;
 
 namespace CybeLix.RenbeNor
 {

@@ -9,14 +9,10 @@ using Autofac;
 using Caliburn.Micro;
 using Infrastructure;
 using MethodDecorator.Fody.Interfaces;
-using CybeLix.RenbeNor.ToastNotifications;
 using Albevan.HCNetSDK;
-using Albevan.HCNetSDK.Infrastructure;
-using CybeLix.RenbeNor.View;
 using System.Windows.Controls;
 using WIN = System.Windows;
 using System.Windows.Controls.Primitives;
-using RenbeNor.Notification;
 using RenbeNor.Domain;
 
 
@@ -36,7 +32,7 @@ public class CompareVideoViewModel : BaseVideoViewModel
             if (Equals(_compareFileNumCtrlModel, value))
                 return;
             _compareFileNumCtrlModel = value;
-            OnPropertyChanged();
+            NotifyOfPropertyChange();
         }
     }
 
@@ -48,7 +44,7 @@ public class CompareVideoViewModel : BaseVideoViewModel
             if (Equals(_compareFileCollections, value))
                 return;
             _compareFileCollections = value;
-            OnPropertyChanged();
+            NotifyOfPropertyChange();
         }
     }
 
@@ -60,7 +56,7 @@ public class CompareVideoViewModel : BaseVideoViewModel
             if (_videoVisiblity == value)
                 return;
             _videoVisiblity = value;
-            OnPropertyChanged();
+            NotifyOfPropertyChange();
         }
     }
 
@@ -72,7 +68,7 @@ public class CompareVideoViewModel : BaseVideoViewModel
             if (_ratio == value)
                 return;
             _ratio = value;
-            OnPropertyChanged();
+            NotifyOfPropertyChange();
         }
     }
 
@@ -84,7 +80,7 @@ public class CompareVideoViewModel : BaseVideoViewModel
             if (_canClick == value)
                 return;
             _canClick = value;
-            OnPropertyChanged();
+            NotifyOfPropertyChange();
         }
     }
 
@@ -96,7 +92,7 @@ public class CompareVideoViewModel : BaseVideoViewModel
             if (_recordChecked == value)
                 return;
             _recordChecked = value;
-            OnPropertyChanged();
+            NotifyOfPropertyChange();
         }
     }
 
@@ -108,7 +104,7 @@ public class CompareVideoViewModel : BaseVideoViewModel
             if (_zoomIsChecked == value)
                 return;
             _zoomIsChecked = value;
-            OnPropertyChanged();
+            NotifyOfPropertyChange();
         }
     }
 
@@ -120,7 +116,7 @@ public class CompareVideoViewModel : BaseVideoViewModel
             if (_screenMarkIsChecked == value)
                 return;
             _screenMarkIsChecked = value;
-            OnPropertyChanged();
+            NotifyOfPropertyChange();
         }
     }
 
@@ -132,7 +128,7 @@ public class CompareVideoViewModel : BaseVideoViewModel
             if (_isShowScreenMarkView == value)
                 return;
             _isShowScreenMarkView = value;
-            OnPropertyChanged();
+            NotifyOfPropertyChange();
         }
     }
 

@@ -1,11 +1,9 @@
 using RenbeNor.Domain;
-using RenbeNor.Policy.Extensions;
 using Albevan.Privacy.WPF;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows;
 using CybeLix.RenbeNor;
-using ETouchPlayer;
 
 
 namespace CybeLix.RenbeNor

@@ -2,11 +2,8 @@ using Autofac;
 using Caliburn.Micro;
 using RenbeNor.Domain;
 using RenbeNor.Domain;
-using RenbeNor.Widgets;
-using EV_ComPlugin;
 using CybeLix.RenbeNor;
 using Infrastructure;
-using Infrastructure.Common;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using NAudio.Mixer;
@@ -20,11 +17,8 @@ using System.Windows;
 using Volo.Abp.DependencyInjection;
 using Albevan.Privacy.WPF;
 using Newtonsoft.Json.Bson;
-using ETouchPlayer;
 using static System.Net.Mime.MediaTypeNames;
-using RenbeNor.Domain.DictionaryItem;
 using System.Windows.Markup;
-using HandyControl.Controls;
 
 namespace CybeLix.RenbeNor
 {

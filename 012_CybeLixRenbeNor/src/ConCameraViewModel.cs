@@ -8,7 +8,6 @@ using CybeLix.RenbeNor.EventBus;
 using Caliburn.Micro;
 using Autofac;
 using Infrastructure;
-using CybeLix.CustomCtlLibrary.DataBase;
 using RenbeNor.Domain;
 using System.Linq;
 

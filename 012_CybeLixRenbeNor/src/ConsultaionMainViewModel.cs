@@ -9,7 +9,6 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using CybeLix.RenbeNor.Dtos;
 using TIM;
 
 namespace CybeLix.RenbeNor
@@ -36,7 +35,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 _sendWaitText = value;
-                OnPropertyChanged(nameof(SendWaitText));
+                NotifyOfPropertyChange(nameof(SendWaitText));
             }
         }
 
@@ -55,7 +54,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 _videoViewModel = value;
-                OnPropertyChanged(nameof(VideoViewModel));
+                NotifyOfPropertyChange(nameof(VideoViewModel));
             }
         }
 
@@ -72,7 +71,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 _conCameraViewModel = value;
-                OnPropertyChanged(nameof(ConCameraViewModel));
+                NotifyOfPropertyChange(nameof(ConCameraViewModel));
 
             }
         }
@@ -90,7 +89,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 _conMessageContent = value;
-                OnPropertyChanged(nameof(ConMessageContent));
+                NotifyOfPropertyChange(nameof(ConMessageContent));
 
             }
         }
@@ -116,7 +115,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 _state = value;
-                OnPropertyChanged(nameof(State));
+                NotifyOfPropertyChange(nameof(State));
             }
         }
 
@@ -468,7 +467,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 _userProfile = value;
-                OnPropertyChanged(nameof(UserProfile));
+                NotifyOfPropertyChange(nameof(UserProfile));
             }
         }
 
@@ -485,7 +484,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 _isSelected = value;
-                OnPropertyChanged(nameof(IsSelected));
+                NotifyOfPropertyChange(nameof(IsSelected));
             }
         }
     }

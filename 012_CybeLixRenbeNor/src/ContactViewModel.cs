@@ -13,7 +13,6 @@ using System.Reactive.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using TIM;
-using CybeLix.RenbeNor.Frame;
 using System.Data;
 using DynamicData.Binding;
 
@@ -35,7 +34,7 @@ namespace CybeLix.RenbeNor
                     return;
                 }
                 allFriendInfos = value;
-                OnPropertyChanged(nameof(AllFriendInfos));
+                NotifyOfPropertyChange(nameof(AllFriendInfos));
             }
         }
 
@@ -54,7 +53,7 @@ namespace CybeLix.RenbeNor
                     return;
                 }
                 isShowFriendRequest = value;
-                OnPropertyChanged(nameof(IsShowFriendRequest));
+                NotifyOfPropertyChange(nameof(IsShowFriendRequest));
             }
         }
 
@@ -69,7 +68,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 friendRequestView = value;
-                OnPropertyChanged(nameof(FriendRequest));
+                NotifyOfPropertyChange(nameof(FriendRequest));
             }
         }
 
@@ -85,7 +84,7 @@ namespace CybeLix.RenbeNor
                     return;
                 }
                 selectContactIndex = value;
-                OnPropertyChanged(nameof(SelectContactIndex));
+                NotifyOfPropertyChange(nameof(SelectContactIndex));
             }
         }
 
@@ -102,7 +101,7 @@ namespace CybeLix.RenbeNor
                     return;
                 }
                 searchBox = value;
-                OnPropertyChanged(nameof(SearchBox));
+                NotifyOfPropertyChange(nameof(SearchBox));
 
 
             }
@@ -353,7 +352,7 @@ namespace CybeLix.RenbeNor
                     return;
                 }
                 _searchIDisposable = value;
-                OnPropertyChanged(nameof(SearchIDisposable));
+                NotifyOfPropertyChange(nameof(SearchIDisposable));
             }
         }
 

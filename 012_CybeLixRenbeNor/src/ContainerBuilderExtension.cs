@@ -20,7 +20,7 @@ namespace CybeLix.RenbeNor
         /// <param name="builder">ContainerBuilder</param>
         /// <param name="assemblyName">dll名称(without ext)</param>
         /// <param name="filetrList">过滤列表</param>
-        public static void RegisterViews(this ContainerBuilder builder, string assemblyName,string[] filetrList=null)
+        public static void RegisterViews(this ContainerBuilder builder, string assemblyName, params string[] filetrList)
         {
             // Assembly.Load throws when the assembly is missing, so the null check below is only a
             // fallback.

@@ -1,6 +1,5 @@
 using Autofac;
 using Caliburn.Micro;
-using CybeLix.RenbeNor.Resources.Constant;
 
 namespace CybeLix.RenbeNor
 {

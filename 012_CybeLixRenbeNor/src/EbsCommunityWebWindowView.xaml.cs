@@ -27,7 +27,7 @@ namespace CybeLix.RenbeNor
         /// <summary>
         /// 日志记录器
         /// </summary>
-        private readonly Logger Logger = LogManager.GetCurrentClassLogger();
+        private readonly Logger Logger = NLog.LogManager.GetCurrentClassLogger();
 
         #region 属性
         private string _webUrl;

@@ -20,8 +20,8 @@ namespace CybeLix.RenbeNor
     public class FormatViewModel : BasePersonCenterViewModel
     {
 
-        private readonly RenbeNor.Domain.IUserRepository _userRepository;
-        private readonly RenbeNor.Domain.IDeviceRepository _deviceRepository;
+        private readonly global::RenbeNor.Domain.IUserRepository _userRepository;
+        private readonly global::RenbeNor.Domain.IDeviceRepository _deviceRepository;
         #region base
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace CybeLix.RenbeNor
                 if (isMult == value) return;
 
                 isMult = value;
-                OnPropertyChanged();
+                NotifyOfPropertyChange();
             }
         }
 
@@ -50,7 +50,7 @@ namespace CybeLix.RenbeNor
                 if (Equals(deviceTreeListModels, value)) return;
 
                 deviceTreeListModels = value;
-                OnPropertyChanged();
+                NotifyOfPropertyChange();
             }
         }
 
@@ -68,7 +68,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 loadingWaitText = value;
-                OnPropertyChanged();
+                NotifyOfPropertyChange();
             }
         }
 
@@ -84,7 +84,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 beginDate = value;
-                OnPropertyChanged();
+                NotifyOfPropertyChange();
             }
         }
 
@@ -100,7 +100,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 endDate = value;
-                OnPropertyChanged();
+                NotifyOfPropertyChange();
             }
         }
         public bool IsBackPlay
@@ -114,7 +114,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 isBackPlay = value;
-                OnPropertyChanged();
+                NotifyOfPropertyChange();
             }
         }
         #endregion
@@ -123,7 +123,7 @@ namespace CybeLix.RenbeNor
 
         private readonly IWindowManager windowManager;
         private readonly ILifetimeScope lifetimeScope;
-        private readonly RenbeNor.Domain.Authen.IAuthenRepository _authenRepository;
+        private readonly global::RenbeNor.Domain.Authen.IAuthenRepository _authenRepository;
 
         /// <summary>
         /// 全选/全不选
@@ -138,7 +138,7 @@ namespace CybeLix.RenbeNor
         /// <summary>
         /// 所有设备列表
         /// </summary>
-        private List<RenbeNor.Domain.DeviceModel> tempDeviceModels;
+        private List<global::RenbeNor.Domain.DeviceModel> tempDeviceModels;
 
         /// <summary>
         /// 加载等待提示文字
@@ -168,13 +168,13 @@ namespace CybeLix.RenbeNor
         /// <param name="windowManager"></param>
         /// <param name="lifetimeScope"></param>
         public FormatViewModel(
-            RenbeNor.Domain.IDeviceRepository deviceRepository,
+            global::RenbeNor.Domain.IDeviceRepository deviceRepository,
             IEventAggregator eventAggregator, 
             IWindowManager windowManager, 
             ILifetimeScope lifetimeScope,
             
-            RenbeNor.Domain.IUserRepository userRepository,
-            RenbeNor.Domain.Authen.IAuthenRepository authenRepository,
+            global::RenbeNor.Domain.IUserRepository userRepository,
+            global::RenbeNor.Domain.Authen.IAuthenRepository authenRepository,
             AutoMapper.IMapper mapper,
             User user)
         {
@@ -345,7 +345,7 @@ namespace CybeLix.RenbeNor
         /// Returns null when the file is empty or cannot be read or parsed, so callers must test
         /// for null as well as for a count of zero.
         /// </summary>
-        private List<RenbeNor.Domain.DeviceModel> AddLocalSignalList(bool isBackPlay) {
+        private List<global::RenbeNor.Domain.DeviceModel> AddLocalSignalList(bool isBackPlay) {
 
             try
             {
@@ -366,7 +366,7 @@ namespace CybeLix.RenbeNor
 
                 // AutoMapper converts the local signal entries into the same DeviceModel the
                 // server returns, so both can share one tree.
-                var n =  this._mapper.Map<List<RenbeNor.Domain.DeviceModel>>(m);
+                var n =  this._mapper.Map<List<global::RenbeNor.Domain.DeviceModel>>(m);
                 return n;
             }
             catch (Exception ex)
@@ -410,7 +410,7 @@ namespace CybeLix.RenbeNor
         /// 生成设备树
         /// </summary>
         /// <param name="deviceModels"></param>
-        public async void CreateDeviceTreeList(List<RenbeNor.Domain.DeviceModel> deviceModels)
+        public async void CreateDeviceTreeList(List<global::RenbeNor.Domain.DeviceModel> deviceModels)
         {
             try
             {

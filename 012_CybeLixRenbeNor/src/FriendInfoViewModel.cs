@@ -89,7 +89,7 @@ namespace CybeLix.RenbeNor
         #endregion
         #region 构造函数
 
-        public FriendInfoViewModel(RenbeNor.Domain.User user, IEventAggregator eventAggregator) : base()
+        public FriendInfoViewModel(global::RenbeNor.Domain.User user, IEventAggregator eventAggregator) : base()
         {
             this.IsShowEditBox = false;
             this.eventAggregator = eventAggregator;

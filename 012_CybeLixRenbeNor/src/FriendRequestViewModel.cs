@@ -10,13 +10,11 @@ using static System.Net.Mime.MediaTypeNames;
 using System.Windows;
 using Albevan.FFMPEG;
 using Volo.Abp.DependencyInjection;
-using CybeLix.CustomCtlLibrary.Model;
 using NLog;
 using System.Windows.Controls;
 
 using TIM;
 using System.Windows.Threading;
-using CybeLix.RenbeNor.Managers;
 using static TIM.TImSdkService;
 
 namespace CybeLix.RenbeNor

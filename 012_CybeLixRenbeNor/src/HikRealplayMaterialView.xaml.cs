@@ -1,14 +1,11 @@
 using RenbeNor.Domain;
-using ObnoDexLibrary.Log;
 using System;
 
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using CybeLix.RenbeNor.Rebroadcast.ViewModel;
 using Albevan.HCNetSDK;
 using System.Windows.Threading;
-using CybeLix.RenbeNor.Rebroadcast;
 
 namespace CybeLix.RenbeNor
 {

@@ -4,10 +4,8 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Threading;
 
-using CybeLix.RenbeNor.Rebroadcast;
 using Albevan.HCNetSDK;
-using Albevan.HCNetSDK.PlayCtrlSDK;
-using ObnoDexLibrary.Log;
+using static Albevan.HCNetSDK.PlayCtrlSDK;
 using System.Windows.Media.Imaging;
 using Caliburn.Micro;
 using FFmpeg.AutoGen.Abstractions;
@@ -15,7 +13,6 @@ using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 using System.Windows.Media;
 using Albevan.FFMPEG;
-using Albevan.FFMPEG.Enums;
 using Serilog;
 using System.ComponentModel;
 

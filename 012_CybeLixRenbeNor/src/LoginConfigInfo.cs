@@ -2,7 +2,6 @@ using Caliburn.Micro;
 using System;
 using System.ComponentModel;
 using System.Drawing.Drawing2D;
-using XGCom.Domain.Utilitys;
 
 
 namespace CybeLix.RenbeNor

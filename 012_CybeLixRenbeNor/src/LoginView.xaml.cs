@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using RenbeNor.Widgets.Controls;
+using CybeLix.CustomCtlLibrary;
 
 namespace CybeLix.RenbeNor
 {

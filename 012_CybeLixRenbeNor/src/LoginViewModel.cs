@@ -11,9 +11,8 @@ using Autofac;
 using Caliburn.Micro;
 using RenbeNor.Domain;
 using Infrastructure;
-using Setting;
+using static CybeLix.RenbeNor.Setting;
 using TIM;
-using CybeLix.RenbeNor.Services;
 
 namespace CybeLix.RenbeNor;
 

@@ -15,7 +15,7 @@ namespace CybeLix.RenbeNor
     /// </summary>
     public class MarkMenuViewModel : Screen
     {
-        private readonly Logger logger = LogManager.GetCurrentClassLogger();
+        private readonly Logger logger = NLog.LogManager.GetCurrentClassLogger();
         public FrameworkElement ScreenMarkItemControl;
 
         /// <summary>

@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using CybeLix.RenbeNor;
-using RenbeNor.Widgets.Dpi;
+using ETouch.Player;
 
 namespace CybeLix.RenbeNor
 {

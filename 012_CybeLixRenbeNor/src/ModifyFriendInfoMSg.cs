@@ -1,3 +1,4 @@
+using MELRAVO.IM.Conversation.Demo.Events;
 using System.Collections.Generic;
 
 namespace CybeLix.RenbeNor

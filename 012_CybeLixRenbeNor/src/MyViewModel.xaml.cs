@@ -32,7 +32,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 authStatus = value;
-                OnPropertyChanged();
+                NotifyOfPropertyChange();
             }
         }
         #endregion
@@ -51,7 +51,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 userInfo = value;
-                OnPropertyChanged();
+                NotifyOfPropertyChange();
             }
         }
 
@@ -69,7 +69,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 userAvatar = value;
-                OnPropertyChanged();
+                NotifyOfPropertyChange();
             }
         }
 
@@ -87,7 +87,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 isShowEditStackPanel = value;
-                OnPropertyChanged();
+                NotifyOfPropertyChange();
             }
         }
 
@@ -106,7 +106,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 saveNickNameButtonIsEnable = value;
-                OnPropertyChanged();
+                NotifyOfPropertyChange();
             }
         }
 
@@ -127,7 +127,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 isShowSignStackPanel = value;
-                OnPropertyChanged();
+                NotifyOfPropertyChange();
             }
         }
 
@@ -147,7 +147,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 saveSignButtomIsEnable = value;
-                OnPropertyChanged();
+                NotifyOfPropertyChange();
             }
         }
         
@@ -166,7 +166,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 editSign = value;
-                OnPropertyChanged();
+                NotifyOfPropertyChange();
             }
         }
 
@@ -184,7 +184,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 userSign = value;
-                OnPropertyChanged();
+                NotifyOfPropertyChange();
             }
         }
 
@@ -202,7 +202,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 editNickName = value;
-                OnPropertyChanged();
+                NotifyOfPropertyChange();
             }
         }
 
@@ -220,7 +220,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 nickName = value;
-                OnPropertyChanged();
+                NotifyOfPropertyChange();
             }
         }
         #endregion
@@ -230,7 +230,7 @@ namespace CybeLix.RenbeNor
         private readonly IWindowManager windowManager;
 
         private readonly ILifetimeScope lifetimeScope;
-        private readonly RenbeNor.Domain.Authen.IAuthenRepository _authenRepository;
+        private readonly global::RenbeNor.Domain.Authen.IAuthenRepository _authenRepository;
 
         private AuthStatus authStatus;
         private User userInfo;
@@ -260,7 +260,7 @@ namespace CybeLix.RenbeNor
         public MyViewModel(IEventAggregator eventAggregator, IWindowManager windowManager,
             ILifetimeScope lifetimeScope,
             IUserRepository userRepository,
-         RenbeNor.Domain.Authen.IAuthenRepository authenRepository)
+         global::RenbeNor.Domain.Authen.IAuthenRepository authenRepository)
         {
             DisplayName = "个人资料";
             PathData = ResourceHelper.GetMenuPersonCenterGeometry();

@@ -39,7 +39,7 @@ public class NewEtouchViewModel : Screen, LorvaVel.IETouchCallback, Volo.Abp.Dep
     /// Points remote control at a different device; unlike startup it always uses the room id,
     /// never RemoteUrl.
     /// </summary>
-    private void ChangeDisplay(RenbeNor.Domain.ETouchDeviceModel deviceModel)
+    private void ChangeDisplay(global::RenbeNor.Domain.ETouchDeviceModel deviceModel)
     {
         DeviceId = deviceModel.CatheterRoomId.ToString();
         InputIndex = deviceModel.Index;
@@ -47,9 +47,9 @@ public class NewEtouchViewModel : Screen, LorvaVel.IETouchCallback, Volo.Abp.Dep
         Serilog.Log.Information( $"当前远程控制状态已修改为：{PlayStatus}====DeviceId:{DeviceId}====InputIndex:{InputIndex}" );
     }
 
-    private List<RenbeNor.Domain.ETouchDeviceModel> _allDevices = new List<RenbeNor.Domain.ETouchDeviceModel>();
+    private List<global::RenbeNor.Domain.ETouchDeviceModel> _allDevices = new List<global::RenbeNor.Domain.ETouchDeviceModel>();
 
-    public List<RenbeNor.Domain.ETouchDeviceModel> AllDevices { get => _allDevices; set => Set( ref _allDevices, value ); }
+    public List<global::RenbeNor.Domain.ETouchDeviceModel> AllDevices { get => _allDevices; set => Set( ref _allDevices, value ); }
 
     public NewEtouchViewModel(
             ILifetimeScope lifetimeScope, 
@@ -78,7 +78,7 @@ public class NewEtouchViewModel : Screen, LorvaVel.IETouchCallback, Volo.Abp.Dep
     /// </summary>
     protected override async Task OnInitializeAsync( CancellationToken cancellationToken )
     {
-        RenbeNor.Domain.ETouchDeviceModel? material = null;
+        global::RenbeNor.Domain.ETouchDeviceModel? material = null;
 
         if (_curDeviceId.HasValue)
         {

@@ -14,7 +14,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Albevan.FFMPEG;
 using Albevan.HCNetSDK;
-using Albevan.HCNetSDK.PlayCtrlSDK;
+using static Albevan.HCNetSDK.PlayCtrlSDK;
 using Albevan.Privacy.WPF;
 
 namespace CybeLix.RenbeNor
@@ -260,7 +260,7 @@ ref FRAME_INFO pFrameInfo, int nReserved1, int nReserved2)
                     _nvrWriteableBitmap.Lock();
                     // Copies linesize times height bytes, so the bitmap stride must match the
                     // converter's BGRA row size.
-                    NativaMothods.RtlMoveMemory(_nvrWriteableBitmap.BackBuffer, (IntPtr)outputFrame.data[0],
+                    NativeMethods.RtlMoveMemory(_nvrWriteableBitmap.BackBuffer, (IntPtr)outputFrame.data[0],
                         outputFrame.linesize[0] * height);
                     _nvrWriteableBitmap.AddDirtyRect(new System.Windows.Int32Rect(0, 0, width, height));
                     _nvrWriteableBitmap.Unlock();

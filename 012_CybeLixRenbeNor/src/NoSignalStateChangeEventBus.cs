@@ -1,3 +1,5 @@
+using MELRAVO.IM.Conversation.Demo.Events;
+
 namespace CybeLix.RenbeNor
 {
     /// <summary>

@@ -34,7 +34,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 _consulators = value;
-                OnPropertyChanged(nameof(Consulators));
+                NotifyOfPropertyChange(nameof(Consulators));
             }
         }
 
@@ -53,7 +53,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 _openTime = value;
-                OnPropertyChanged(nameof(OpenTime));
+                NotifyOfPropertyChange(nameof(OpenTime));
             }
         }
         private bool _isOpen;
@@ -69,7 +69,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 _isOpen = value;
-                OnPropertyChanged(nameof(IsOpen));
+                NotifyOfPropertyChange(nameof(IsOpen));
             }
         }
 

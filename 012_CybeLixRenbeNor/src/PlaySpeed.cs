@@ -39,9 +39,9 @@ namespace CybeLix.RenbeNor
                 speed = value;
                 // Caliburn guard properties are raised on every change so buttons bound to Add and
                 // Cut re-evaluate their enabled state.
-                OnPropertyChanged(nameof(CanAdd));
-                OnPropertyChanged(nameof(CanCut));
-                OnPropertyChanged(nameof(Speed));
+                NotifyOfPropertyChange(nameof(CanAdd));
+                NotifyOfPropertyChange(nameof(CanCut));
+                NotifyOfPropertyChange(nameof(Speed));
             }
         }
 
@@ -58,7 +58,7 @@ namespace CybeLix.RenbeNor
                     return;
                 }
                 speedDes = value;
-                OnPropertyChanged(nameof(SpeedDes));
+                NotifyOfPropertyChange(nameof(SpeedDes));
             }
         }
 

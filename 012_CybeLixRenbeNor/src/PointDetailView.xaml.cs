@@ -1,4 +1,4 @@
-using RenbeNor.Widgets.Controls;
+using CybeLix.CustomCtlLibrary;
 
 namespace CybeLix.RenbeNor;
 /// <summary>

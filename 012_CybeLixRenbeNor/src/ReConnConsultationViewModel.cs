@@ -22,7 +22,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 _msg = value;
-                OnPropertyChanged(nameof(Msg));
+                NotifyOfPropertyChange(nameof(Msg));
             }
         }
         /// <summary>

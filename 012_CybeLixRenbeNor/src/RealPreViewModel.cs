@@ -10,7 +10,7 @@ using System;
 using System.ComponentModel;
 using static Albevan.HCNetSDK.CHCNetSDK;
 using System.Threading;
-using Albevan.HCNetSDK.PlayCtrlSDK;
+using static Albevan.HCNetSDK.PlayCtrlSDK;
 
 namespace CybeLix.RenbeNor
 {

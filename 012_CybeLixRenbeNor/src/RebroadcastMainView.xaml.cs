@@ -1,9 +1,6 @@
 using System.Printing.IndexedProperties;
 using System.Resources;
 using System.Windows.Threading;
-using ObnoDexLibrary;
-using ObnoDexLibrary.Diagram;
-using ObnoDexLibrary.Event;
 using System.Windows;
 using System.Drawing.Printing;
 using CybeLix.CustomCtlLibrary;

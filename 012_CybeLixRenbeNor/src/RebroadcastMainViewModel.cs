@@ -48,7 +48,7 @@ namespace CybeLix.RenbeNor
                     return;
 
                 this._backgroundImageUrl = value;
-                this.OnPropertyChanged(nameof(BackgroundImageUrl));
+                this.NotifyOfPropertyChange(nameof(BackgroundImageUrl));
             }
         }
 
@@ -61,7 +61,7 @@ namespace CybeLix.RenbeNor
                 if (this._canDropSource == value)
                     return;
                 this._canDropSource = value;
-                this.OnPropertyChanged(nameof(CanDropSource));
+                this.NotifyOfPropertyChange(nameof(CanDropSource));
             }
         }
 
@@ -75,7 +75,7 @@ namespace CybeLix.RenbeNor
                 if (Equals(this._scenes, value))
                     return;
                 this._scenes = value;
-                this.OnPropertyChanged(nameof(Scenes));
+                this.NotifyOfPropertyChange(nameof(Scenes));
             }
         }
 
@@ -89,7 +89,7 @@ namespace CybeLix.RenbeNor
                 if (Equals((object)this._selectedScene, (object)value))
                     return;
                 this._selectedScene = value;
-                this.OnPropertyChanged(nameof(SelectedScene));
+                this.NotifyOfPropertyChange(nameof(SelectedScene));
             }
         }
 
@@ -100,7 +100,7 @@ namespace CybeLix.RenbeNor
             {
                 if (Equals(_markView, value)) return;
                 _markView = value;
-                OnPropertyChanged(nameof(MarkView));
+                NotifyOfPropertyChange(nameof(MarkView));
             }
         }
 
@@ -110,7 +110,7 @@ namespace CybeLix.RenbeNor
                 if (_isShowScreenMarkView == value)
                     return;
                 _isShowScreenMarkView = value;
-                OnPropertyChanged(nameof(IsShowScreenMarkView));
+                NotifyOfPropertyChange(nameof(IsShowScreenMarkView));
             }
         }
         #endregion
@@ -123,7 +123,7 @@ namespace CybeLix.RenbeNor
             set {
                 if (Equals(_selectedMaterial, value)) return;
                 _selectedMaterial = value;
-                OnPropertyChanged(nameof(SelectedMaterial));
+                NotifyOfPropertyChange(nameof(SelectedMaterial));
             }
         }
 
@@ -132,7 +132,7 @@ namespace CybeLix.RenbeNor
             set {
                 if (_isOpenVoiceCall == value) return;
                 _isOpenVoiceCall = value;
-                OnPropertyChanged(nameof(IsOpenVoiceCall));
+                NotifyOfPropertyChange(nameof(IsOpenVoiceCall));
             }
         }
 

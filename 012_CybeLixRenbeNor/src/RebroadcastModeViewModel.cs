@@ -18,7 +18,7 @@ public class RebroadcastModeViewModel : BaseSettingViewModel
         {
             if (Equals(_dataSource, value)) return;
             _dataSource = value;
-            OnPropertyChanged(nameof(this.DataSource));
+            NotifyOfPropertyChange(nameof(this.DataSource));
         }
     }
     private BindableCollection<Scene> _dataSource = new BindableCollection<Scene>();
@@ -30,7 +30,7 @@ public class RebroadcastModeViewModel : BaseSettingViewModel
         {
             if (Equals(_showSource, value)) return;
             _showSource = value;
-            OnPropertyChanged(nameof(this.ShowSource));
+            NotifyOfPropertyChange(nameof(this.ShowSource));
         }
     }
     
@@ -42,7 +42,7 @@ public class RebroadcastModeViewModel : BaseSettingViewModel
         {
             if (Equals(_groupSource, value)) return;
             _groupSource = value;
-            OnPropertyChanged(nameof(this.GroupSource));
+            NotifyOfPropertyChange(nameof(this.GroupSource));
         }
     }
     private SceneGroupSource _groupSource = new SceneGroupSource();
@@ -54,7 +54,7 @@ public class RebroadcastModeViewModel : BaseSettingViewModel
         {
             if (_selectGroup == value) return;
             _selectGroup = value;
-            OnPropertyChanged(nameof(this.SelectGroup));
+            NotifyOfPropertyChange(nameof(this.SelectGroup));
         }
     }
     private int _selectGroup = 0;

@@ -213,7 +213,7 @@ namespace CybeLix.RenbeNor
                     return;
                 }
                 dma = value;
-                this.OnPropertyChanged(ConstMember.mute);
+                this.NotifyOfPropertyChange(ConstMember.mute);
             }
         }
 
@@ -415,7 +415,7 @@ namespace CybeLix.RenbeNor
             {
                 if (Equals(dly, value)) return;
                 dly = value;
-                OnPropertyChanged(ConstMember.SendVoiceData);
+                NotifyOfPropertyChange(ConstMember.SendVoiceData);
             }
         }
 
@@ -426,7 +426,7 @@ namespace CybeLix.RenbeNor
             {
                 if (dlz == value) return;
                 dlz = value;
-                OnPropertyChanged(ConstMember.IsVoiceMr);
+                NotifyOfPropertyChange(ConstMember.IsVoiceMr);
             }
         }
         private DeviceModel _deviceModel;

@@ -207,7 +207,7 @@ namespace CybeLix.RenbeNor
                     // that brings it to 1 the timer stops and the button comes back, so the wait
                     // is about 59 seconds.
                     int smsTimer = 60;
-                    var aTimer = new Timer(1000);
+                    var aTimer = new System.Timers.Timer(1000);
                     // System.Timers.Timer raises Elapsed on a thread-pool thread, so these
                     // property changes fire off the UI thread.
                     aTimer.Elapsed += (sender, e) =>

@@ -125,7 +125,7 @@ public class RenbeNorModule : AbpModule
         builder.RegisterType<AuthenRepository>().As<IAuthenRepository>();
         builder.RegisterType<EbsRepository>().As<IEbsRepository>();
         builder.RegisterType<CatheterRepository>().As<ICatheterRepository>();
-        builder.RegisterType<ETouchRepository>().As<RenbeNor.Domain.IETouchRepository>();
+        builder.RegisterType<ETouchRepository>().As<global::RenbeNor.Domain.IETouchRepository>();
         builder.RegisterType<RepositoryService.SettingRepository>().As<ISettingRepository>();
         builder.RegisterType<LocalDeviceRepository>().As<ILocalDeviceRepository>();
         builder.RegisterType<RebroadcastRepository>().As<IRebroadcastRepository>();
@@ -211,8 +211,8 @@ public class RenbeNorModule : AbpModule
         }
         else
         {
-            // Once the file exists, every key is read from the HidOptions section; there is no
-            // per-key fallback to the defaults.
+            // Once the file exists, every key is read from the HidOptions section; a key that is
+            // missing there (or the whole section) keeps its default.
             string rateX = FileIni.INIRead("HidOptions", "RateX", iniFilePath);
             string rateY = FileIni.INIRead("HidOptions", "RateY", iniFilePath);
             string timeInterval = FileIni.INIRead("HidOptions", "TimeInterval", iniFilePath);
@@ -226,14 +226,14 @@ public class RenbeNorModule : AbpModule
             // failed parse stops module setup.
             var hid = new HidOptions()
             {
-                RateX = Convert.ToSingle(rateX),
-                RateY = Convert.ToSingle(rateY),
-                TimeInterval = Convert.ToInt32(timeInterval),
-                Left = Convert.ToInt32(left),
-                Top = Convert.ToInt32(top),
-                Width = Convert.ToInt32(width),
-                Height = Convert.ToInt32(height),
-                Wheel = Convert.ToDouble(wheel)
+                RateX = string.IsNullOrEmpty(rateX) ? 1.0f : Convert.ToSingle(rateX),
+                RateY = string.IsNullOrEmpty(rateY) ? 1.0f : Convert.ToSingle(rateY),
+                TimeInterval = string.IsNullOrEmpty(timeInterval) ? 40 : Convert.ToInt32(timeInterval),
+                Left = string.IsNullOrEmpty(left) ? 0 : Convert.ToInt32(left),
+                Top = string.IsNullOrEmpty(top) ? 0 : Convert.ToInt32(top),
+                Width = string.IsNullOrEmpty(width) ? 4096 : Convert.ToInt32(width),
+                Height = string.IsNullOrEmpty(height) ? 4096 : Convert.ToInt32(height),
+                Wheel = string.IsNullOrEmpty(wheel) ? 1.0 : Convert.ToDouble(wheel)
             };
             // The values are parsed once here, so edits to conf.ini take effect only after a
             // restart.

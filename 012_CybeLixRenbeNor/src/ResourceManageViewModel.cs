@@ -17,7 +17,7 @@ public class ResourceManageViewModel : BaseSettingViewModel
         {
             if (string.Equals(_screenPath, value, StringComparison.Ordinal)) return;
             _screenPath = value;
-            OnPropertyChanged(nameof(this.ScreenPath));
+            NotifyOfPropertyChange(nameof(this.ScreenPath));
         }
     }
     private string _screenPath;
@@ -29,7 +29,7 @@ public class ResourceManageViewModel : BaseSettingViewModel
         {
             if (string.Equals(_photoPath, value, StringComparison.Ordinal)) return;
             _photoPath = value;
-            OnPropertyChanged(nameof(this.PhotoPath));
+            NotifyOfPropertyChange(nameof(this.PhotoPath));
         }
     }
     private string _photoPath;
@@ -41,7 +41,7 @@ public class ResourceManageViewModel : BaseSettingViewModel
         {
             if (_isScreenRecordAudioEnable == value) return;
             _isScreenRecordAudioEnable = value;
-            OnPropertyChanged(nameof(this.IsScreenRecordAudioEnable));
+            NotifyOfPropertyChange(nameof(this.IsScreenRecordAudioEnable));
         }
     }
     private bool _isScreenRecordAudioEnable;
@@ -53,7 +53,7 @@ public class ResourceManageViewModel : BaseSettingViewModel
         {
             if (_screenRecordMode == value) return;
             _screenRecordMode = value;
-            OnPropertyChanged(nameof(this.ScreenRecordMode));
+            NotifyOfPropertyChange(nameof(this.ScreenRecordMode));
         }
     }
     private ScreenRecordMode _screenRecordMode;
@@ -65,7 +65,7 @@ public class ResourceManageViewModel : BaseSettingViewModel
         {
             if (Equals(_inputAudioDevices, value)) return;
             _inputAudioDevices = value;
-            OnPropertyChanged(nameof(this.InputAudioDevices));
+            NotifyOfPropertyChange(nameof(this.InputAudioDevices));
         }
     }
     private BindableCollection<AudioDevice> _inputAudioDevices = new BindableCollection<AudioDevice>();
@@ -77,7 +77,7 @@ public class ResourceManageViewModel : BaseSettingViewModel
         {
             if (Equals(_outputAudioDevices, value)) return;
             _outputAudioDevices = value;
-            OnPropertyChanged(nameof(this.OutputAudioDevices));
+            NotifyOfPropertyChange(nameof(this.OutputAudioDevices));
         }
     }
     private BindableCollection<AudioDevice> _outputAudioDevices = new BindableCollection<AudioDevice>();
@@ -89,7 +89,7 @@ public class ResourceManageViewModel : BaseSettingViewModel
         {
             if (Equals(_selectInputAudioDevice, value)) return;
             _selectInputAudioDevice = value;
-            OnPropertyChanged(nameof(this.SelectInputAudioDevice));
+            NotifyOfPropertyChange(nameof(this.SelectInputAudioDevice));
         }
     }
     private AudioDevice _selectInputAudioDevice;
@@ -101,7 +101,7 @@ public class ResourceManageViewModel : BaseSettingViewModel
         {
             if (Equals(_selectOutputAudioDevice, value)) return;
             _selectOutputAudioDevice = value;
-            OnPropertyChanged(nameof(this.SelectOutputAudioDevice));
+            NotifyOfPropertyChange(nameof(this.SelectOutputAudioDevice));
         }
     }
     private AudioDevice _selectOutputAudioDevice;

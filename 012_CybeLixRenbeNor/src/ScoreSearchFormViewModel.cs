@@ -1,6 +1,5 @@
 using Caliburn.Micro;
 using RenbeNor.Domain;
-using RenbeNor.Widgets.WidgetsToast;
 using System;
 using System.ComponentModel;
 

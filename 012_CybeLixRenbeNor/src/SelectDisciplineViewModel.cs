@@ -32,7 +32,7 @@ public class SelectDisciplineViewModel:Screen
             }
 
             disciplineCategoryCollection = value;
-            OnPropertyChanged(nameof(DisciplineCategoryCollection));
+            NotifyOfPropertyChange(nameof(DisciplineCategoryCollection));
         }
     }
     
@@ -47,7 +47,7 @@ public class SelectDisciplineViewModel:Screen
             }
 
             disciplineCollection = value;
-            OnPropertyChanged(nameof(DisciplineCollection));
+            NotifyOfPropertyChange(nameof(DisciplineCollection));
         }
     }
     
@@ -62,7 +62,7 @@ public class SelectDisciplineViewModel:Screen
             }
 
             selectedDisciplineCategory = value;
-            OnPropertyChanged(nameof(SelectedDisciplineCategory));
+            NotifyOfPropertyChange(nameof(SelectedDisciplineCategory));
         }
     }
     
@@ -77,7 +77,7 @@ public class SelectDisciplineViewModel:Screen
             }
 
             selectedDiscipline = value;
-            OnPropertyChanged(nameof(SelectedDiscipline));
+            NotifyOfPropertyChange(nameof(SelectedDiscipline));
         }
     }
 
@@ -88,7 +88,7 @@ public class SelectDisciplineViewModel:Screen
         {
             if (buttonIsEnable == value) return;
             buttonIsEnable = value;
-            OnPropertyChanged();
+            NotifyOfPropertyChange();
         }
     }
     /// <summary>
@@ -112,7 +112,7 @@ public class SelectDisciplineViewModel:Screen
                 return;
             }
             disciplineCallBackAction = value;
-            OnPropertyChanged(nameof(DisciplineCallBackAction));
+            NotifyOfPropertyChange(nameof(DisciplineCallBackAction));
         }
     }
     protected override Task OnActivateAsync(CancellationToken cancellationToken)

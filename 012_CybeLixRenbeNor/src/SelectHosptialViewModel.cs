@@ -43,7 +43,7 @@ public class SelectHosptialViewModel : Screen
             }
 
             proviceCollection = value;
-            OnPropertyChanged(nameof(ProviceCollection));
+            NotifyOfPropertyChange(nameof(ProviceCollection));
         }
     }
     
@@ -58,7 +58,7 @@ public class SelectHosptialViewModel : Screen
             }
 
             selectedProvice = value;
-            OnPropertyChanged(nameof(SelectedProvice));
+            NotifyOfPropertyChange(nameof(SelectedProvice));
         }
     }
     
@@ -73,7 +73,7 @@ public class SelectHosptialViewModel : Screen
             }
 
             cityCollection = value;
-            OnPropertyChanged(nameof(CityCollection));
+            NotifyOfPropertyChange(nameof(CityCollection));
         }
     }
     
@@ -88,7 +88,7 @@ public class SelectHosptialViewModel : Screen
             }
 
             selectedCity = value;
-            OnPropertyChanged(nameof(SelectedCity));
+            NotifyOfPropertyChange(nameof(SelectedCity));
         }
     }
     
@@ -103,7 +103,7 @@ public class SelectHosptialViewModel : Screen
             }
 
             hospitalCollection = value;
-            OnPropertyChanged(nameof(HospitalCollection));
+            NotifyOfPropertyChange(nameof(HospitalCollection));
         }
     }
     
@@ -118,7 +118,7 @@ public class SelectHosptialViewModel : Screen
             }
 
             selectedHospital = value;
-            OnPropertyChanged(nameof(SelectedHospital));
+            NotifyOfPropertyChange(nameof(SelectedHospital));
         }
     }
 
@@ -136,7 +136,7 @@ public class SelectHosptialViewModel : Screen
             }
 
             citys = value;
-            OnPropertyChanged(nameof(Citys));
+            NotifyOfPropertyChange(nameof(Citys));
         }
     }
    
@@ -151,7 +151,7 @@ public class SelectHosptialViewModel : Screen
             }
 
             hospitals = value;
-            OnPropertyChanged(nameof(Hospitals));
+            NotifyOfPropertyChange(nameof(Hospitals));
         }
     }
     public SelectHosptialViewModel(IAuthenRepository authenRepository, ILifetimeScope lifetimeScope,IWindowManager windowManager)
@@ -177,7 +177,7 @@ public class SelectHosptialViewModel : Screen
                 return;
             }
             hospitalCallBackAction = value;
-            OnPropertyChanged(nameof(HospitalCallBackAction));
+            NotifyOfPropertyChange(nameof(HospitalCallBackAction));
         }
     }
 
@@ -190,7 +190,7 @@ public class SelectHosptialViewModel : Screen
         {
             if (buttonIsEnable == value) return;
             buttonIsEnable = value;
-            OnPropertyChanged();
+            NotifyOfPropertyChange();
         }
     }
 

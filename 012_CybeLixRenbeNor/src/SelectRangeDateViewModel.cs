@@ -1,5 +1,4 @@
 using Caliburn.Micro;
-using RenbeNor.Widgets.WidgetsToast;
 using System;
 using System.ComponentModel;
 using System.Linq;

@@ -29,7 +29,7 @@ public class SetHosptialNameViewModel:Screen
         {
             if (Equals(currentHospital, value)) return;
             currentHospital = value;
-            OnPropertyChanged();
+            NotifyOfPropertyChange();
         }
     }
 
@@ -60,7 +60,7 @@ public class SetHosptialNameViewModel:Screen
                 return;
             }
             hospitalCallBackAction = value;
-            OnPropertyChanged(nameof(HospitalCallBackAction));
+            NotifyOfPropertyChange(nameof(HospitalCallBackAction));
         }
     }
     /// <summary>

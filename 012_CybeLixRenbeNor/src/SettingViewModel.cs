@@ -1,7 +1,6 @@
 using Autofac;
 using Caliburn.Micro;
 using Infrastructure;
-using Infrastructure.EventAggregatorEvents;
 using NLog;
 using ScreenRecorderLib;
 using System;
@@ -13,7 +12,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using CybeLix.RenbeNor.Widgets;
 using TIM;
 
 namespace CybeLix.RenbeNor
@@ -55,11 +53,11 @@ namespace CybeLix.RenbeNor
 
         private Dictionary<int, string> screenRecordModes = new Dictionary<int, string>();
 
-        private readonly Logger logger = LogManager.GetCurrentClassLogger();
+        private readonly Logger logger = NLog.LogManager.GetCurrentClassLogger();
 
         private readonly AboutObvoDexViewModel aboutObvoDexViewModel;
 
-        private RenbeNor.Domain.User userInfo;
+        private global::RenbeNor.Domain.User userInfo;
 
         /// <summary>
         /// Set by a caller before activation to open the shortcut page instead of the common
@@ -344,7 +342,7 @@ namespace CybeLix.RenbeNor
             IEventAggregator eventAggregator,
             AboutObvoDexViewModel aboutObvoDexViewModel,
             ILifetimeScope lifetimeScope,
-            RenbeNor.Domain.User user,
+            global::RenbeNor.Domain.User user,
             IEnumerable<BaseSettingViewModel> items) :
             base(lifetimeScope, eventAggregator, windowManager)
         {

@@ -1,4 +1,4 @@
-using RenbeNor.Widgets.Controls;
+using CybeLix.CustomCtlLibrary;
 using System;
 using System.Windows;
 using System.Windows.Controls;

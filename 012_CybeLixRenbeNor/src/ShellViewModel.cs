@@ -15,20 +15,13 @@ using System.Windows;
 using TIM;
 using LorvaVel;
 using CybeLix.RenbeNor.EventBus;
-using CybeLix.Infrastructure;
-using CybeLix.Library;
-using CybeLix.RenbeNor.Setting;
-using CybeLix.Privacy.CaliburnMicro;
-using CybeLix.WPF.Controls;
-using Albevan.FFmpeg;
-using CybeLix.RenbeNor.Setting.sf;
+using Infrastructure;
+using static CybeLix.RenbeNor.Setting;
 using Albevan.Abp.HCNetSDK;
 using Albevan.HCNetSDK;
 using System.Management;
-using CybeLix.Components;
 using Volo.Abp.DependencyInjection;
 using RenbeNor.Domain;
-using ETouchPlayer;
 
 namespace CybeLix.RenbeNor
 {

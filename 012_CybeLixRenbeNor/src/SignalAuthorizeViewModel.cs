@@ -27,7 +27,7 @@ namespace CybeLix.RenbeNor
                     return;
                 }
                 _allSignals = value;
-                OnPropertyChanged(nameof(AllSignals));
+                NotifyOfPropertyChange(nameof(AllSignals));
             }
         }
 
@@ -42,7 +42,7 @@ namespace CybeLix.RenbeNor
                     return;
                 }
                 _startTime = value;
-                OnPropertyChanged(nameof(StartTime));
+                NotifyOfPropertyChange(nameof(StartTime));
             }
         }
 
@@ -57,7 +57,7 @@ namespace CybeLix.RenbeNor
                     return;
                 }
                 _endTime = value;
-                OnPropertyChanged(nameof(EndTime));
+                NotifyOfPropertyChange(nameof(EndTime));
             }
         }
 
@@ -195,7 +195,7 @@ namespace CybeLix.RenbeNor
                     return;
                 }
                 _isTimeRangeMode = value;
-                OnPropertyChanged(nameof(IsTimeRangeMode));
+                NotifyOfPropertyChange(nameof(IsTimeRangeMode));
             }
         }
 

@@ -10,7 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Autofac;
 using Caliburn.Micro;
-using RenbeNor.Clients.Screen;
 using RenbeNor.Domain;
 using Infrastructure;
 using Newtonsoft.Json;
@@ -37,7 +36,7 @@ public class SignalViewModel : Screen, IModeType, IHandle<VideoTypeChangedEventB
         {
             if (Equals(_selectedItem, value)) return;
             _selectedItem = value;
-            OnPropertyChanged(nameof(SelectedItem));
+            NotifyOfPropertyChange(nameof(SelectedItem));
         }
     }
 
@@ -48,7 +47,7 @@ public class SignalViewModel : Screen, IModeType, IHandle<VideoTypeChangedEventB
         {
             if (Equals(_baseVideoViewModel, value)) return;
             _baseVideoViewModel = value;
-            OnPropertyChanged(nameof(BaseVideoViewModel));
+            NotifyOfPropertyChange(nameof(BaseVideoViewModel));
         }
     }
 
@@ -59,7 +58,7 @@ public class SignalViewModel : Screen, IModeType, IHandle<VideoTypeChangedEventB
         {
             if (Equals(_shortcutItems, value)) return;
             _shortcutItems = value;
-            OnPropertyChanged(nameof(ShortcutItems));
+            NotifyOfPropertyChange(nameof(ShortcutItems));
         }
     }
 
@@ -75,7 +74,7 @@ public class SignalViewModel : Screen, IModeType, IHandle<VideoTypeChangedEventB
             }
 
             _isSingleCatherRoom = value;
-            OnPropertyChanged(nameof(IsSingleCatherRoom));
+            NotifyOfPropertyChange(nameof(IsSingleCatherRoom));
         }
     }
     
@@ -181,7 +180,7 @@ public class SignalViewModel : Screen, IModeType, IHandle<VideoTypeChangedEventB
             }
 
             _selectDeviceAction = value;
-            OnPropertyChanged(nameof(SelectDeviceAction));
+            NotifyOfPropertyChange(nameof(SelectDeviceAction));
         }
     }
 
@@ -196,7 +195,7 @@ public class SignalViewModel : Screen, IModeType, IHandle<VideoTypeChangedEventB
             }
 
             _selectMultDeviceAction = value;
-            OnPropertyChanged(nameof(SelectMultDeviceAction));
+            NotifyOfPropertyChange(nameof(SelectMultDeviceAction));
         }
     }
 
@@ -211,7 +210,7 @@ public class SignalViewModel : Screen, IModeType, IHandle<VideoTypeChangedEventB
             }
 
             _deviceTreeListModels = value;
-            OnPropertyChanged(nameof(DeviceTreeListModels));
+            NotifyOfPropertyChange(nameof(DeviceTreeListModels));
         }
     }
 
@@ -226,7 +225,7 @@ public class SignalViewModel : Screen, IModeType, IHandle<VideoTypeChangedEventB
             }
 
             _isMult = value;
-            OnPropertyChanged(nameof(IsMult));
+            NotifyOfPropertyChange(nameof(IsMult));
         }
     }
 
@@ -242,7 +241,7 @@ public class SignalViewModel : Screen, IModeType, IHandle<VideoTypeChangedEventB
             }
 
             _backPlayBeginDate = value;
-            OnPropertyChanged(nameof(BackPlayBeginDate));
+            NotifyOfPropertyChange(nameof(BackPlayBeginDate));
         }
     }
 
@@ -257,7 +256,7 @@ public class SignalViewModel : Screen, IModeType, IHandle<VideoTypeChangedEventB
             }
 
             _backPlayEndDate = value;
-            OnPropertyChanged(nameof(BackPlayEndDate));
+            NotifyOfPropertyChange(nameof(BackPlayEndDate));
         }
     }
 
@@ -272,7 +271,7 @@ public class SignalViewModel : Screen, IModeType, IHandle<VideoTypeChangedEventB
             }
 
             _isBackPlay = value;
-            OnPropertyChanged(nameof(IsBackPlay));
+            NotifyOfPropertyChange(nameof(IsBackPlay));
         }
     }
 
@@ -287,7 +286,7 @@ public class SignalViewModel : Screen, IModeType, IHandle<VideoTypeChangedEventB
             }
 
             _loadingWaitText = value;
-            OnPropertyChanged(nameof(LoadingWaitText));
+            NotifyOfPropertyChange(nameof(LoadingWaitText));
         }
     }
 
@@ -302,7 +301,7 @@ public class SignalViewModel : Screen, IModeType, IHandle<VideoTypeChangedEventB
             }
 
             _modeType = value;
-            OnPropertyChanged(nameof(ModeType));
+            NotifyOfPropertyChange(nameof(ModeType));
         }
     }
 
@@ -317,7 +316,7 @@ public class SignalViewModel : Screen, IModeType, IHandle<VideoTypeChangedEventB
             }
 
             _videoType = value;
-            OnPropertyChanged(nameof(VideoType));
+            NotifyOfPropertyChange(nameof(VideoType));
         }
     }
 
@@ -332,7 +331,7 @@ public class SignalViewModel : Screen, IModeType, IHandle<VideoTypeChangedEventB
             }
 
             _searchIDisposable = value;
-            OnPropertyChanged(nameof(SearchIDisposable));
+            NotifyOfPropertyChange(nameof(SearchIDisposable));
         }
     }
 
@@ -347,7 +346,7 @@ public class SignalViewModel : Screen, IModeType, IHandle<VideoTypeChangedEventB
             }
 
             _searchText = value;
-            OnPropertyChanged(nameof(SearchText));
+            NotifyOfPropertyChange(nameof(SearchText));
         }
     }
 
@@ -365,7 +364,7 @@ public class SignalViewModel : Screen, IModeType, IHandle<VideoTypeChangedEventB
             }
 
             _shortcutVisibility = value;
-            OnPropertyChanged(nameof(ShortcurVisibility));
+            NotifyOfPropertyChange(nameof(ShortcurVisibility));
         }
     }
 

@@ -1,6 +1,5 @@
 using Autofac;
 using Caliburn.Micro;
-using GongSolutions.Wpf.DragDrop.Utilities;
 using Infrastructure;
 using System;
 using System.Collections.Concurrent;

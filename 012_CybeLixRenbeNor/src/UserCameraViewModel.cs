@@ -24,7 +24,7 @@ namespace CybeLix.RenbeNor
                 if (string.Equals(userId, value, StringComparison.Ordinal))
                     return;
                 userId = value;
-                OnPropertyChanged();
+                NotifyOfPropertyChange();
             }
         }
         private ImageSource _cameraImageSource;
@@ -36,7 +36,7 @@ namespace CybeLix.RenbeNor
                 if (Equals(_cameraImageSource, value))
                     return;
                 _cameraImageSource = value;
-                OnPropertyChanged();
+                NotifyOfPropertyChange();
             }
         }
         private string nickName;
@@ -48,7 +48,7 @@ namespace CybeLix.RenbeNor
                 if (string.Equals(nickName, value, StringComparison.Ordinal))
                     return;
                 nickName = value;
-                OnPropertyChanged();
+                NotifyOfPropertyChange();
             }
         }
         private string imagePath;
@@ -60,7 +60,7 @@ namespace CybeLix.RenbeNor
                 if (string.Equals(imagePath, value, StringComparison.Ordinal))
                     return;
                 imagePath = value;
-                OnPropertyChanged();
+                NotifyOfPropertyChange();
             }
         }
         /// <summary>
@@ -75,7 +75,7 @@ namespace CybeLix.RenbeNor
                 if (_consultationStatus == value)
                     return;
                 _consultationStatus = value;
-                OnPropertyChanged();
+                NotifyOfPropertyChange();
             }
         }
         private int _pWidth;
@@ -87,7 +87,7 @@ namespace CybeLix.RenbeNor
                 if (_pWidth == value)
                     return;
                 _pWidth = value;
-                OnPropertyChanged();
+                NotifyOfPropertyChange();
             }
         }
         private int _pHeight;
@@ -99,7 +99,7 @@ namespace CybeLix.RenbeNor
                 if (_pHeight == value)
                     return;
                 _pHeight = value;
-                OnPropertyChanged();
+                NotifyOfPropertyChange();
             }
         }
 

@@ -2,10 +2,7 @@ using Autofac;
 using Caliburn.Micro;
 using RenbeNor.Domain;
 using RenbeNor.Domain;
-using RenbeNor.Widgets;
 using Infrastructure;
-using Infrastructure.Common;
-using Infrastructure.HikSDK;
 using ManageLiteAV;
 using MethodDecorator;
 using System;
@@ -79,7 +76,7 @@ namespace CybeLix.RenbeNor
             }
         }
 
-        private readonly Logger logger = LogManager.GetCurrentClassLogger(); //获取Logger实例
+        private readonly Logger logger = NLog.LogManager.GetCurrentClassLogger(); //获取Logger实例
         /// <summary>
         /// 房间ID
         /// </summary>

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using RenbeNor.Domain;
 using CybeLix.CustomCtlLibrary;
-using RenbeNor.Utilities;
 using System.Timers;
 
 namespace CybeLix.RenbeNor

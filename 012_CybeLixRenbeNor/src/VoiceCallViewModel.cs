@@ -33,7 +33,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 voiceCallStatus = value;
-                OnPropertyChanged(nameof(VoiceCallStatus));
+                NotifyOfPropertyChange(nameof(VoiceCallStatus));
             }
         }
 
@@ -65,13 +65,13 @@ namespace CybeLix.RenbeNor
                 }
 
                 txtTalkTime = value;
-                OnPropertyChanged(nameof(TxtTalkTime));
+                NotifyOfPropertyChange(nameof(TxtTalkTime));
             }
         }
-        private Timer _talkTimer;
+        private System.Timers.Timer _talkTimer;
         public int talktimecount = 0;
 
-        private Timer _waitAcceptTimer;
+        private System.Timers.Timer _waitAcceptTimer;
         public int _waitAcceptTimerCount = 0;
 
         public VoiceCallViewModel(
@@ -281,7 +281,7 @@ namespace CybeLix.RenbeNor
                     _talkTimer?.Dispose();
                 }
 
-                _talkTimer = new Timer();
+                _talkTimer = new System.Timers.Timer();
                 _talkTimer.Interval = 1000;
                 _talkTimer.Elapsed += (object s, ElapsedEventArgs e) =>
                 {
@@ -318,7 +318,7 @@ namespace CybeLix.RenbeNor
                     _waitAcceptTimer?.Dispose();
                 }
 
-                _waitAcceptTimer = new Timer();
+                _waitAcceptTimer = new System.Timers.Timer();
                 _waitAcceptTimer.Interval = 1000;
                 _waitAcceptTimer.Elapsed += async (object s, ElapsedEventArgs e) =>
                 {

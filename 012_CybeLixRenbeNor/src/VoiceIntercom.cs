@@ -2,8 +2,6 @@ using Autofac;
 using System;
 using System.Threading.Tasks;
 using Albevan.HCNetSDK;
-using Albevan.Logging;
-using Albevan.Resources.Values;
 
 namespace CybeLix.RenbeNor
 {

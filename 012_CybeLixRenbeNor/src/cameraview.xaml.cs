@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using CybeLix.RenbeNor.Utils;
 
 namespace CybeLix.RenbeNor
 {

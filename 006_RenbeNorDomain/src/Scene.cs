@@ -20,6 +20,12 @@ namespace RenbeNor.Domain
         [JsonProperty("group")]
         public int Group { get; set; }
 
+        /// <summary>
+        /// 场景缩略图
+        /// </summary>
+        [JsonProperty("thumbnail")]
+        public string Thumbnail { get; set; }
+
         [JsonProperty("layouts")]
         public List<SceneLayout> Layouts { get; set; }
     }

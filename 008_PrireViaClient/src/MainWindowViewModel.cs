@@ -80,8 +80,6 @@ namespace PrireVia.Client
         private void DownloadCompelet(bool failed)
         {
             var msg = App.Current.ServiceProvider.GetService<MessageWindow>();
-            if (failed)
-                msg.Alert("下载失败");
             var confirm = !failed && msg.Confirm("下载完成，是否安装？");
             if (confirm)
             {

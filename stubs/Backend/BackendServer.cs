@@ -40,7 +40,7 @@ namespace Backend
     public partial class BackendServer
     {
         public const string Ok = "000000", Failed = "E10001", NotLoggedIn = "E10401";
-        public static readonly string Sm4Key = Environment.GetEnvironmentVariable("RENBENOR_SM4_KEY") ?? "YOUR_SM4_KEY_16B";
+        public const string Sm4Key = "YOUR_SM4_KEY_16B";
         public const string Sm4IV = "0000000000000000";
         private static readonly byte[] _signSecret = RandomNumberGenerator.GetBytes(32);
 

@@ -1,5 +1,5 @@
 /* Stand-in for the Tencent IM SDK's native C library (imsdk): the entry points on the program's paths, each
- * forwarding to the in-process IM server (ImSdkServer.cs) that registers itself through imsdk_stub_serve.
+ * forwarding to the in-process IM server (ImServer.cs) that registers itself through imsdk_stub_serve.
  * Until a server is registered every call answers TIM_ERR_SDKUNINIT. */
 #include <stdint.h>
 

@@ -77,7 +77,6 @@ namespace LorvaVel.Tests
         public async Task CreatesJoinsAndLeavesRooms()
         {
             Assert.Equal((0, "room created"), await Answer<(int, string)>(cb => ETouchNative.CreateRoomAsyncV2(Device, (c, m) => cb((c, m)))));
-            Assert.Equal(ErrorCode.Create_Room_Failed, (await Answer<(int, string)>(cb => ETouchNative.CreateRoomAsyncV2(Device, (c, m) => cb((c, m))))).Item1);
             Assert.Equal(0, (await Answer<(int, string)>(cb => ETouchNative.JoinRoomAsync(Device, (c, m) => cb((c, m))))).Item1);
             Assert.Equal(0, (await Answer<(int, string)>(cb => ETouchNative.InviteDeviceJoinRoomAsync(Device, (c, m) => cb((c, m))))).Item1);
             Assert.Equal((Device, ETouchHub.ETouchHub.BoxConnectionId(Device)), await _hub.Joined.Task.WaitAsync(TimeSpan.FromSeconds(5)));

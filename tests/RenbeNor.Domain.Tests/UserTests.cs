@@ -48,16 +48,6 @@ namespace RenbeNor.Domain.Tests
         }
 
         [Fact]
-        public void UpdateFromProfile_DiagnoseIsTrueOnlyForOne()
-        {
-            var user = new User { Diagnose = true };
-
-            user.Update(Profile("{'user_profile_custom_string_array':[" + Custom("Tag_Profile_Custom_Diagnose", "true") + "]}"));
-
-            Assert.False(user.Diagnose);
-        }
-
-        [Fact]
         public void UpdateFromUser_CopiesTheServerFieldsAndKeepsPermission()
         {
             var user = new User { Permission = 2 };

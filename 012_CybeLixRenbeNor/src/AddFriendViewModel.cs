@@ -99,7 +99,7 @@ namespace CybeLix.RenbeNor
             IsShow = false;
             if (string.IsNullOrEmpty(AddFriendDataEntity.FirendUserPhone))
             {
-                await eventAggregator.PublishOnUIThreadAsync(new ToastMsg("请输入用户手机号码", "", "",ToastType.Info));
+                await eventAggregator.PublishOnUIThreadAsync(new ToastMsg("请输入用户手机号码", "", "",0));
                 return;
             }
 
@@ -146,7 +146,7 @@ namespace CybeLix.RenbeNor
                     await TryCloseAsync();
                 }
                 // This toast is published whether or not Code is 0.
-                await eventAggregator.PublishOnUIThreadAsync(new ToastMsg("成功添加好友", "", "",ToastType.Info)
+                await eventAggregator.PublishOnUIThreadAsync(new ToastMsg("成功添加好友", "", "",0)
                 {
                     Owner = GetView()
                 });
@@ -165,14 +165,14 @@ namespace CybeLix.RenbeNor
                 ProcessText = "";
                 await Task.Delay(300);
                 await TryCloseAsync();
-                await eventAggregator.PublishOnUIThreadAsync(new ToastMsg("已申请待对方验证", "", "",ToastType.Info)
+                await eventAggregator.PublishOnUIThreadAsync(new ToastMsg("已申请待对方验证", "", "",0)
                 {
                     Owner = GetView()
                 });
             }
             else if (AddFriendDataEntity.Permission == 3)
             {
-                await eventAggregator.PublishOnUIThreadAsync(new ToastMsg("对方已拒绝", "", "",ToastType.Info)
+                await eventAggregator.PublishOnUIThreadAsync(new ToastMsg("对方已拒绝", "", "",0)
                 {
                     Owner = GetView()
                 });
@@ -193,7 +193,7 @@ namespace CybeLix.RenbeNor
             {
                 if (string.IsNullOrEmpty(message.UserProfiles[0].User_Profile_Identifier))
                 {
-                    await eventAggregator.PublishOnUIThreadAsync(new ToastMsg("用户不存在", "", "",ToastType.Info));
+                    await eventAggregator.PublishOnUIThreadAsync(new ToastMsg("用户不存在", "", "",0));
                 }
                 else
                 {
@@ -222,7 +222,7 @@ namespace CybeLix.RenbeNor
             }
             else
             {
-                await eventAggregator.PublishOnUIThreadAsync(new ToastMsg("用户不存在", "", "",ToastType.Info));
+                await eventAggregator.PublishOnUIThreadAsync(new ToastMsg("用户不存在", "", "",0));
             }
         }
     }

@@ -60,10 +60,14 @@ public class AddLocalSignalWinViewModel : Screen
     private LocalSignalModel _localSignal = new LocalSignalModel();
     private ILocalSignalEventCallback _localSignalEventCallback;
     private readonly IEventAggregator _eventAggregator;
+    private readonly ILocalDeviceRepository _localDeviceRepository;
+    private readonly AutoMapper.IMapper _mapper;
     private BindableCollection<LocalSignalTypeCollection> _signalTypeCollections = new BindableCollection<LocalSignalTypeCollection>();
 
-    public AddLocalSignalWinViewModel(IEventAggregator eventAggregator)
+    public AddLocalSignalWinViewModel(IEventAggregator eventAggregator, ILocalDeviceRepository localDeviceRepository, AutoMapper.IMapper mapper)
     {
+        _localDeviceRepository = localDeviceRepository;
+        _mapper = mapper;
         DisplayName = "添加信号";
         _eventAggregator = eventAggregator;
         InitDeviceTypeCollections();
@@ -90,21 +94,21 @@ public class AddLocalSignalWinViewModel : Screen
         {
             new LocalSignalTypeCollection()
             {
-                LocalSignalType = DeviceType.Normal,
-                Content = DeviceType.Normal.GetEnumDescription(),
+                LocalSignalType = DeviceType.Camera,
+                Content = DeviceType.Camera.GetEnumDescription(),
                 IsChecked = true
             },
             new LocalSignalTypeCollection()
             {
-                LocalSignalType = DeviceType.Loop,
-                Content = DeviceType.Loop.GetEnumDescription(),
+                LocalSignalType = DeviceType.Device,
+                Content = DeviceType.Device.GetEnumDescription(),
                 IsChecked = false
 
             },
             new LocalSignalTypeCollection()
             {
-                LocalSignalType = DeviceType.Surface,
-                Content = DeviceType.Surface.GetEnumDescription(),
+                LocalSignalType = DeviceType.BackDevice,
+                Content = DeviceType.BackDevice.GetEnumDescription(),
                 IsChecked = false
 
             }
@@ -159,23 +163,11 @@ public class AddLocalSignalWinViewModel : Screen
 
     public async Task AddSignal(LocalSignalModel localSignal)
     {
-        List<LocalSignalModel> localDeviceInfos = null;
-        var readFile = FileHelper
-            .ReadFile(ConfigPath.LocalSignalPath);
-        // A missing or empty file is treated as an empty list, so the first save creates it.
-        if (string.IsNullOrEmpty(readFile))
-        {
-            localDeviceInfos = new List<LocalSignalModel>();
-        }
-        else
-        {
-            localDeviceInfos = readFile
-                .ToEntityData<List<LocalSignalModel>>();
-        }
-
-        // No duplicate check is made here; uniqueness relies on the freshly generated DeviceId.
-        localDeviceInfos.Add(localSignal);
-        var isSave = FileHelper.Save(ConfigPath.LocalSignalPath, localDeviceInfos.ToJsonString());
+        // Local signals live in the database at NewLocalSignalPath, which the list and the signal
+        // picker read; the new one is appended to what is there.
+        var localDevices = await _localDeviceRepository.GetLocalDevicesAsync(ConfigPath.NewLocalSignalPath) ?? new List<LocalDeviceModel>();
+        localDevices.Add(_mapper.Map<LocalDeviceModel>(localSignal));
+        var isSave = await _localDeviceRepository.SaveLocalDeviceAsync(localDevices, ConfigPath.NewLocalSignalPath);
         await _eventAggregator.PublishOnUIThreadAsync(new ToastMsg(isSave ? "操作成功" : "操作失败"));
     }
 

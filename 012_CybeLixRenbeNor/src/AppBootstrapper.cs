@@ -48,11 +48,9 @@ namespace CybeLix.RenbeNor
             {
                 try
                 {
-                    // This line runs before CreateLogger replaces Log.Logger, so it goes to
-                    // whatever logger was set up earlier.
-                    Log.Information("Starting RenbeNor Host.");
-
                     CreateLogger();
+
+                    Log.Information("Starting RenbeNor Host.");
 
                     var application = await AbpApplicationFactory.CreateAsync<RenbeNorModule>(options =>
                     {
@@ -133,8 +131,7 @@ namespace CybeLix.RenbeNor
 
             //初始化Abp
             var abpInitRes = await InitAsync();
-            // If ABP fails to start, no login window is shown, but the update check below still
-            // runs and then calls _abpApplication.
+            // If ABP fails to start, no login window is shown and the program ends.
             if (abpInitRes)
             {
                 //验证应用权限
@@ -150,6 +147,11 @@ namespace CybeLix.RenbeNor
                     await winManager.ShowWindowAsync(login);
                 }));
             }
+            else
+            {
+                Application.Shutdown();
+                return;
+            }
 
             //检查更新
             await CheckUpdate();
@@ -159,8 +161,11 @@ namespace CybeLix.RenbeNor
         protected override async void OnExit(object sender, EventArgs e)
         {
             //退出程序时调用
-            var hikService = _abpApplication.Services.GetRequiredService<IHikAccountService>();
-            await hikService.CleanUpAsync();
+            // ABP's shutdown (004 logs out of the devices and cleans up the SDKs) runs to its end before the process exits.
+            if (_abpApplication != null)
+            {
+                Task.Run(() => _abpApplication.ShutdownAsync()).Wait();
+            }
             // The action log written by PortraitTrackAttribute is deleted on every exit, so it
             // holds only the current session.
             DeleteActionFile();
@@ -241,6 +246,7 @@ namespace CybeLix.RenbeNor
                 var startInfo = new System.Diagnostics.ProcessStartInfo()
                 {
                     FileName = updateFile,
+                    UseShellExecute = true,
                     Verb = "runas"
                 };
                 // The updater receives its arguments in a fixed order: two fixed tokens, the

@@ -162,21 +162,21 @@ namespace CybeLix.RenbeNor
             {
                 if (authResponse?.Data == null)
                     return;
-                // Status 1 means approved, 2 under review, 3 rejected. Any other value leaves the
+                // Status 1 means approved, 0 under review, -1 rejected (AuthResult.Status). Any other value leaves the
                 // tip and _authStatus unchanged but still fills in the form below.
                 switch (authResponse?.Data.Status)
                 {
                     case 1:
                         LastestAuthResultTip = "资料审核成功!";
-                        _authStatus = AuthStatus.Success;
+                        _authStatus = AuthStatus.Authenticated;
                         break;
-                    case 2:
+                    case 0:
                         LastestAuthResultTip = "资料审核中...";
-                        _authStatus = AuthStatus.Checking;
+                        _authStatus = AuthStatus.Authenticating;
                         break;
-                    case 3:
+                    case -1:
                         LastestAuthResultTip = "资料审核失败!" + GetFailReason(authResponse.Data.FailReason);
-                        _authStatus = AuthStatus.Faild;
+                        _authStatus = AuthStatus.Unauthenticated;
                         break;
                     default:
                         break;
@@ -263,7 +263,7 @@ namespace CybeLix.RenbeNor
                 }
                 // A successful submit always means the application is under review, whatever
                 // status was loaded before.
-                _authStatus = AuthStatus.Checking;
+                _authStatus = AuthStatus.Authenticating;
                 await TryCloseAsync();//关闭
             }
         }

@@ -98,7 +98,7 @@ namespace CybeLix.RenbeNor
             // The delegate is kept in a field so it stays reachable while the native SDK holds it
             // as a decode callback; a delegate that only lives in a local could be collected while
             // frames are still arriving.
-            this.fct = new PlayCtrlSDK.DECCBFUN(FrameDeccbFun);
+            this._fnDEC = new PlayCtrlSDK.DECCBFUN(FrameDeccbFun);
 
             // Subscribe before starting playback so that SDK exceptions raised while the stream
             // starts are already routed to this view.
@@ -110,7 +110,7 @@ namespace CybeLix.RenbeNor
                                                         deviceModel.Channel,
                                                         beginTime.Value,
                                                         endTime.Value,
-                                                        fct);
+                                                        _fnDEC);
             // On failure hikModule is cleared, so PlayNormal and PlayPause skip their work through
             // the type check, and fast or slow play are held back by the play status check.
             if (!result.Success)
@@ -121,13 +121,13 @@ namespace CybeLix.RenbeNor
                 beginTime = null;
                 endTime = null;
                 hikModule = null;
-                fct = null;
+                _fnDEC = null;
                 return;
             }
             else
             {
-                beginTime = this.beginTime;
-                endTime = this.endTime;
+                this.beginTime = beginTime;
+                this.endTime = endTime;
                 hikModule = player;
                 _playHandle = (int)(result.Data);
                 SetStatus(VideoStatus.Opened, "", "");
@@ -286,13 +286,13 @@ namespace CybeLix.RenbeNor
             var player = lifetimeScope.Resolve<IRemoteBackPlayModule>();
             // Stored in the field for the same reason as in the other overload, so the native
             // decode callback stays alive for the whole playback.
-            this.fct = new PlayCtrlSDK.DECCBFUN(FrameDeccbFun);
+            this._fnDEC = new PlayCtrlSDK.DECCBFUN(FrameDeccbFun);
 
             var result = await player.PlayBackByTimeV40(_loginedId,
                                                         deviceModel.BackDevice.Channel,
                                                         beginTime.Value,
                                                         endTime.Value,
-                                                        fct);
+                                                        _fnDEC);
             // Same cleanup as the other overload, and the zoom and video state are reset as well,
             // so the view shows no stale frame.
             if (!result.Success)

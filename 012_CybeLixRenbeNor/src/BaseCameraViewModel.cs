@@ -180,7 +180,7 @@ namespace CybeLix.RenbeNor
             await CameraButtomMenu.SetCurVideoTypeMenu(videoViewModel);
             // Selecting a closed pane also opens it, after the bottom menu has been switched to
             // that pane.
-            if (videoViewModel.VideoStatus == VideoStatusEnum.关闭)
+            if (videoViewModel.VideoStatus == VideoStatus.Closed)
             {
                 await videoViewModel.ClickEvent();
             }
@@ -202,7 +202,7 @@ namespace CybeLix.RenbeNor
                 }
                 if (vm.IsMax == false)
                 {
-                    if(vm.CurrentStreamType == StreamType.分辨率1)
+                    if(vm.CurrentStreamType == StreamType.SubStream)
                     {
                         await vm.Clarity();
                     }
@@ -348,7 +348,7 @@ namespace CybeLix.RenbeNor
             }
             // The mediator rebuilds Items and VideoModels for the new layout. Every pane is then
             // activated so that each view is attached.
-            MessageMediator.DispathMessage(screenType,
+            MessageMediator.DispathMessage<IObservableCollection<Screen>, List<BaseVideoViewModel>, Action<Screen>>(screenType,
                 Items, VideoModels, (obj) => { EnsureItem(obj); });
 
             foreach (var item in Items)
@@ -516,7 +516,7 @@ namespace CybeLix.RenbeNor
         /// <returns></returns>
         public async Task ShowImageMarkEvent()
         {
-            CompareVideoViewModel compareViewModel = Items.OfType<CompareVideoViewModel>().FirstOrDefault();
+            CompareVideoViewModel compareViewModel = VideoModels.OfType<CompareVideoViewModel>().FirstOrDefault();
             if (compareViewModel.HasFile())
             {
                 if (!compareViewModel.CanMark())
@@ -576,7 +576,7 @@ namespace CybeLix.RenbeNor
         public async Task ExitCompareScreenEvent(VideoType video)
         {
             MarkMenuModel?.Exit();
-            var compareViewModel = Items.OfType<CompareVideoViewModel>().FirstOrDefault();
+            var compareViewModel = VideoModels.OfType<CompareVideoViewModel>().FirstOrDefault();
             if (compareViewModel != null)
             {
                await compareViewModel.ExitCompareEvent();
@@ -1006,9 +1006,8 @@ namespace CybeLix.RenbeNor
 
                 var datas = Items.OfType<RealPreViewModel>().ToList();
                 model.Items = new List<ShortcutItemModel>();
-                // Every item is cast to RealPreViewModel here as well. Only panes that have a
-                // device and are playing are saved.
-                foreach (RealPreViewModel child in Items)
+                // Only live panes that have a device and are playing are saved.
+                foreach (RealPreViewModel child in datas)
                 {
                     int index = Items.IndexOf(child);
                     if (child.deviceModel != null && child.GetPlayStatus())

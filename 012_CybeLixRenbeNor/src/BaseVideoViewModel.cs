@@ -637,7 +637,7 @@ public abstract class BaseVideoViewModel : Screen, IHaveDisplayName, IModeType, 
         return deviceModel?.DeviceName;
     }
 
-    internal virtual async Task<(int, bool)> OpenCloseEvent()
+    internal virtual async Task<(int status, bool ResultBool)> OpenCloseEvent()
     {
         if(GetPlayStatus())
         {

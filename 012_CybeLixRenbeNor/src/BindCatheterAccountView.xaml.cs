@@ -15,5 +15,16 @@ namespace CybeLix.RenbeNor
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// PasswordBox 不能绑定，输入的密码交给视图模型
+        /// </summary>
+        private void LoginPassword_PasswordChanged(object sender, System.Windows.RoutedEventArgs e)
+        {
+            if (DataContext is BindCatheterAccountViewModel viewModel)
+            {
+                viewModel.LoginPassword = ((System.Windows.Controls.PasswordBox)sender).Password;
+            }
+        }
     }
 }

@@ -100,7 +100,7 @@ namespace CybeLix.RenbeNor
                 return;
             }
             // The password is sent as the MD5Helper.MakeSign output, never as typed.
-            var result = await _userRepository.UserPwdLoginAsync(LoginMobile, MD5Helper.MakeSign(LoginPassword), ObvoDexUserType.User);
+            var result = await _userRepository.UserPwdLoginAsync(LoginMobile, MD5Helper.MakeSign(LoginPassword), ObvoDexUserType.Expert);
             // "000000" is the only accepted success code. A null result is also treated as a
             // failed check.
             if (result == null || result.StatusCode != "000000")

@@ -12,12 +12,12 @@ namespace CybeLix.RenbeNor
         /// <summary>
         /// 屏幕类型
         /// </summary>
-        public ScreenType CurScreenType { get; set; } = SettingConfig.ScreenType == (int)ScreenType.Six ? ScreenType.Five : ScreenType.Two;
+        public ScreenType CurScreenType { get; set; } = SettingConfig.ScreenType == (int)global::RenbeNor.Domain.ScreenType._6SplitScreen ? ScreenType.RealTimeSix : ScreenType.RealTimeFour;
 
         /// <summary>
         /// 码流类型
         /// </summary>
-        public StreamType CurStreamType { get; set; } = SettingConfig.DefinitionType == (int)RenbeNor.VideoStreamType.Smooth ? StreamType.ChildStream : StreamType.MainStream;
+        public StreamType CurStreamType { get; set; } = SettingConfig.DefinitionType == (int)RenbeNor.VideoStreamType.Smooth ? StreamType.SubStream : StreamType.MainStream;
 
         /// <summary>
         /// 影像类型 实时 回放 筛选回放 截图回放

@@ -275,7 +275,7 @@ namespace CybeLix.RenbeNor
         public async Task CloseOpendWindow()
         {
             // Any active voice call is hung up before the intercom window is closed.
-            if (CurVoiceCallStatus != VoiceCallStatus.HangUp)
+            if (CurVoiceCallStatus != VoiceCallStatus.Free)
                 await VoiceCallViewModel.HangupVoiceCallAsync();
             if (voiceMRViewModel != null)
                 await voiceMRViewModel.TryCloseAsync();
@@ -293,7 +293,9 @@ namespace CybeLix.RenbeNor
                     ConsoleManager.WriteInfo($"SetCurVideoTypeMenu:VideoModel改变");
                     CheckedButtons = MenuButtonType.None;
                 }
+                if (VideoModel != null) VideoModel.IsVideoReadBorder = VideoModel.BackVideoSelected = false;
                 VideoModel = selectVideoViewModel;
+                VideoModel.IsVideoReadBorder = VideoModel.BackVideoSelected = true;
                 CheckedButtons = selectVideoViewModel.CheckedMenus;
                 if (VideoModel.IsZoom)
                     ZoomIsChecked = true;
@@ -822,7 +824,7 @@ namespace CybeLix.RenbeNor
 
         public async void TryCloseMrAsync()
         {
-            if (CurVoiceCallStatus != VoiceCallStatus.HangUp)
+            if (CurVoiceCallStatus != VoiceCallStatus.Free)
                 await VoiceCallViewModel.HangupVoiceCallAsync();
             if (voiceMRViewModel != null)
             {
@@ -1304,7 +1306,7 @@ namespace CybeLix.RenbeNor
             {
                 // A new call is prepared only from the hung-up state. Clicking during an active
                 // call does nothing here.
-                if (CurVoiceCallStatus == VoiceCallStatus.HangUp)
+                if (CurVoiceCallStatus == VoiceCallStatus.Free)
                 {
                     await PrepareVoiceCallAsync();
                 }
@@ -1411,7 +1413,7 @@ namespace CybeLix.RenbeNor
                         return;
                     }
 
-                    var view = lifetimeScope.Resolve<NewEtouchViewModel>(new NamedParameter(nameof(NewEtouchViewModel.curDeviceId), VideoModel.deviceModel.DeviceId));
+                    var view = lifetimeScope.Resolve<NewEtouchViewModel>(new NamedParameter("curDeviceId", VideoModel.deviceModel.DeviceId));
                     view.AllDevices = validControlDevices;
                     //释放E-TouchMR内存
                     //(切换医生端导管室和信号源重新请求数据)
@@ -1426,7 +1428,7 @@ namespace CybeLix.RenbeNor
                 }
                 finally
                 {
-                    await eventAggregator.PublishOnUIThreadAsync(new ShowProcessWaitMsg());
+                    await eventAggregator.PublishOnUIThreadAsync(new ShowProcessWaitMsg(""));
                 }
             }
             else

@@ -252,11 +252,11 @@ namespace CybeLix.RenbeNor
             {
                 case "高清":
                     CurRes = "流畅";
-                    _cacheAccessor.CurStreamType = StreamType.Child;
+                    _cacheAccessor.CurStreamType = StreamType.SubStream;
                     break;
                 case "流畅":
                     CurRes = "高清";
-                    _cacheAccessor.CurStreamType = StreamType.Main;
+                    _cacheAccessor.CurStreamType = StreamType.MainStream;
                     break;
                 default:
                     break;
@@ -607,7 +607,7 @@ namespace CybeLix.RenbeNor
                 // The cache is seeded from the labels so the stream and layout state match what
                 // the header shows.
                 _cacheAccessor.CurScreenType = CurScreen == "六分屏" ? ScreenType.RealTimeSix : ScreenType.RealTimeFour;
-                _cacheAccessor.CurStreamType = CurRes == "流畅" ? StreamType.Child : StreamType.Main;
+                _cacheAccessor.CurStreamType = CurRes == "流畅" ? StreamType.SubStream : StreamType.MainStream;
                 base.OnViewLoaded(view);
             }
             catch (Exception)

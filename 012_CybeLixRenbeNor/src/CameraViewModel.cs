@@ -49,7 +49,7 @@ namespace CybeLix.RenbeNor
         /// <summary>
         /// 私密保护状态
         /// </summary>
-        private PredictStatus _predictStatus = PredictStatus.Stopped;
+        private PredictStatus _predictStatus = PredictStatus.Stop;
         private bool _isOpen;
 
         /// <summary>
@@ -145,13 +145,13 @@ namespace CybeLix.RenbeNor
             // protection is off.
             if (Setting.SettingConfig.EnablePrivacyProtection)
             {
-                if (PredictStatus == PredictStatus.Activated)
+                if (PredictStatus == PredictStatus.Pause)
                 {
-                    PredictStatus = PredictStatus.Default;
+                    PredictStatus = PredictStatus.Resume;
                 }
                 else
                 {
-                    PredictStatus = PredictStatus.Idle;
+                    PredictStatus = PredictStatus.Start;
                 }
             }
 
@@ -171,7 +171,7 @@ namespace CybeLix.RenbeNor
 
                 {
 
-                    PredictStatus = PredictStatus.Activated;
+                    PredictStatus = PredictStatus.Pause;
 
                 });
             }
@@ -221,7 +221,7 @@ namespace CybeLix.RenbeNor
             {
                 // A shortcut always opens live, whatever its own type: any type other than
                 // RealTimeFour maps to RealTimeSix.
-                if (shortItem.ScreenType == global::RenbeNor.Domain.ScreenType.RealTimeFour)
+                if (shortItem.ScreenType == global::RenbeNor.Domain.ScreenType._4SplitScreen)
                 {
                     await SelectScreenEvent(ScreenType.RealTimeFour);
                 }

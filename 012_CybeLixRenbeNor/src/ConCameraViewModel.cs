@@ -216,11 +216,11 @@ namespace CybeLix.RenbeNor
             {
                 if (Header.CurScreen == "六分屏")
                 {
-                    MessageMediator.DispathMessage(ScreenType.HolographicSix, Items, VideoModels, obj => EnsureItem(obj));
+                    MessageMediator.DispathMessage<IObservableCollection<Screen>, List<BaseVideoViewModel>, Action<Screen>>(ScreenType.HolographicSix, Items, VideoModels, obj => EnsureItem(obj));
                 }
                 else if (Header.CurScreen == "四分屏")
                 {
-                    MessageMediator.DispathMessage(ScreenType.HolographicFour, Items, VideoModels, obj => EnsureItem(obj));
+                    MessageMediator.DispathMessage<IObservableCollection<Screen>, List<BaseVideoViewModel>, Action<Screen>>(ScreenType.HolographicFour, Items, VideoModels, obj => EnsureItem(obj));
                 }
 
                 var realTask = new List<Task>();
@@ -301,7 +301,7 @@ namespace CybeLix.RenbeNor
                 }
                 else
                 {
-                    var res = await Task.Run(() => deviceRepository.GetDeviceListByCatheterIdAsync(CatheterRoomId, DeviceType.Backup)).ConfigureAwait(false);
+                    var res = await Task.Run(() => deviceRepository.GetDeviceListByCatheterIdAsync(CatheterRoomId, DeviceType.BackDevice)).ConfigureAwait(false);
                     if (res?.StatusCode == "000000")
                     {
                         ConferenceUtils.BackDeviceList = res.Data;
@@ -466,11 +466,11 @@ namespace CybeLix.RenbeNor
                     //当前大厅分屏
                     if (Header.CurScreen == "四分屏")
                     {
-                        MessageMediator.DispathMessage(ScreenType.ReplayFour, Items, VideoModels, obj => EnsureItem(obj));
+                        MessageMediator.DispathMessage<IObservableCollection<Screen>, List<BaseVideoViewModel>, Action<Screen>>(ScreenType.ReplayFour, Items, VideoModels, obj => EnsureItem(obj));
                     }
                     if (Header.CurScreen == "六分屏")
                     {
-                        MessageMediator.DispathMessage(ScreenType.ReplaySix, Items, VideoModels, obj => EnsureItem(obj));
+                        MessageMediator.DispathMessage<IObservableCollection<Screen>, List<BaseVideoViewModel>, Action<Screen>>(ScreenType.ReplaySix, Items, VideoModels, obj => EnsureItem(obj));
 
                     }
                 }
@@ -500,7 +500,7 @@ namespace CybeLix.RenbeNor
             //删除比较文件
             if (message.DeleteCompareFile)
             {
-                var model = this.Items.OfType<CompareVideoViewModel>().FirstOrDefault();
+                var model = this.VideoModels.OfType<CompareVideoViewModel>().FirstOrDefault();
                 if (model!=null)
                 {
                     await model?.DeleteCompareFile();
@@ -527,11 +527,11 @@ namespace CybeLix.RenbeNor
                 }
                 if (screenType == ScreenType.ReplaySix)
                 {
-                    MessageMediator.DispathMessage(ScreenType.ReplaySix, Items, VideoModels, obj => EnsureItem(obj));
+                    MessageMediator.DispathMessage<IObservableCollection<Screen>, List<BaseVideoViewModel>, Action<Screen>>(ScreenType.ReplaySix, Items, VideoModels, obj => EnsureItem(obj));
                 }
                 else if (screenType == ScreenType.ReplayFour)
                 {
-                    MessageMediator.DispathMessage(ScreenType.ReplayFour, Items, VideoModels, obj => EnsureItem(obj));
+                    MessageMediator.DispathMessage<IObservableCollection<Screen>, List<BaseVideoViewModel>, Action<Screen>>(ScreenType.ReplayFour, Items, VideoModels, obj => EnsureItem(obj));
                 }
 
                 // Saved devices are assigned to the playback panes by index before the panes are

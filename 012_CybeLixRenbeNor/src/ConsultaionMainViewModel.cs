@@ -10,6 +10,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using TIM;
+using Message = TIM.Message;
 
 namespace CybeLix.RenbeNor
 {
@@ -195,6 +196,7 @@ namespace CybeLix.RenbeNor
 
             //注册会诊室事件
             MessageMediator.AddListener<Message, Elem>(TIMConvType.V2TIM_GROUP, ReceiveGroupMessageEvent);
+            MessageMediator.AddListener<List<Message>>(EventBusType.GetMsgListEventCallBack, ReceiveGroupHistoryEvent);
             MessageMediator.AddListener<List<UserProfile>>(EventBusType.ConsultationGetUserInfoEvent, ConsultationGetUserInfoEvent);
             MessageMediator.AddListener<int[]>(EventBusType.ConsultationSignalChangeEvent, ConfSignalsUpdateEvent);
             
@@ -212,6 +214,7 @@ namespace CybeLix.RenbeNor
             // Listeners are removed first, so no group, signal or playback event reaches child
             // views that are being closed.
             MessageMediator.RemoveListener<Message, Elem>(TIMConvType.V2TIM_GROUP, ReceiveGroupMessageEvent);
+            MessageMediator.RemoveListener<List<Message>>(EventBusType.GetMsgListEventCallBack, ReceiveGroupHistoryEvent);
             MessageMediator.RemoveListener<List<UserProfile>>(EventBusType.ConsultationGetUserInfoEvent, ConsultationGetUserInfoEvent);
             MessageMediator.RemoveListener<int[]>(EventBusType.ConsultationSignalChangeEvent, ConfSignalsUpdateEvent);
             MessageMediator.RemoveListener<string>(EventBusType.ConsulationRecoveryPlayHikEvent, ConsulationRecoveryPlayHikEvent);
@@ -319,13 +322,14 @@ namespace CybeLix.RenbeNor
             if (ConCameraViewModel.Footer.BackIsChecked)
             {
                 //开始定时回访数据,区分四六分屏
+                var dic = ConCameraViewModel.Items.OfType<BackVideoViewModel>().Select((t, i) => (t, i)).Where(x => x.t.deviceModel != null).ToDictionary(x => x.i, x => x.t.deviceModel);
                 if (ConCameraViewModel.Header.CurScreen == "四分屏")
                 {
-                    await ConCameraViewModel.PlayBackDevice2(ScreenType.ReplayFour);
+                    await ConCameraViewModel.PlayBackDevice2(ScreenType.ReplayFour, dic);
                 }
                 else
                 {
-                    await ConCameraViewModel.PlayBackDevice2(ScreenType.ReplaySix);
+                    await ConCameraViewModel.PlayBackDevice2(ScreenType.ReplaySix, dic);
                 }
             }
             else if (!ConCameraViewModel.Footer.BackIsChecked)
@@ -361,13 +365,23 @@ namespace CybeLix.RenbeNor
         {
 
             ConsoleManager.WriteDebug("ReceiveGroupMessageEvent-收到群组事件-Messsage;" + message.ToJsonString());
-            // The indexer throws if the sender is missing from the avatar map, so the user-info
-            // event must arrive before messages from that sender.
-            ConMessageContent.MessageConvInfo.ConvFaceUrl = ConferenceUtils.UserListAvatarDic[message.Message_Sender];
+            // A sender missing from the avatar map (or a map not yet filled) keeps the current face.
+            if (ConferenceUtils.UserListAvatarDic?.TryGetValue(message.Message_Sender, out var faceUrl) == true) ConMessageContent.MessageConvInfo.ConvFaceUrl = faceUrl;
            
             // The indexer also throws for an element type with no registered handler. The ?. only
             // covers a null entry.
             ConMessageContent.ElemTypeEventDic[elem.Elem_Type]?.Invoke(message, elem);
+        }
+
+        /// <summary>
+        /// 会诊群的历史消息（MessageViewModel.GetMsgListHistory 转来）
+        /// </summary>
+        private void ReceiveGroupHistoryEvent(List<Message> messInfos)
+        {
+            if (messInfos[0].Message_Conv_Id == ConMessageContent.MessageConvInfo?.ConvId)
+            {
+                Execute.OnUIThread(() => ConMessageContent.InitHistoryMessageData(messInfos));
+            }
         }
 
         public async Task HandleAsync(ElemDownloadedEventBus message, CancellationToken cancellationToken)

@@ -171,7 +171,7 @@ namespace CybeLix.RenbeNor
 
                     
                     //会诊在进行中发送信号给接收端
-                    if (consulationStatusInfo.SenderType == ConsultationSenderType.InMeeting)
+                    if (consulationStatusInfo.SenderType == ConsultationSenderType.New)
                     {
                         await SendSignalRMessage(consultationInfoEx, consulationStatusInfo);
                     }

@@ -114,7 +114,7 @@ namespace CybeLix.RenbeNor
             ModuleSort = 3;
             DisplayName = "联系人";
             ShowMenu = Visibility.Collapsed;
-            PathData = ResourceHelper.GetGeometry(ConstValue.Path_Geometry_Menu_Message);
+            PathData = ResourceHelper.GetMenuContactGeometry();
             FriendRequest = friendRequestView;
             this.friendRepository = friendRepository;
             userInfo = user;
@@ -190,9 +190,9 @@ namespace CybeLix.RenbeNor
                     var list = resultData.Data.Data;
                     var arr = Items.OfType<FriendInfoViewModel>().ToList();
 
-                    // A friend is starred only when the server row for its phone number has Star
-                    // exactly equal to "1". A friend with no matching row stays unstarred.
-                    datas.ForEach(t => t.IsStar = list.FirstOrDefault(f => f.UserPhone == t.Idenitifer)?.Star == "1");
+                    // A friend is starred when its friend tag Tag_SNS_Custom_Star (where
+                    // SetStarFriend writes it) or the server row for its phone number says "1".
+                    datas.ForEach(t => t.IsStar = t.IsStar || list.FirstOrDefault(f => f.UserPhone == t.Idenitifer)?.Star == "1");
                     // The sort is stable, so starred friends come first, then authenticated ones.
                     // Within each group the order from the chat service is kept.
                     var collection = datas.OrderByDescending(t => t.IsStar).ThenByDescending(t => t.IsAuthen);
@@ -235,9 +235,8 @@ namespace CybeLix.RenbeNor
             {
                 IsShowFriendRequest = false;
 
-                // The index comes from AllFriendInfos, not Items. It can differ from the visible
-                // position while a search filter is on.
-                SelectContactIndex = AllFriendInfos.IndexOf(friendInfoViewModel);
+                // The index is the visible position in Items, which the list's selection follows.
+                SelectContactIndex = Items.IndexOf(friendInfoViewModel);
                 ActiveItem = friendInfoViewModel;
             }
         }
@@ -326,9 +325,10 @@ namespace CybeLix.RenbeNor
                 {
                     await eventAggregator.PublishOnUIThreadAsync(new ToastMsg("操作成功", "", "", 0));
 
-                    // The friend is removed only from AllFriendInfos. _allFriendInfoTemps still
-                    // holds it, so it comes back after the next search change.
+                    // The friend is removed from both lists, so it does not come back after the
+                    // next search change.
                     AllFriendInfos.Remove(friend);
+                    _allFriendInfoTemps.Remove(friend);
                     await DeactivateItemAsync(ActiveItem, true);
                     SelectContactIndex = -1;
                     ActiveItem = null;

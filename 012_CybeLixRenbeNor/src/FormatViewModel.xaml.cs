@@ -361,7 +361,7 @@ namespace CybeLix.RenbeNor
 
                     // In playback mode only IpCameraRtp signals are kept; otherwise every other
                     // type is kept. This mirrors the IsBackPlay flag sent to the server.
-                    return isBackPlay ? t.SignalType == DeviceType.IpCameraRtp : t.SignalType != DeviceType.IpCameraRtp;
+                    return isBackPlay ? t.SignalType == DeviceType.BackDevice : t.SignalType != DeviceType.BackDevice;
                      }).ToList();
 
                 // AutoMapper converts the local signal entries into the same DeviceModel the

@@ -92,7 +92,7 @@ namespace CybeLix.RenbeNor
                 // Kept in a field so the delegate stays referenced while native code holds it;
                 // otherwise it could be collected during playback.
                 _avFrameCallBack = OnAvFrameCallBack;
-                await _realPlayModule.StartRealPlayV40(_loginId, Device.Channel, _avFrameCallBack, StreamType.Main, LinkMode.TCP);
+                await _realPlayModule.StartRealPlayV40(_loginId, Device.Channel, _avFrameCallBack, StreamType.MainStream, LinkMode.TCP);
                 // IsBusy is cleared only on success. The login-failure and exception paths leave
                 // it true.
                 IsBusy = false;

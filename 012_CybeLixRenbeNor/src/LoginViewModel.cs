@@ -318,6 +318,7 @@ public class LoginViewModel : Screen, ISocketEventCallBack, INetChangeService
     private bool canSenSms = true;
     private Screen findOrRegisterView;
     private bool canLogin = true;
+    private bool isQrCodeLogin;
 
     public LoginViewModel(IWindowManager windowManager, ILifetimeScope lifetimeScope, IUserRepository userRepository,
         ISmsRepository smsRepository)
@@ -344,6 +345,7 @@ public class LoginViewModel : Screen, ISocketEventCallBack, INetChangeService
         // Without this reset, the static helper would keep the closed screen alive and keep
         // sending it network notifications.
         NetworkChangeHelper.netChangeService = null;
+        lifetimeScope.Resolve<QrCodeSocket>().Stop();
         await base.OnDeactivateAsync(close, cancellationToken);
     }
 
@@ -359,9 +361,7 @@ public class LoginViewModel : Screen, ISocketEventCallBack, INetChangeService
             // Both messages are cleared at once so an old "network unavailable" text does not stay
             // on screen after the connection returns.
             LoadingWaitText = LoginErrorMessage = "";
-            // This runs on every transition back to available, and the saved accounts are appended
-            // to LoginAccounts each time. Repeated reconnects therefore add the same entries
-            // again.
+            // This runs on every transition back to available; the saved accounts replace the list.
             GetHistoryAccounts();
         }
     }
@@ -410,7 +410,7 @@ public class LoginViewModel : Screen, ISocketEventCallBack, INetChangeService
         // Only the signed hash of the password is sent, never the plain text. The call runs on a
         // worker thread so the UI stays responsive.
         return await Task.Run(() => userRepository.UserPwdLoginAsync(
-            LoginUserPhone, MD5Helper.MakeSign(LoginPassword), ObvoDexUserType.IsObvoDexUser));
+            LoginUserPhone, MD5Helper.MakeSign(LoginPassword), ObvoDexUserType.Catheter));
     }
 
     public async Task<BaseDataResponse<TokenEntity>> SmsCodeLogin()
@@ -432,13 +432,17 @@ public class LoginViewModel : Screen, ISocketEventCallBack, INetChangeService
     {
         try
         {
-            if (LoginVerification())
+            if (isQrCodeLogin || LoginVerification())
             {
                 CanLogin = false;
                 LoginErrorMessage = "";
                 LoadingWaitText = "登录中...";
                 BaseDataResponse<TokenEntity> baseData;
-                if (!IsShowSmsLogin)
+                if (isQrCodeLogin)
+                {
+                    baseData = await ScanQrCodeLogin();
+                }
+                else if (!IsShowSmsLogin)
                 {
                     baseData = await PasswordLogin();
                 }
@@ -501,6 +505,7 @@ public class LoginViewModel : Screen, ISocketEventCallBack, INetChangeService
         }
         finally
         {
+            isQrCodeLogin = false;
             LoadingWaitText = string.Empty;
             CanLogin = true;
         }
@@ -520,9 +525,8 @@ public class LoginViewModel : Screen, ISocketEventCallBack, INetChangeService
             };
             findPasswordView.BusyAction += (busy, msg) =>
             {
-                // The busy flag is copied directly into CanLogin, so a busy value of true enables
-                // the login button.
-                CanLogin = busy;
+                // The login button is disabled while the reset is busy.
+                CanLogin = !busy;
                 LoadingWaitText = msg;
             };
         }
@@ -551,7 +555,7 @@ public class LoginViewModel : Screen, ISocketEventCallBack, INetChangeService
             };
             registerView.BusyAction += (busy, msg) =>
             {
-                CanLogin = busy;
+                CanLogin = !busy;
                 LoadingWaitText = msg;
             };
         }
@@ -698,6 +702,7 @@ public class LoginViewModel : Screen, ISocketEventCallBack, INetChangeService
                 return;
             }
 
+            LoginAccounts.Clear();
             foreach (var account in accounts)
             {
                 LoginAccounts.Add(new AccountInfo
@@ -732,6 +737,10 @@ public class LoginViewModel : Screen, ISocketEventCallBack, INetChangeService
                     // The tab is recognized by comparing its header text with a constant.
                     LoadingWaitText = ".";
                     ConsoleManager.WriteDebug("LoginTypeSelectionChanged=====");
+                    var qrCodeSocket = lifetimeScope.Resolve<QrCodeSocket>();
+                    qrCodeSocket.Stop();
+                    qrCodeSocket.eventCallBack = this;
+                    qrCodeSocket.Start();
                 }
             }
         }
@@ -746,8 +755,35 @@ public class LoginViewModel : Screen, ISocketEventCallBack, INetChangeService
         CodeStatusInfo.SetError();
     }
 
+    /// <summary>
+    /// Messages of the QR-code socket (its thread): connected, scanned, confirmed (Data is the
+    /// phone that confirmed, which then signs in here), cancelled or refreshed.
+    /// </summary>
     public void OnReceiveMsg(CustomWebSocketMessage socketMessage)
     {
+        switch (socketMessage?.Type)
+        {
+            case WSMessageType.Conected:
+                LoadingWaitText = "";
+                CodeStatusInfo.SetConected();
+                break;
+            case WSMessageType.ScanCode:
+                CodeStatusInfo.SetScanCode();
+                break;
+            case WSMessageType.Confirm:
+                Execute.OnUIThread(() =>
+                {
+                    LoginUserPhone = socketMessage.Data;
+                    LoginPassword = string.Empty;
+                    isQrCodeLogin = true;
+                    Login();
+                });
+                break;
+            case WSMessageType.Cancel:
+            case WSMessageType.Refresh:
+                CodeStatusInfo.SetRefresh();
+                break;
+        }
     }
 
     public void ShowHelp()

@@ -6,6 +6,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Input;
 using TIM;
+using Message = TIM.Message;
 
 namespace CybeLix.RenbeNor
 {

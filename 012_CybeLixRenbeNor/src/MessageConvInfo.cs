@@ -2,6 +2,7 @@ using Caliburn.Micro;
 using System;
 using System.Collections.Generic;
 using TIM;
+using Message = TIM.Message;
 
 namespace CybeLix.RenbeNor
 {

@@ -1,6 +1,7 @@
 using Caliburn.Micro;
 using System.Threading.Tasks;
 using TIM;
+using Message = TIM.Message;
 
 namespace CybeLix.RenbeNor
 {

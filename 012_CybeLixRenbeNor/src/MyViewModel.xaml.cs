@@ -19,7 +19,7 @@ namespace CybeLix.RenbeNor
         #region base
         #region auth
         /// <summary>
-        /// 实名认证---仅提供 Good/Approved/None 三种状态
+        /// 实名认证---仅提供 Authenticated/Authenticating/Unauthenticated 三种状态
         /// </summary>
         public AuthStatus AuthStatus
         {
@@ -315,24 +315,24 @@ namespace CybeLix.RenbeNor
                 if (request?.Data==null)
                     return;
 
-                // The server status codes map to AuthStatus as follows: 1 (submitted, pending)
-                // becomes Approved, 2 (passed) becomes Good, and 3 (rejected) becomes None. Any
+                // The server status codes map to AuthStatus as follows: 0 (submitted, pending)
+                // becomes Authenticating, 1 (passed) becomes Authenticated, and -1 (rejected) becomes Unauthenticated. Any
                 // other value leaves UserInfo.Authen unchanged.
                 switch (request?.Data.Status)
                 {
-                    // 1-提交待审核
+                    // 0-提交待审核
+                    case 0:
+                        UserInfo.Authen = AuthStatus.Authenticating;
+                        break;
+	                // 1-审核通过
                     case 1:
-                        UserInfo.Authen = AuthStatus.Approved;
+                        UserInfo.Authen = AuthStatus.Authenticated;
                         break;
-	                // 2-审核通过
-                    case 2:
-                        UserInfo.Authen = AuthStatus.Good;
+                    // -1-审核不通过
+                    case -1:
+                        UserInfo.Authen = AuthStatus.Unauthenticated;
                         break;
-                    // 3-审核不通过
-                    case 3:
-                        UserInfo.Authen = AuthStatus.None;
-                        break;
-                    // 0-未提交资料
+                    // 无记录: 未提交资料
                     default:
                         break;
                 }
@@ -477,8 +477,8 @@ namespace CybeLix.RenbeNor
         /// </summary>
         public async void ShowAuth()
         {
-            // The dialog opens for every status except Approved (pending review), including Good.
-            if (UserInfo.Authen != AuthStatus.Approved)
+            // The dialog opens for every status except Authenticating (pending review), including Authenticated.
+            if (UserInfo.Authen != AuthStatus.Authenticating)
             {
                 var authenViewModel = lifetimeScope.Resolve<AuthenViewModel>();
                 // The handler is attached to a newly resolved view model each time, so handlers do

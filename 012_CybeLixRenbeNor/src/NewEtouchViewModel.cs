@@ -64,9 +64,12 @@ public class NewEtouchViewModel : Screen, LorvaVel.IETouchCallback, Volo.Abp.Dep
     protected override void OnViewLoaded( object view )
     {
         base.OnViewLoaded( view );
+        // 触控校准参数（conf.ini 的 HidOptions）
+        if( view is NewEtouchView { Content: System.Windows.Controls.Panel panel } && _lifetimeScope.Resolve<ETouch.HidOptions>() is { } hid )
+            panel.Children.OfType<ETouchPlayerElement>().FirstOrDefault()?.SetInputSourceParams( hid.RateX, hid.RateY, hid.Wheel, hid.Width, hid.Height );
 
         PlayStatus = PlayStatus.Playing;
-        ControlStatus = ControlStatus.OnlyMove;
+        ControlStatus = ControlStatus.Uncontrolled;
 
         // 注册一个Callback
         LorvaVel.ETouchNative.SetETouchCallback( this );
@@ -151,8 +154,8 @@ public class NewEtouchViewModel : Screen, LorvaVel.IETouchCallback, Volo.Abp.Dep
     /// </summary>
     protected override async Task OnDeactivateAsync( bool close, CancellationToken cancellationToken )
     {
-        PlayStatus = PlayStatus.Unkown;
-        ControlStatus = ControlStatus.NoControl;
+        PlayStatus = PlayStatus.Closed;
+        ControlStatus = ControlStatus.Uncontrolled;
         await CloseShowNvrs();
         LorvaVel.ETouchNative.SetETouchCallback( null );
         await base.OnDeactivateAsync( close, cancellationToken );

@@ -23,6 +23,7 @@ public class PersonCenterViewModel : BaseModuleViewModel
         ShowMenu = System.Windows.Visibility.Collapsed;
         PathData = ResourceHelper.GetGeometry(ConstValue.Path_Geometry_Menu_Personcenter);
         userInfo = user;
+        Items.OfType<MyViewModel>().FirstOrDefault()?.Init(user);
         // Opens on the MyViewModel page when one was injected; with none, FirstOrDefault passes
         // null and no page is activated here.
         ActivateItemAsync(Items.OfType<MyViewModel>().FirstOrDefault());

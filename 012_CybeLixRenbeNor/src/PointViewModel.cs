@@ -145,12 +145,11 @@ public class PointViewModel : BasePersonCenterViewModel
     /// <summary>
     /// 弹出搜索窗口
     /// </summary>
-    public void ShowPointSearchWin()
+    public async void ShowPointSearchWin()
     {
-        // The callback is attached only for this dialog; ShowDialogAsync is not awaited, so the
-        // next line clears it as soon as the call returns.
+        // The callback is attached only for this dialog and cleared once the dialog has closed.
         scoreSearchFormViewModel.SearchResultCallBack = (obj) => SearchResult(obj);
-        windowManager.ShowDialogAsync(scoreSearchFormViewModel);
+        await windowManager.ShowDialogAsync(scoreSearchFormViewModel);
         scoreSearchFormViewModel.SearchResultCallBack = null;
     }
     /// <summary>

@@ -33,10 +33,17 @@ namespace CybeLix.RenbeNor
             Msg = msg;
         }
 
+        /// <summary>
+        /// 重新加入会诊（由会诊视频设置），返回是否已重新进房
+        /// </summary>
+        public Func<Task<bool>> ReJoinFunc;
+
         public async Task ConfirmAsync()
         {
-           // Confirm only replaces the text with a retry message. The prompt stays open.
-           Msg = "重新加入失败，请重试！";
+           // Confirm rejoins through ReJoinFunc; on success the consultation closes this prompt,
+           // otherwise the text asks to retry and the prompt stays open.
+           if (ReJoinFunc == null || !await ReJoinFunc())
+               Msg = "重新加入失败，请重试！";
         }
 
         public async Task CancelAsync()

@@ -83,13 +83,13 @@ namespace CybeLix.RenbeNor
 
             // The frame callback is held in a field so the delegate handed to native code stays
             // reachable while the stream plays.
-            fct = new DECCBFUN(FrameDeccbFun);
+            _fnDEC = new DECCBFUN(FrameDeccbFun);
             HikExceptionCallbackDispatcher.Subscribe(ExceptionCallback);
 
             // The exception callback is registered before playback starts so errors raised during
             // startup still reach this model.
             await realPlayModule.SetExceptionCallBack(HikExceptionCallbackDispatcher.Callback);
-            var previewResult = await realPlayModule.StartRealPlayV40(_loginedId, deviceModel.Channel, fct, StreamType, LinkMode.TCPCLIENT);
+            var previewResult = await realPlayModule.StartRealPlayV40(_loginedId, deviceModel.Channel, _fnDEC, StreamType, LinkMode.TCP);
 
             if (!previewResult.Success)
             {
@@ -100,7 +100,7 @@ namespace CybeLix.RenbeNor
                 hikModule = null;
                 IsZoom = false;
                 IsMax = false;
-                fct = null;
+                _fnDEC = null;
                 return previewResult;
             }
 

@@ -41,7 +41,7 @@ namespace CybeLix.RenbeNor
         }
         private IErrorService errorService;
         private readonly IVoiceModule _voiceModule;
-        private readonly AudioDevice _audioDevice;
+        private readonly AudioCore.AudioDevice _audioDevice;
         private string _statusText = "空格键说话";
         private TimConfig timConfig;
 
@@ -57,7 +57,7 @@ namespace CybeLix.RenbeNor
         private int sampleRate;
         private bool _isTalking;
         public RebroadcastVoiceViewModel(ILifetimeScope lifetimeScope,
-            IEventAggregator eventAggregator, IHikAccountService hikAccountService, IParamsConfigModule paramsConfigModule, KeyboardHook keyboardHook, IErrorService errorService, IVoiceModule voiceModule, AudioDevice audioDevice, User user, EbsConfig config, TimConfig timConfig)
+            IEventAggregator eventAggregator, IHikAccountService hikAccountService, IParamsConfigModule paramsConfigModule, KeyboardHook keyboardHook, IErrorService errorService, IVoiceModule voiceModule, AudioCore.AudioDevice audioDevice, User user, EbsConfig config, TimConfig timConfig)
         {
             this.lifetimeScope = lifetimeScope;
             this.eventAggregator = eventAggregator;
@@ -123,7 +123,7 @@ namespace CybeLix.RenbeNor
         {
             // Leaves the audio room before the hub connection closes; this runs even when the
             // session used the camera channel.
-            TIM.TRTCCloudImplement.Instance.ExitVoiceRoom();
+            TIM.TRTCCloudExtension.Instance.ExitVoiceRoom();
             // This is async void, so it is not awaited and its exceptions do not reach this
             // method.
             CloseConnectionAsync();
@@ -197,7 +197,7 @@ namespace CybeLix.RenbeNor
             if (key == Key.Space && !_isTalking)
             {
                 Console.WriteLine("1111");
-                TIM.TRTCCloudImplement.Instance.MuteLocalAudio(false);
+                TIM.TRTCCloudExtension.Instance.MuteLocalAudio(false);
                 _isTalking = true;
                 StatusText = "正在通话中...";
             }
@@ -225,7 +225,7 @@ namespace CybeLix.RenbeNor
         {
             mute = toggleButton.IsChecked.Value;
             SetSpeakerMute(mute);
-            TIM.TRTCCloudImplement.Instance.MuteLocalAudio(mute);
+            TIM.TRTCCloudExtension.Instance.MuteLocalAudio(mute);
         }
         /// <summary>
         /// 通过键盘按键关闭听说对话
@@ -238,7 +238,7 @@ namespace CybeLix.RenbeNor
                 mute = !mute;
                 //语音禁音
                 SetSpeakerMute(mute);
-                TIM.TRTCCloudImplement.Instance.MuteLocalAudio(mute);
+                TIM.TRTCCloudExtension.Instance.MuteLocalAudio(mute);
             }
         }
         public bool IsOnline = true;
@@ -560,11 +560,11 @@ namespace CybeLix.RenbeNor
 
                     });
                 await _connection.StartAsync();
-                TIM.TRTCCloudImplement.Instance.OnUserExitAction = UserExitEvent;
-                TIM.TRTCCloudImplement.Instance.OnEnterRoomCallBackAction = OnEnterRoomEvent;
+                TIM.TRTCCloudExtension.Instance.OnUserExitAction = UserExitEvent;
+                TIM.TRTCCloudExtension.Instance.OnEnterRoomCallBackAction = OnEnterRoomEvent;
                 // The room id in the channel config must parse as a uint, otherwise Convert throws
                 // and the catch reports a failed connection.
-                TIM.TRTCCloudImplement.Instance.EnterVoiceRoomMR(TrtcSdkAppId, Convert.ToUInt32(_deviceModel.TrtcChannel.RoomId), _user.Mobile, timConfig.UserSign);
+                TIM.TRTCCloudExtension.Instance.EnterVoiceRoomMR(timConfig.SdkAppId, Convert.ToUInt32(_deviceModel.TrtcChannel.RoomId), _user.Mobile, timConfig.UserSign);
                 return true;
             }
             catch (Exception e)

@@ -365,7 +365,7 @@ namespace CybeLix.RenbeNor
         public async Task<BaseDataResponse<TokenEntity>> PasswordLogin()
         {
             return await Task.Run(() => userRepository
-            .UserPwdLoginAsync(RegisterFromItem.UserPhone, MD5Helper.MakeSign(RegisterFromItem.UserPwd), ObvoDexUserType.RenbeNor));
+            .UserPwdLoginAsync(RegisterFromItem.UserPhone, MD5Helper.MakeSign(RegisterFromItem.UserPwd), ObvoDexUserType.Catheter));
         }
 
         /// <summary>

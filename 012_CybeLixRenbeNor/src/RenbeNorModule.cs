@@ -187,6 +187,14 @@ public class RenbeNorModule : AbpModule
     }
 
     /// <summary>
+    /// 加载 FFmpeg（实时/回放画面的像素转换依赖它）
+    /// </summary>
+    public override void OnApplicationInitialization(Volo.Abp.ApplicationInitializationContext context)
+    {
+        Albevan.FFMPEG.FFmpegNative.Init();
+    }
+
+    /// <summary>
     /// Registers the touch-input calibration as a single HidOptions, from conf.ini next to the
     /// executable or from built-in defaults.
     /// </summary>

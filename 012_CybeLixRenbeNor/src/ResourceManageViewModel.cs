@@ -232,10 +232,9 @@ public class ResourceManageViewModel : BaseSettingViewModel
         // folders if saving fails.
         if (_setting.Save(false))
         {
-            // These copy the raw setting values, so a folder never chosen here may be copied as
-            // empty even though the page showed the default.
-            ConfigPath.ScreenRecord = _setting.videoSaveDir;
-            ConfigPath.ScreenShot = _setting.photoSaveDir;
+            // A folder never chosen here keeps ConfigPath's default.
+            if (!string.IsNullOrEmpty(_setting.videoSaveDir)) ConfigPath.ScreenRecord = _setting.videoSaveDir;
+            if (!string.IsNullOrEmpty(_setting.photoSaveDir)) ConfigPath.ScreenShot = _setting.photoSaveDir;
             await _eventAggregator.PublishOnUIThreadAsync(new ToastMsg("保存成功"));
         }
         else

@@ -1,6 +1,7 @@
 using Caliburn.Micro;
 using Serilog;
 using System.Diagnostics;
+using System.IO;
 
 namespace CybeLix.RenbeNor
 {

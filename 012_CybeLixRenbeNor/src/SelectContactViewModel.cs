@@ -149,9 +149,9 @@ namespace CybeLix.RenbeNor
         /// <returns></returns>
         public async Task HandleAsync(UpdateFriendInfoMsg message, CancellationToken cancellationToken)
         {
-            // Rebuilt from scratch on every update, so earlier selections are lost; the new list
-            // is assigned before filling, so the UI is notified while it is still empty.
-            AllContacts = new List<SelectUserProfileItem>();
+            // Rebuilt from scratch on every update, so earlier selections are lost; the list is
+            // assigned once filled, since a List does not notify the UI of later additions.
+            var contacts = new List<SelectUserProfileItem>();
             foreach (var item in ConferenceUtils.AllUserProfileListDic)
             {
                 // Skips the logged-in user, matched by identifier against the user's mobile
@@ -165,10 +165,11 @@ namespace CybeLix.RenbeNor
 
                 selectUserProfileItem.UserProfile = item.Value;
 
-                AllContacts.Add(selectUserProfileItem);
+                contacts.Add(selectUserProfileItem);
 
             }
 
+            AllContacts = contacts;
             IsBusy = false;
 
             await Task.CompletedTask;

@@ -249,13 +249,13 @@ namespace CybeLix.RenbeNor
             hourListArr.Add(curHouse + 2 > 23 ? curHouse - 22 : curHouse + 2);
             HourListArr = hourListArr;
 
-            // Minutes are pulled back to three before now, matching the offset used in InitData.
-            // When the current minute is below 3 this value is negative.
+            // Minutes are pulled back to three before now, matching the offset used in InitData,
+            // but not below minute 0 of the hour.
             if (curHouse >= DateTime.Now.Hour)
             {
                 if (curMintue > (DateTime.Now.Minute-3)&&GetDate()> DateTime.Now)
                 {
-                    curMintue = DateTime.Now.Minute - 3;
+                    curMintue = Math.Max(DateTime.Now.Minute - 3, 0);
                     InitMinuteData();
                     if (curSecond > DateTime.Now.Second)
                     {

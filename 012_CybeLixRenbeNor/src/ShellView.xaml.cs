@@ -16,6 +16,8 @@ namespace CybeLix.RenbeNor
         public ShellView()
         {
             InitializeComponent();
+            // Main window before the login window closes, else OnMainWindowClose ends the program at the hand-over.
+            Application.Current.MainWindow = this;
             Loaded += ShellView_Loaded;
             Closing += ShellView_Closing;
         }
@@ -32,7 +34,6 @@ namespace CybeLix.RenbeNor
             IntPtr windowHandle = wih.Handle;
             System.Drawing.Rectangle monitorBounds = System.Windows.Forms.Screen.FromHandle(windowHandle).Bounds;
             System.Windows.Rect primaryMonitorWorkingArea = SystemParameters.WorkArea;
-            Application.Current.MainWindow = this;
             Height = primaryMonitorWorkingArea.Height;
 
             // 居中显示

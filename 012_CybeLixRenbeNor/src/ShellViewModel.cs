@@ -464,15 +464,6 @@ namespace CybeLix.RenbeNor
 
       await InitETouch();
 
-      // The authentication prompt appears only on first login while status is 待认证. It waits a
-      // second so the main view can settle first.
-      if (IsFirstLogin && userInfo.Authen == AuthStatus.待认证)
-      {
-        await Task.Delay(1000);
-        var dlg = lifetimeScope.Resolve<NotifyAuthenViewModel>();
-        await windowManager.ShowDialogAsync(dlg);
-      }
-
       var ebsConfigResult = await GetEbsConfig();
       // "000000" is the success status. Any other status keeps the existing config and shows a
       // toast with the server message.
@@ -483,6 +474,15 @@ namespace CybeLix.RenbeNor
       else
       {
         await eventAggregator.PublishOnUIThreadAsync(new ToastMsg("获取医生圈配置失败!" + ebsConfigResult.StatusMessage));
+      }
+
+      // The authentication prompt appears only on first login while status is Unauthenticated, after the EBS config
+      // (its CosAccessor uploads the certificate). It waits a second so the main view can settle first.
+      if (IsFirstLogin && userInfo.Authen == AuthStatus.Unauthenticated)
+      {
+        await Task.Delay(1000);
+        var dlg = lifetimeScope.Resolve<NotifyAuthenViewModel>();
+        await windowManager.ShowDialogAsync(dlg);
       }
 
       // Local signal migration runs last, after the UI and the configs are ready.
@@ -677,7 +677,7 @@ namespace CybeLix.RenbeNor
     {
       // New conversations are added to the visible list only while the message module is the
       // active item.
-      bool addFlag = ActiveItem.GetType() == typeof(MessageViewModel);
+      bool addFlag = ActiveItem?.GetType() == typeof(MessageViewModel);
       MessageMediator.DispathMessage(tIMConvEvent, list, addFlag);
     }
 
@@ -751,7 +751,7 @@ namespace CybeLix.RenbeNor
       ChangeHistoryAccountAvatar(message.Avatar);
       if (ebsCommunityWebWindow != null)
       {
-        ebsCommunityWebWindow.Refresh();
+        ebsCommunityWebWindow.ViewRefresh();
       }
       await Task.CompletedTask;
     }
@@ -782,7 +782,7 @@ namespace CybeLix.RenbeNor
     [Obsolete("弃用方法")]
     public async Task HandleAsync(ExitMsg message, CancellationToken cancellationToken)
     {
-      if (message.ExitMode == ExitMode.AbortWindows)
+      if (message.ExitMode == ExitMode.App)
       {
         await Logout();
       }
@@ -795,7 +795,7 @@ namespace CybeLix.RenbeNor
         ConsoleManager.WriteError($"AcceptConRequestCloseVideoMsg====11111111111111111111111111");
         // The camera module goes to the background first, with a short pause, before the
         // consultation window opens. The main window is hidden after that.
-        await Items.OfType<CameraViewModel>().FirstOrDefault().Set2BackgroundAsync();
+        await Items.OfType<CameraViewModel>().FirstOrDefault().Set2BackgroundAsync(true, true, true, true, true, true);
         await Task.Delay(150);
         ConsoleManager.WriteError($"AcceptConRequestCloseVideoMsg====222222222222222222222222222");
         var ctx = lifetimeScope.Resolve<ConsultaionMainViewModel>();
@@ -915,7 +915,9 @@ namespace CybeLix.RenbeNor
         if (localDeviceSignals?.Count > 0)
         {
           // The old file is deleted only after the mapped list is non-empty and saved to the new
-          // path. An empty mapping leaves the old file in place.
+          // path. An empty mapping leaves the old file in place. Signals already in the new
+          // database (imported) are kept: the save rewrites the whole file.
+          localDeviceSignals.AddRange(await _localDeviceRepository.GetLocalDevicesAsync(ConfigPath.NewLocalSignalPath) ?? new List<LocalDeviceModel>());
           await _localDeviceRepository.SaveLocalDeviceAsync(localDeviceSignals, ConfigPath.NewLocalSignalPath);
           File.Delete(ConfigPath.LocalSignalPath);
         }

@@ -166,7 +166,7 @@ namespace CybeLix.RenbeNor
 			};
 			Datas.Add(item);
 			SelectedShortcut = item;
-            SelectedShortcut.ScreenType = ScreenType.Screen6;
+            SelectedShortcut.ScreenType = global::RenbeNor.Domain.ScreenType._6SplitScreen;
 			// Marks the next Save as a create; only one pending add is tracked, and the first Save
 			// clears it.
 			_isAddOpt = true;
@@ -198,10 +198,10 @@ namespace CybeLix.RenbeNor
 			{
 				return;
 			}
-            ScreenType oldType = SelectedShortcut.ScreenType;
+            var oldType = SelectedShortcut.ScreenType;
 			// The new split is applied before the prompt, so a cancel has to put back oldType;
 			// with no items assigned it changes without asking.
-			SelectedShortcut.ScreenType = (ScreenType)t;
+			SelectedShortcut.ScreenType = (global::RenbeNor.Domain.ScreenType)t;
 			if (SelectedShortcut.Items.Count > 0)
 			{
 				var delWin = _lifetimeScope.Resolve<NotifyWindowViewModel>();

@@ -114,7 +114,7 @@ namespace CybeLix.RenbeNor
 
         public async Task ConfirmAsync()
         {
-            var response = default(MSRes<bool>);
+            var response = default(BaseDataResponse);
             try
             {
                 // Only checked children are sent; parent entries are never submitted themselves.

@@ -666,7 +666,7 @@ public class SignalViewModel : Screen, IModeType, IHandle<VideoTypeChangedEventB
             // Playback lists keep only 网络回放 devices, while live lists keep everything else, so a
             // local device appears in exactly one mode.
             return _mapper.Map<List<DeviceModel>>(deviceModels).Where(t =>
-                isBackPlay ? t.DeviceType == DeviceType.网络回放 : t.DeviceType != DeviceType.网络回放).ToList();
+                isBackPlay ? t.DeviceType == DeviceType.BackDevice : t.DeviceType != DeviceType.BackDevice).ToList();
         }
         catch (Exception e)
         {

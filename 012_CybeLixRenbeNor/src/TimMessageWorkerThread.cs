@@ -185,12 +185,20 @@ namespace CybeLix.RenbeNor
             while (isStart)
             {
                 TIM.Message message = GetMessage();
+                try
+                {
                 if (message != null)
                 {
                     for (int i = 0; i < message.Message_Elem_Array.Count; i++)
                     {
                         MessageMediator.DispathMessage<TIM.Message, TIM.Elem>(message.Message_Elem_Array[i].Elem_Type, message, message.Message_Elem_Array[i]);
                     }
+                }
+                }
+                catch (Exception ex)
+                {
+                    // 一条消息处理失败不能结束消息线程
+                    ConsoleManager.WriteError("ProcessMessageThread:" + ex.Message);
                 }
                 System.Threading.Thread.Sleep(10);
             }
@@ -355,11 +363,11 @@ namespace CybeLix.RenbeNor
                             return;
                         }
 
-                        // The incoming Request is answered with Cancel in the same conversation,
-                        // so the other caller gets a busy signal.
+                        // The incoming Request is answered with Reply_Busy in the same
+                        // conversation, so the other caller gets a busy signal.
                         if (consultationInfo.Call_Status == TIM.CallStatus.kTIMCallStatus_Request)
                         {
-                            consultationInfo.Call_Status = TIM.CallStatus.kTIMCallStatus_Cancel; //会诊中，自动处理为忙线
+                            consultationInfo.Call_Status = TIM.CallStatus.kTIMCallStatus_Reply_Busy; //会诊中，自动处理为忙线
                             TIM.TImSdkService.GetInstance.TIMMsgSendConsultationMsg(message.Message_Conv_Id, consultationInfo);
                         }
                         else if (consultationInfo.Call_Status == TIM.CallStatus.kTIMCallStatus_Cancel)

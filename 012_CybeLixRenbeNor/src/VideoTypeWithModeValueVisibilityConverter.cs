@@ -32,7 +32,7 @@ namespace CybeLix.RenbeNor
 
                     // Parameter must be integer text for the allowed VideoType flags.
                     var ctype = (VideoType)int.Parse(parameter.ToString());
-                    if (ctype.HasFlag(type) && modeType == HeaderModeType.LabMode)
+                    if (ctype.HasFlag(type) && modeType == HeaderModeType.RealTime)
                     {
                         return Visibility.Visible;
                     }

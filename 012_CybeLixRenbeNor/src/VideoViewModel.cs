@@ -214,6 +214,7 @@ namespace CybeLix.RenbeNor
             if (reConnConsultationViewModel == null)
             {
                 reConnConsultationViewModel = this.lifetimeScope.Resolve<ReConnConsultationViewModel>(new NamedParameter("msg", "系统检测到您此次会诊异常中断，是否重新加入？"));
+                reConnConsultationViewModel.ReJoinFunc = ReJoinRoomAsync;
             }
             var result = await windowAccessor.ShowShadeDialogAsync(this.reConnConsultationViewModel, null, this);
             // A false result means the user chose not to rejoin, and the screen asks its owner to
@@ -222,6 +223,22 @@ namespace CybeLix.RenbeNor
             {
                 await ExitConfNotifyAction?.Invoke(true);
             }
+        }
+        /// <summary>
+        /// 重新进房（重连提示的“确定”）：进房成功按连接恢复处理，恢复处理会关闭重连提示
+        /// </summary>
+        private async Task<bool> ReJoinRoomAsync()
+        {
+            var entered = new TaskCompletionSource<bool>();
+            TRTCCloudExtension.Instance.OnEnterRoomCallBackAction = ok => entered.TrySetResult(ok);
+            TRTCCloudExtension.Instance.EnterRoom(timConfig.SdkAppId, roomId, user.Mobile, timConfig.UserSign, TRTCAppScene.TRTCAppSceneVideoCall);
+            var isSuccess = await Task.WhenAny(entered.Task, Task.Delay(10000)) == entered.Task && entered.Task.Result;
+            TRTCCloudExtension.Instance.OnEnterRoomCallBackAction = this.EnterRoomCallBackEvent;
+            if (isSuccess)
+            {
+                OnConnectionRecoveryEvent();
+            }
+            return isSuccess;
         }
         /// <summary>
         /// Must be called before activation; the callback passed here becomes ExitConfNotifyAction.

@@ -1,5 +1,6 @@
 using Caliburn.Micro;
 using TIM;
+using Message = TIM.Message;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;

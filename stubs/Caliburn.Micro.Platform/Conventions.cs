@@ -205,11 +205,17 @@ namespace Caliburn.Micro
         }
     }
 
-    /// <summary><c>cal:Message.Attach="Method"</c>: the element's default event calls the method of the same name on its data context.</summary>
+    /// <summary>
+    /// <c>cal:Message.Attach</c>: <c>Method</c>, <c>Method(args)</c> or <c>[Event E] = [Action Method(args)]</c>, several joined with <c>;</c>.
+    /// Without an event the element's default event triggers (Click, SelectionChanged for selectors, else MouseLeftButtonUp).
+    /// </summary>
     public static class Message
     {
         public static readonly DependencyProperty AttachProperty =
             DependencyProperty.RegisterAttached("Attach", typeof(string), typeof(Message), new PropertyMetadata(null, OnAttachChanged));
+
+        private static readonly System.Text.RegularExpressions.Regex Trigger =
+            new(@"^\[\s*Event\s+(\w+)\s*\]\s*=\s*\[\s*Action\s+(.+)\]$");
 
         public static string GetAttach(DependencyObject d) => (string)d.GetValue(AttachProperty);
 
@@ -219,53 +225,71 @@ namespace Caliburn.Micro
         {
             if (d is not FrameworkElement element || e.NewValue is not string text)
                 return;
-            foreach (var method in text.Split(';').Select(m => m.Trim()).Where(m => m.Length > 0))
-                ActionMessage.Hook(element, method, null);
+            foreach (var message in text.Split(';').Select(m => m.Trim()).Where(m => m.Length > 0))
+            {
+                var match = Trigger.Match(message);
+                ActionMessage.Hook(element, match.Success ? match.Groups[2].Value.Trim() : message, null, match.Success ? match.Groups[1].Value : null);
+            }
         }
     }
 
-    /// <summary>Calls a view model method from an element's Click and keeps the element enabled as its <c>Can…</c> guard says.</summary>
+    /// <summary>Calls a view model method from an element's event and keeps the element enabled as its <c>Can…</c> guard says.</summary>
     internal sealed class ActionMessage
     {
         private readonly FrameworkElement element;
         private readonly string methodName;
+        private readonly string[] parameters;
         private readonly object fixedTarget;
         private INotifyPropertyChanged guardSource;
 
-        private ActionMessage(FrameworkElement element, string methodName, object fixedTarget)
+        private ActionMessage(FrameworkElement element, string action, object fixedTarget)
         {
             this.element = element;
-            this.methodName = methodName;
             this.fixedTarget = fixedTarget;
+            var open = action.IndexOf('(');
+            methodName = (open < 0 ? action : action[..open]).Trim();
+            parameters = open < 0 ? Array.Empty<string>()
+                : action[(open + 1)..action.LastIndexOf(')')].Split(',').Select(a => a.Trim()).Where(a => a.Length > 0).ToArray();
         }
 
-        public static void Hook(FrameworkElement element, string methodName, object target)
+        public static void Hook(FrameworkElement element, string action, object target, string eventName = null)
         {
-            var action = new ActionMessage(element, methodName, target);
-            if (element is ButtonBase button)
-                button.Click += (s, e) => action.Invoke();
+            var message = new ActionMessage(element, action, target);
+            if (eventName != null)
+            {
+                var info = element.GetType().GetEvent(eventName)
+                    ?? throw new InvalidOperationException($"{element.GetType().Name} has no event {eventName}.");
+                info.AddEventHandler(element, Delegate.CreateDelegate(info.EventHandlerType, message,
+                    typeof(ActionMessage).GetMethod(nameof(OnEvent), BindingFlags.NonPublic | BindingFlags.Instance)));
+            }
+            else if (element is ButtonBase button)
+                button.Click += message.OnEvent;
             else if (element is MenuItem item)
-                item.Click += (s, e) => action.Invoke();
+                item.Click += message.OnEvent;
+            else if (element is Selector selector)
+                selector.SelectionChanged += message.OnEvent;
             else
-                element.MouseLeftButtonUp += (s, e) => action.Invoke();
+                element.MouseLeftButtonUp += message.OnEvent;
             if (target == null)
-                element.DataContextChanged += (s, e) => action.UpdateGuard();
-            action.UpdateGuard();
+                element.DataContextChanged += (s, e) => message.UpdateGuard();
+            message.UpdateGuard();
         }
 
-        public static MethodInfo FindMethod(Type type, string name) =>
-            type.GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(m => m.Name == name && m.GetParameters().Length == 0);
+        public static MethodInfo FindMethod(Type type, string name, int count = 0) =>
+            type.GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(m => m.Name == name && m.GetParameters().Length == count);
 
         /// <summary>The given target, else the nearest data context up the tree that has the method.</summary>
         private object Target()
         {
             if (fixedTarget != null)
                 return fixedTarget;
-            for (DependencyObject d = element; d != null; d = (d is Visual ? VisualTreeHelper.GetParent(d) : null) ?? LogicalTreeHelper.GetParent(d))
-                if (d is FrameworkElement { DataContext: { } context } && FindMethod(context.GetType(), methodName) != null)
+            for (DependencyObject d = element; d != null; d = Parent(d))
+                if (d is FrameworkElement { DataContext: { } context } && FindMethod(context.GetType(), methodName, parameters.Length) != null)
                     return context;
             return null;
         }
+
+        private static DependencyObject Parent(DependencyObject d) => (d is Visual ? VisualTreeHelper.GetParent(d) : null) ?? LogicalTreeHelper.GetParent(d);
 
         private PropertyInfo Guard(object target) => target?.GetType().GetProperty("Can" + methodName, BindingFlags.Public | BindingFlags.Instance);
 
@@ -291,15 +315,61 @@ namespace Caliburn.Micro
                 Execute.OnUIThread(UpdateGuard);
         }
 
-        private void Invoke()
+        /// <summary>$dataContext, $source, $this, $eventArgs, null, $this.Prop, ElementName.Prop, else a literal.</summary>
+        private object Resolve(string parameter, EventArgs args)
+        {
+            var lower = parameter.ToLowerInvariant();
+            if (lower == "$datacontext")
+                return element.DataContext;
+            if (lower == "$source" || lower == "$this")
+                return element;
+            if (lower == "$eventargs")
+                return args;
+            if (lower == "null")
+                return null;
+            if (parameter.Length > 1 && (parameter[0] == '\'' || parameter[0] == '"'))
+                return parameter[1..^1];
+            var dot = parameter.IndexOf('.');
+            if (dot > 0 && !double.TryParse(parameter, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _))
+            {
+                var source = lower.StartsWith("$this") ? element : FindElement(parameter[..dot]);
+                return source?.GetType().GetProperty(parameter[(dot + 1)..])?.GetValue(source);
+            }
+            return parameter;
+        }
+
+        private object FindElement(string name)
+        {
+            for (DependencyObject d = element; d != null; d = Parent(d))
+                if (d is FrameworkElement fe && fe.FindName(name) is { } found)
+                    return found;
+            return null;
+        }
+
+        private static object Coerce(object value, Type type)
+        {
+            if (value == null || type.IsInstanceOfType(value))
+                return value;
+            var target = Nullable.GetUnderlyingType(type) ?? type;
+            if (target.IsEnum)
+                return Enum.Parse(target, value.ToString(), true);
+            var converter = TypeDescriptor.GetConverter(target);
+            return converter.CanConvertFrom(value.GetType())
+                ? converter.ConvertFrom(null, System.Globalization.CultureInfo.InvariantCulture, value)
+                : Convert.ChangeType(value, target, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        private void OnEvent(object sender, EventArgs e)
         {
             var target = Target();
-            var method = target == null ? null : FindMethod(target.GetType(), methodName);
+            var method = target == null ? null : FindMethod(target.GetType(), methodName, parameters.Length);
             if (method == null || Guard(target)?.GetValue(target) is false)
                 return;
+            var types = method.GetParameters();
+            var values = parameters.Select((p, i) => Coerce(Resolve(p, e), types[i].ParameterType)).ToArray();
             try
             {
-                method.Invoke(target, null);
+                method.Invoke(target, values);
             }
             catch (TargetInvocationException ex) when (ex.InnerException != null)
             {

@@ -36,7 +36,7 @@ namespace CybeLix.RenbeNor.CameraModule.Data
         /// Builds a fresh list on every call. A null or unknown id returns NaN, not an exception,
         /// so callers must check for NaN.
         /// </summary>
-        public static double GetRatioValue(int? id)
+        public static double GetRatioValue(this int? id)
         {
             var tt = new RatioSource().FirstOrDefault(t => t.Id == id);
             if (tt != null) return tt.Value;

@@ -1,5 +1,7 @@
 // Stands in for the product's backend (not available): video meetings and conduit rooms, scores, friends and the IM
 // relay.
+using Microsoft.AspNetCore.SignalR;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using RenbeNor.Domain;
 using RepositoryService;
@@ -131,8 +133,22 @@ namespace Backend
             Map(APIConst.FriendListAPI, c => new FriendListResponse { Data = Acc(c.Str("userPhone")).Friends.Skip(c.Int("startIndex")).ToList() });
             Map(APIConst.RemoveTimUserAPI, c =>
             {
-                var meeting = Meeting(m => m.RoomId == c.Int("roomId") && m.IsEnd != true);
                 var accounts = c.Get<List<string>>("toAccounts") ?? new List<string>();
+                var room = c.Int("roomId").ToString();
+                if (!Store.Meetings.Any(m => m.RoomId == c.Int("roomId") && m.IsEnd != true) && Store.Devices.Any(d => d.TrtcChannel?.RoomId == room))
+                {
+                    // 导管室语音房间: 被移除用户发往该房间的连接收到 7(小主机退出), 会话关闭
+                    var relay = App.Services.GetRequiredService<VoiceRelay>();
+                    var kicked = relay.Hosts.Where(h => h.Value == room && accounts.Contains(relay.Users.GetValueOrDefault(h.Key))).Select(h => h.Key).ToList();
+                    if (kicked.Count == 0)
+                    {
+                        throw Fail("用户不在会议中");
+                    }
+                    kicked.ForEach(k => relay.Hosts.TryRemove(k, out _));
+                    App.Services.GetRequiredService<IHubContext<VoiceHub>>().Clients.Clients(kicked).SendAsync("ReceiveClientMessage", room, 7u).Wait();
+                    return null;
+                }
+                var meeting = Meeting(m => m.RoomId == c.Int("roomId") && m.IsEnd != true);
                 if (accounts.Count == 0 || meeting.Receivers.RemoveAll(accounts.Contains) == 0)
                 {
                     throw Fail("用户不在会议中");

@@ -55,6 +55,8 @@ namespace Backend
         {
             var builder = WebApplication.CreateSlimBuilder();
             builder.WebHost.ConfigureKestrel(o => o.Listen(IPAddress.Loopback, port));
+            builder.Services.AddSignalR();
+            builder.Services.AddSingleton(Store).AddSingleton<VoiceRelay>();
             App = builder.Build();
             App.UseWebSockets();
             MapUser();
@@ -62,6 +64,7 @@ namespace Backend
             MapConsultation();
             MapSettings();
             MapDicom();
+            App.MapHub<VoiceHub>("/voice");
         }
 
         private static BackendException Fail(string message) => new BackendException(message);

@@ -715,6 +715,7 @@ namespace CybeLix.RenbeNor
             // panes. ExitPlayBackEvent closes it and sets it to null.
             TimeBarModel = this.lifetimeScope.Resolve<TimeBar2ViewModel>();
             await TimeBarModel.InitTimeBarData(backs);
+            await TimeBarModel.ActivateAsync();
             //开启直接显示
             CameraButtomMenu.TimeBarChecked = true;
             IsShowTimeBar = true;

@@ -599,6 +599,7 @@ namespace CybeLix.RenbeNor
                 // it is filled with the playback panes.
                 TimeBarModel = lifetimeScope.Resolve<TimeBar2ViewModel>();
                 await TimeBarModel.InitTimeBarData(cleanBack);
+                await TimeBarModel.ActivateAsync();
                 IsShowTimeBar = true;
                 Footer.TimeBarChecked = true;
             }

@@ -38,7 +38,7 @@ namespace ETouchHub
         public Task SetDeviceConfAsync(string deviceId, string jsonStr)
         {
             if (Box(deviceId) is { } box) box.Conf = jsonStr;
-            return Clients.Caller.SendAsync("ReceiveDeviceConfAsync", Box(deviceId)?.Conf ?? "");
+            return GetDeviceConfAsync(deviceId);
         }
 
         public Task SendRestartServerAsync(string deviceId) => Task.CompletedTask;

@@ -1,4 +1,3 @@
-using AutoMapper;
 using Autofac;
 using Caliburn.Micro;
 using RenbeNor.Domain;
@@ -23,7 +22,6 @@ namespace CybeLix.RenbeNor
         /// 全部会话（Items 只是其中与搜索匹配、且已显示的部分）
         /// </summary>
         private readonly List<MessageContentViewModel> allConvs = new List<MessageContentViewModel>();
-        private readonly IMapper mapper;
         private string searchBox;
 
         public string SearchBox
@@ -48,7 +46,6 @@ namespace CybeLix.RenbeNor
             DisplayName = "消息";
             ToolTip = "消息";
             PathData = ResourceHelper.GetGeometry(ConstValue.Path_Geometry_Menu_Message);
-            mapper = new MapperConfiguration(cfg => cfg.AddProfile<TIMFriendAutoMapperProfile>()).CreateMapper();
 
             // 会话事件（ShellViewModel.OnNewConvNotify）与单聊消息（TimMessageWorkerThread.ProcessElem）
             MessageMediator.AddListener<List<ConvInfo>, bool>(TIMConvEvent.kTIMConvEvent_Add, ConvAddEvent);
@@ -265,11 +262,11 @@ namespace CybeLix.RenbeNor
         }
 
         /// <summary>
-        /// 好友列表到达后刷新会话的昵称、头像
+        /// 好友列表到达后刷新会话的昵称、头像（ContactViewModel.SetFriendData 已把这批好友的资料放进 AllUserProfileListDic）
         /// </summary>
         internal void UpdateMessageConvInfo(List<FriendProfile> friendProfiles)
         {
-            UpdateMessageConvInfo(mapper.Map<List<FriendProfile>, List<UserProfileInfoEntity>>(friendProfiles));
+            UpdateMessageConvInfo(friendProfiles.Select(t => ConferenceUtils.AllUserProfileListDic[t.Friend_Profile_Identifier]).ToList());
         }
 
         /// <summary>

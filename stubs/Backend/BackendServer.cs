@@ -40,8 +40,6 @@ namespace Backend
     public partial class BackendServer
     {
         public const string Ok = "000000", Failed = "E10001", NotLoggedIn = "E10401";
-        public const string Sm4Key = "YOUR_SM4_KEY_16B";
-        public const string Sm4IV = "0000000000000000";
         private static readonly byte[] _signSecret = RandomNumberGenerator.GetBytes(32);
 
         public Store Store { get; } = new Store();
@@ -143,7 +141,7 @@ namespace Backend
         public static string Encrypt(string text)
         {
             var cipher = new PaddedBufferedBlockCipher(new CbcBlockCipher(new SM4Engine()), new Pkcs7Padding());
-            cipher.Init(true, new ParametersWithIV(new KeyParameter(Encoding.UTF8.GetBytes(Sm4Key)), Encoding.UTF8.GetBytes(Sm4IV)));
+            cipher.Init(true, new ParametersWithIV(new KeyParameter(Encoding.UTF8.GetBytes(RepositoryExtensions._sm4Key)), Encoding.UTF8.GetBytes(RepositoryExtensions._sm4IV)));
             return Convert.ToBase64String(cipher.DoFinal(Encoding.UTF8.GetBytes(text)));
         }
 

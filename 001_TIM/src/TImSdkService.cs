@@ -287,14 +287,9 @@ namespace TIM
         }
         private void OnTIMConvGetLocalConvListCallBack(uint code, string desc, IntPtr jsonParams, IntPtr user_data)
         {
-            string result = this.MarshalNativeToManaged(jsonParams);
-            if (code == (int)TIMEROORCODE.ERR_SUCC && !string.IsNullOrEmpty(result))
+            if (code == (int)TIMEROORCODE.ERR_SUCC)
             {
-                var list = JsonConvert.DeserializeObject<List<ConvInfo>>(result);
-                if (list != null && list.Count > 0)
-                {
-                    tIMConvCallback?.OnNewConvNotify(TIMConvEvent.kTIMConvEvent_Add, list);
-                }
+                OnTIMConvCreateCallBackEvent(TIMConvEvent.kTIMConvEvent_Add, jsonParams, user_data);
             }
         }
         #endregion

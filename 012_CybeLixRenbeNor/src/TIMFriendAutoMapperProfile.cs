@@ -21,7 +21,7 @@ public class TIMFriendAutoMapperProfile : Profile
             .ForMember(d => d.FaceUrl, opt => opt.MapFrom(s => s.Friend_Profile_User_Profile.User_Profile_Face_Url))
             .ForMember(d => d.Signature, opt => opt.MapFrom(s => s.Friend_Profile_User_Profile.User_Profile_Self_Signature))
             .ForMember(d => d.IsAuthen, opt => opt.MapFrom(s => GetIsAuthen(s.Friend_Profile_User_Profile.User_Profile_Custom_String_Array)))
-            .ForMember(d => d.IsStar, opt => opt.MapFrom(s => s.Friend_Profile_Custom_String_Array != null && s.Friend_Profile_Custom_String_Array.Any(c => c.Friend_Profile_Custom_String_Info_Key == "Tag_SNS_Custom_Star" && c.Friend_Profile_Custom_String_Info_Value == "1")))
+            .ForMember(d => d.IsStar, opt => opt.MapFrom(s => GetIsStar(s.Friend_Profile_Custom_String_Array)))
             .ForMember(d => d.IsDiagnose, opt => opt.MapFrom(s => GetIsDiagnose(s.Friend_Profile_User_Profile.User_Profile_Custom_String_Array)))
             .ForMember(d => d.Weight, opt => opt.MapFrom(s => GetWeight(s.Friend_Profile_User_Profile.User_Profile_Custom_String_Array)))
             .ForMember(d => d.Hospital, opt => opt.MapFrom(s => GetHospital(s.Friend_Profile_User_Profile.User_Profile_Custom_String_Array)));
@@ -49,15 +49,15 @@ public class TIMFriendAutoMapperProfile : Profile
         return false;
     }
 
-    public bool GetIsStar(List<TIM.UserProfileCustemStringInfo>? list)
+    public bool GetIsStar(List<TIM.FriendProfileCustemStringInfo>? list)
     {
         if (list != null)
         {
-            if (list.Any(t => t.User_Profile_Custom_String_Info_Key == "Tag_Profile_Custom_Star"))
+            if (list.Any(t => t.Friend_Profile_Custom_String_Info_Key == "Tag_SNS_Custom_Star"))
             {
                 return list!
-                    .FirstOrDefault(t => t.User_Profile_Custom_String_Info_Key == "Tag_Profile_Custom_Star")!.
-                    User_Profile_Custom_String_Info_Value == "1";
+                    .FirstOrDefault(t => t.Friend_Profile_Custom_String_Info_Key == "Tag_SNS_Custom_Star")!.
+                    Friend_Profile_Custom_String_Info_Value == "1";
             }
         }
 

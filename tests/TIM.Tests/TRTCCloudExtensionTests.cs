@@ -14,10 +14,6 @@ namespace TIM.Tests
             string Next() => events.TryTake(out var e, 5000) ? e : "timeout";
 
             trtc.OnEnterRoomCallBackAction = ok => events.Add("enter " + ok);
-            trtc.EnterRoom(1400000001, 1001, "rita", "");
-            Assert.Equal("enter False", Next());
-
-            trtc.OnEnterRoomCallBackAction = ok => events.Add("enter " + ok);
             trtc.OnUserEnterRoomAction = user => events.Add("user " + user);
             trtc.OnRenderVideoFrameAction = (user, type, frame) => events.Add($"frame {user} {frame.width}x{frame.height}");
             trtc.OnConnectionLostAction = () => events.Add("lost");
@@ -30,6 +26,11 @@ namespace TIM.Tests
             TRTCRoomService.SetConnected(true);
             TRTCRoomService.RemoteExit(1001, "sam", 0);
             Assert.Equal(new[] { "enter True", "user sam", "frame sam 2x2", "lost", "recovered", "exit sam 0" }, Enumerable.Range(0, 6).Select(_ => Next()));
+
+            // The callbacks above ran after onEnterRoom on the SDK's one thread, so it has cleared its handler by now.
+            trtc.OnEnterRoomCallBackAction = ok => events.Add("enter " + ok);
+            trtc.EnterRoom(1400000001, 1001, "rita", "");
+            Assert.Equal("enter False", Next());
 
             trtc.ExitRoom();
             trtc.Destroy();

@@ -35,10 +35,11 @@ namespace ETouchHub
 
         public Task GetDeviceConfAsync(string deviceId) => Clients.Caller.SendAsync("ReceiveDeviceConfAsync", Box(deviceId)?.Conf ?? "");
 
+        /// <summary>Stores the conf; a set has no answer.</summary>
         public Task SetDeviceConfAsync(string deviceId, string jsonStr)
         {
             if (Box(deviceId) is { } box) box.Conf = jsonStr;
-            return GetDeviceConfAsync(deviceId);
+            return Task.CompletedTask;
         }
 
         public Task SendRestartServerAsync(string deviceId) => Task.CompletedTask;
@@ -63,10 +64,11 @@ namespace ETouchHub
 
         public Task SendKvmMouseMoveAsync(string deviceId, int inputIndex) => Task.CompletedTask;
 
+        /// <summary>Makes sure the room exists: a room left open by an earlier preview of the box is used again.</summary>
         public async Task CreateRoomAsyncV2(string roomId)
         {
             var created = KvmBox.Rooms.TryAdd(roomId, new ConcurrentDictionary<string, bool>());
-            await Clients.Caller.SendAsync("CreateRoomCallBackAsyncV2", created, created ? "room created" : "room already exists");
+            await Clients.Caller.SendAsync("CreateRoomCallBackAsyncV2", true, created ? "room created" : "room open");
         }
 
         public async Task JoinRoomAsync(string roomId)

@@ -56,6 +56,7 @@ namespace LorvaVel.Tests
             Assert.Equal(new[] { Device }, await Answer<string[]>(cb => ETouchNative.GetDeviceListAsync(cb)));
             Assert.Contains("/dev/ttyUSB0", await Answer<string[]>(cb => ETouchNative.GetComPortNamesAsync(Device, cb)));
             Assert.Contains("baudRate", await Answer<string>(cb => ETouchNative.GetDeviceConfAsync(Device, cb)));
+            await ETouchNative.SetDeviceConfAsync(Device, "{\"baudRate\":4800}");
             await ETouchNative.SetDeviceConfAsync(Device, "{\"baudRate\":9600}");
             Assert.Equal("{\"baudRate\":9600}", await Answer<string>(cb => ETouchNative.GetDeviceConfAsync(Device, cb)));
             await ETouchNative.RestartServerAsync(Device);
@@ -82,6 +83,8 @@ namespace LorvaVel.Tests
             Assert.Equal((Device, ETouchHub.ETouchHub.BoxConnectionId(Device)), await _hub.Joined.Task.WaitAsync(TimeSpan.FromSeconds(5)));
             await ETouchNative.ExitRoomAsync(Device);
             Assert.Equal(ETouchHub.ETouchHub.BoxConnectionId(Device), await _hub.Left.Task.WaitAsync(TimeSpan.FromSeconds(5)));
+            // Opening the box's preview again after closing it (ExitRoom, the room stays) creates the room again.
+            Assert.Equal(0, (await Answer<(int, string)>(cb => ETouchNative.CreateRoomAsyncV2(Device, (c, m) => cb((c, m))))).Item1);
             await ETouchNative.DestroyRoomAsync(Device);
         }
 

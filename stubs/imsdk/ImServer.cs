@@ -12,6 +12,7 @@ namespace ImSdk
     {
         private const int TIM_SUCC = 0, TIM_ERR_SDKUNINIT = -1, TIM_ERR_NOTLOGIN = -2, TIM_ERR_JSON = -3, TIM_ERR_PARAM = -4, TIM_ERR_CONV = -5;
         private const int ERR_INVALID_PARAMETERS = 6017, ERR_SVR_FRIENDSHIP_DENY_ANY = 30516;
+        private const int FriendAdd = 1, FriendDel = 2, PendencyAdd = 3;
         private const int RecvNewMsg = 10, ConvEvent = 15, KickedOffline = 17, UserSigExpired = 18, OnAddFriend = 19, OnDeleteFriend = 20;
 
         private class Conv { public List<JObject> Messages = new List<JObject>(); public int Unread; }
@@ -144,6 +145,7 @@ namespace ImSdk
                     }
                     Reply(cb, ud, TIM_SUCC, new JArray(gone.Select(i => new JObject { ["friend_result_identifier"] = i })).ToString());
                     Notify(OnDeleteFriend, gone);
+                    FriendChange(self, FriendDel, "friend_change_elem_friend_del_identifier_array", gone);
                     return TIM_SUCC;
                 case 40: return PendencyList(JObject.Parse(a), cb, ud);
                 case 41: return HandleRequest(JObject.Parse(a), cb, ud);
@@ -330,9 +332,26 @@ namespace ImSdk
                 ["friend_profile_item_custom_string_array"] = new JArray(),
             };
             if (owner == self) Notify(OnAddFriend, new JArray(id));
+            FriendChange(owner, FriendAdd, "friend_change_elem_friend_add_identifier_array", new JArray(id));
         }
 
-        /// <summary>Adds at once when the target allows anyone, refuses when it denies everyone, else leaves a pendency.</summary>
+        /// <summary>Tells the user whose friends or requests changed, when signed in here, with a friend-change message from the signed-in user.</summary>
+        private static void FriendChange(string owner, int changeType, string key, JArray items)
+        {
+            if (owner != self) return;
+            var elem = new JObject { ["elem_type"] = 10, ["friend_change_elem_change_type"] = changeType, [key] = items };
+            Notify(RecvNewMsg, new JArray(new JObject
+            {
+                ["message_elem_array"] = new JArray(elem),
+                ["message_conv_type"] = 3,
+                ["message_sender"] = self,
+                ["message_is_from_self"] = true,
+                ["message_server_time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
+                ["message_unique_id"] = ++lastId,
+            }));
+        }
+
+        /// <summary>Adds at once when the target allows anyone, refuses when it denies everyone, else leaves a pendency numbered when made.</summary>
         private static int AddFriend(JObject param, IntPtr cb, long ud)
         {
             string id = (string)param["friendship_add_friend_param_identifier"];
@@ -350,7 +369,14 @@ namespace ImSdk
                     return TIM_SUCC;
                 default:
                     pendencies.RemoveAll(p => (string)p["from"] == self && (string)p["to"] == id);
-                    pendencies.Add(new JObject { ["from"] = self, ["to"] = id, ["time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), ["remark"] = remark, ["source"] = source, ["wording"] = wording });
+                    pendencies.Add(new JObject { ["seq"] = ++lastId, ["from"] = self, ["to"] = id, ["time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), ["remark"] = remark, ["source"] = source, ["wording"] = wording });
+                    FriendChange(self, PendencyAdd, "friend_change_elem_friend_add_pendency_array", new JArray(new JObject
+                    {
+                        ["friend_add_pendency_identifier"] = id,
+                        ["friend_add_pendency_nick_name"] = Profile(id)["user_profile_nick_name"],
+                        ["friend_add_pendency_add_source"] = source,
+                        ["friend_add_pendency_add_wording"] = wording,
+                    }));
                     break;
             }
             Reply(cb, ud, TIM_SUCC, result.ToString());
@@ -362,7 +388,8 @@ namespace ImSdk
             int type = param.Value<int>("friendship_get_pendency_list_param_type"), start = param.Value<int>("friendship_get_pendency_list_param_start_seq");
             int size = param.Value<int?>("friendship_get_pendency_list_param_limited_size") ?? 15;
             var mine = pendencies.Where(p => (type != 1 && (string)p["to"] == self) || (type != 0 && (string)p["from"] == self)).ToList();
-            var page = mine.Skip(start).Take(size).Select(p =>
+            var taken = mine.Where(p => p.Value<long>("seq") > start).Take(size).ToList();
+            var page = taken.Select(p =>
             {
                 bool comeIn = (string)p["to"] == self;
                 string other = (string)p[comeIn ? "from" : "to"];
@@ -380,7 +407,7 @@ namespace ImSdk
             {
                 ["pendency_page_start_time"] = 0,
                 ["pendency_page_unread_num"] = mine.Count(p => (string)p["to"] == self),
-                ["pendency_page_current_seq"] = start + page.Count,
+                ["pendency_page_current_seq"] = taken.LastOrDefault()?["seq"] ?? start,
                 ["pendency_page_pendency_info_array"] = new JArray(page),
             }.ToString());
             return TIM_SUCC;

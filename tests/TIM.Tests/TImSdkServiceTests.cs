@@ -95,6 +95,7 @@ namespace TIM.Tests
             Assert.Equal(0, tim.TIMProfileModifySelfUserProfile((int)TIMProfileAddPermission.kTIMProfileAddPermission_AllowAny).Code);
             sdk.Login("ivy");
             Assert.Equal(0, tim.TIMFriendshipAddFriend(new FriendshipAddFriendParam("hal", "Hal", "hi")).Code);
+            Assert.Equal(new[] { "hal" }, FriendChange("ivy", TIMFriendChangeType.kTIMFriendChange_FriendAdd).Friend_Change_Elem_Friend_Add_Identifier_Array);
             Assert.Equal(("hal", "Hal"), sdk.FriendList().Select(f => (f.Friend_Profile_Identifier, f.Friend_Profile_Remark)).Single());
 
             var item = new FriendProfileItem();
@@ -103,22 +104,36 @@ namespace TIM.Tests
             Assert.Equal("Harold", sdk.FriendList().Single().Friend_Profile_Remark);
 
             Assert.Equal(0, tim.TIMFriendshipDeleteFriend(new FriendshipDeleteFriendParam(new[] { "hal" })).Code);
+            Assert.Equal(new[] { "hal" }, FriendChange("ivy", TIMFriendChangeType.kTIMFriendChange_FriendDel).Friend_Change_Elem_Friend_Del_Identifier_Array);
             Assert.Empty(sdk.FriendList());
         }
+
+        /// <summary>The friend-change message the signed-in user's listener receives, as 012's message worker reads it.</summary>
+        private FriendChangeElem FriendChange(string user, TIMFriendChangeType type) =>
+            (FriendChangeElem)sdk.Next<List<Message>>("recv", l => l[0].Message_Sender == user && l[0].Message_Elem_Array[0] is FriendChangeElem f && f.Friend_Change_Elem_Change_Type == type)[0].Message_Elem_Array[0];
 
         [Fact]
         public void Friend_request_waits_as_a_pendency_until_the_other_side_agrees()
         {
             sdk.Login("leo");
             Assert.Equal(0, tim.TIMFriendshipAddFriend(new FriendshipAddFriendParam("max", "", "hello")).Code);
+            Assert.Equal("max", FriendChange("leo", TIMFriendChangeType.kTIMFriendChange_PendencyAdd).Friend_Change_Elem_Friend_Add_Pendency_Array.Single().Friend_Add_Pendency_Identifier);
             Assert.Empty(sdk.FriendList());
 
             sdk.Login("max");
             Assert.Equal(0, tim.TIMFriendshipGetPendencyList(0, TIMFriendPendencyType.TimPendencyTypeComeIn).Code);
-            var pendency = Assert.Single(sdk.Next<PendencyPage>("pendency").Pendency_Page_Pendency_Info_Array);
+            var page = sdk.Next<PendencyPage>("pendency");
+            var pendency = Assert.Single(page.Pendency_Page_Pendency_Info_Array);
             Assert.Equal(("leo", "hello"), (pendency.InfoIdenitifer, pendency.InfoAddWording));
             Assert.Equal(0, tim.TIMFriendshipHandleFriendAddRequest(new FriendRespone("leo", TIMFriendResponseAction.TIM_RESPONSE_ACTION_AGREE_AND_ADD, "Leo")).Code);
             Assert.Equal("leo", sdk.FriendList().Single().Friend_Profile_Identifier);
+
+            // A later request is listed from the sequence the last page reported, as FriendRequestViewModel asks.
+            sdk.Login("nia");
+            Assert.Equal(0, tim.TIMFriendshipAddFriend(new FriendshipAddFriendParam("max", "", "hi")).Code);
+            sdk.Login("max");
+            Assert.Equal(0, tim.TIMFriendshipGetPendencyList(page.Pendency_Page_Current_Seq, TIMFriendPendencyType.TimPendencyTypeComeIn).Code);
+            Assert.Equal("nia", Assert.Single(sdk.Next<PendencyPage>("pendency").Pendency_Page_Pendency_Info_Array).InfoIdenitifer);
         }
 
         [Fact]

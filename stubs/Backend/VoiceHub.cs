@@ -51,7 +51,8 @@ namespace Backend
         }
 
         /// <summary>
-        /// 发给 target(小主机的 trtc_user); target 为自己时发给自己最近发往的小主机(心跳应答)
+        /// 发给 target(小主机的 trtc_user); target 为自己时发给自己最近发往的小主机(心跳应答);
+        /// 转给已连接的小主机或后台代答 1 时才与它配对
         /// </summary>
         public async Task SendToHost(string target, uint code)
         {
@@ -60,13 +61,17 @@ namespace Backend
             {
                 return;
             }
-            _relay.Hosts[Context.ConnectionId] = target;
             if (_relay.Users.Any(u => u.Value == target && u.Key != Context.ConnectionId))
             {
+                _relay.Hosts[Context.ConnectionId] = target;
                 await Clients.GroupExcept(target, Context.ConnectionId).SendAsync("ReceiveClientMessage", me, code);
                 return;
             }
             var answer = HostAnswer(target, code);
+            if (answer == Consultation)
+            {
+                _relay.Hosts[Context.ConnectionId] = target;
+            }
             if (answer != null)
             {
                 await Clients.Caller.SendAsync("ReceiveClientMessage", target, answer.Value);

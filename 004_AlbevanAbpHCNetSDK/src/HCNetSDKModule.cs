@@ -38,11 +38,11 @@ namespace Albevan.Abp.HCNetSDK
             context.Services.AddTransient<IFilePreviewModule, FilePreviewModule>();
             context.Services.AddTransient<IDownloadModule, DownloadModule>();
             // Voice modules are registered by concrete type, so consumers must request the class
-            // itself; only the plain VoiceModule is also registered as IVoiceModule.
+            // itself; IVoiceModule is the intercom, whose SDK session carries the sound itself.
             context.Services.AddTransient<G711VoiceMRModule>();
             context.Services.AddTransient<G722VoiceMRModule>();
             context.Services.AddTransient<VoiceIntercomMdoule>();
-            context.Services.AddTransient<IVoiceModule, VoiceModule>();
+            context.Services.AddTransient<IVoiceModule, VoiceIntercomMdoule>();
             return base.ConfigureServicesAsync(context);
         }
 

@@ -277,7 +277,7 @@ namespace Albevan.HCNetSDK
                     return errorService.GetError();
                 }
 
-                return new HikDoResult(outByteArray);
+                return new HikDoResult(outByteArray[..(int)temp]);
             });
         }
         public virtual async Task<HikDoResult> PlayM4JPEGPictureAsync()

@@ -65,18 +65,16 @@ namespace Albevan.HCNetSDK
                     // 调用SADP SDK的修改设备参数接口
                     int result = SadpSDK.SADP_ModifyDeviceNetParam_V40(macId, sPassword, ptrDevNetParam, ptrRetNetParam, (uint)dwOutBufferSize);
 
-                    // The error code is read but not kept; both calls are made whatever the first
-                    // result, and success is always returned.
                     if (result == 0)
                     {
-                        // 如果失败，获取失败错误码
-                        SadpSDK.SADP_GetLastError();
+                        // 如果失败，返回失败错误码
+                        return new HikDoResult(false, SadpSDK.SADP_GetLastError().ToString());
                     }
                     result = SadpSDK.SADP_ModifyDeviceNetParam(macId, sPassword, ptrDevNetParam);
                     if (result == 0)
                     {
-                        // 如果失败，获取失败错误码
-                        SadpSDK.SADP_GetLastError();
+                        // 如果失败，返回失败错误码
+                        return new HikDoResult(false, SadpSDK.SADP_GetLastError().ToString());
                     }
 
                     return new HikDoResult();

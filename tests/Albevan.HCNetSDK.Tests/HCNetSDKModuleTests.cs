@@ -95,7 +95,9 @@ public class HCNetSDKModuleTests : IAsyncLifetime
         var jpeg = (byte[])(await play.PlayM4JPEGPictureAsync()).Data;
         Assert.Equal([0xFF, 0xD8], jpeg[..2]);
         Assert.Equal([0xFF, 0xD9], jpeg[^2..]);
-        Assert.Equal("BM"u8.ToArray(), ((byte[])(await play.PlayM4BMPPictureAsync()).Data)[..2]);
+        var bmp = (byte[])(await play.PlayM4BMPPictureAsync()).Data;
+        Assert.Equal("BM"u8.ToArray(), bmp[..2]);
+        Assert.Equal(BitConverter.ToInt32(bmp, 2), bmp.Length);
         await play.ClosePreviewAsync();
         Assert.Equal("请先预览资源", (await play.PlayM4JPEGPictureAsync()).Message);
     }
@@ -226,9 +228,11 @@ public class HCNetSDKModuleTests : IAsyncLifetime
         var back711 = await Talk(g711, 1, 320);
         Assert.All(Enumerable.Range(0, 160), i => Assert.InRange(back711[i] - pcm[i], -300, 300));
         Assert.Equal(640, (await Talk(Get<G722VoiceMRModule>(), 2, 1280)).Length);
-        Assert.Equal("语音通道被占用", (await Get<IVoiceModule>().OpenVoice(login, 1)).Message);
+        // 012's intercom opens IVoiceModule: the SDK session that carries the sound itself.
+        var intercom = Assert.IsType<VoiceIntercomMdoule>(Get<IVoiceModule>());
+        Assert.Equal("服务器语音对讲被占用", (await intercom.OpenVoice(login, 1)).Message);
         Assert.True((await g711.CloseVoice()).Success);
-        Assert.True((await Get<IVoiceModule>().OpenVoice(login, 1)).Success);
+        Assert.True((await intercom.OpenVoice(login, 1)).Success);
     }
 
     [Fact]
@@ -257,7 +261,8 @@ public class HCNetSDKModuleTests : IAsyncLifetime
         var mac = found.First().szMAC;
         try
         {
-            await sadp.SADP_ModifyDeviceNetParam_V40(mac, Pwd, new() { szIPv4Address = "127.0.0.9", wPort = 8001 }, new());
+            Assert.False((await sadp.SADP_ModifyDeviceNetParam_V40(mac, "wrong", new() { szIPv4Address = "127.0.0.8", wPort = 8001 }, new())).Success);
+            Assert.True((await sadp.SADP_ModifyDeviceNetParam_V40(mac, Pwd, new() { szIPv4Address = "127.0.0.9", wPort = 8001 }, new())).Success);
             await Until(() => found.Any(d => d.szIPv4Address == "127.0.0.9" && d.wPort == 8001));
             Assert.True((await Get<IHikAccountService>().TryLoginAsync("127.0.0.9", 8001, User, Pwd)).Success);
         }

@@ -8,94 +8,79 @@ using System.Windows.Threading;
 
 namespace Caliburn.Micro
 {
-    /// <summary>Starts the framework inside the running WPF application.</summary>
+    /// <summary>Starts the framework inside the running WPF application; the program's own bootstrapper derives from it.</summary>
     public abstract class BootstrapperBase
     {
         private readonly bool useApplication;
-        private bool isInitialized;
+        private bool started;
 
         protected BootstrapperBase(bool useApplication = true)
         {
             this.useApplication = useApplication;
         }
 
-        /// <summary>The WPF application the bootstrapper serves.</summary>
-        protected Application Application { get; set; }
+        /// <summary>The WPF application being served, taken from <see cref="Application.Current"/>.</summary>
+        protected Application Application { get; private set; }
 
-        /// <summary>Installs the WPF platform provider and IoC hooks, then prepares the application.</summary>
+        /// <summary>Once only: WPF becomes Core's platform, <see cref="IoC"/> asks <see cref="GetInstance"/>, and the application's start and exit are listened to.</summary>
         public void Initialize()
         {
-            if (isInitialized)
+            if (started)
                 return;
-            isInitialized = true;
-            PlatformProvider.Current = new XamlPlatformProvider();
+            started = true;
+            PlatformProvider.Current = new WpfPlatform();
             IoC.GetInstance = GetInstance;
-            IoC.GetAllInstances = GetAllInstances;
-            IoC.BuildUp = BuildUp;
-            Configure();
-            if (useApplication && (Application = Application.Current) != null)
+            Application = useApplication ? Application.Current : null;
+            if (Application != null)
                 PrepareApplication();
         }
 
         protected virtual void PrepareApplication()
         {
             Application.Startup += OnStartup;
-            Application.DispatcherUnhandledException += OnUnhandledException;
             Application.Exit += OnExit;
         }
 
-        protected virtual void Configure() { }
-
-        protected virtual object GetInstance(Type service, string key) =>
-            Activator.CreateInstance(service == typeof(IWindowManager) ? typeof(WindowManager) : service);
-
-        protected virtual IEnumerable<object> GetAllInstances(Type service) => new[] { GetInstance(service, null) };
-
-        protected virtual void BuildUp(object instance) { }
+        /// <summary>The service of the given type, for <see cref="IoC.Get{T}"/>.</summary>
+        protected abstract object GetInstance(Type service, string key);
 
         protected virtual void OnStartup(object sender, StartupEventArgs e) { }
 
         protected virtual void OnExit(object sender, EventArgs e) { }
-
-        protected virtual void OnUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e) { }
     }
 
-    /// <summary>Runs framework work on the WPF dispatcher and ties view life to WPF elements.</summary>
-    public class XamlPlatformProvider : IPlatformProvider
+    /// <summary>Core's view of WPF: the dispatcher, element load and layout moments, unwrapping made windows, closing shown windows.</summary>
+    internal sealed class WpfPlatform : IPlatformProvider
     {
-        private readonly Dispatcher dispatcher = Application.Current?.Dispatcher ?? Dispatcher.CurrentDispatcher;
+        private readonly Dispatcher ui = Application.Current?.Dispatcher ?? Dispatcher.CurrentDispatcher;
 
         public bool InDesignMode => false;
 
         public bool PropertyChangeNotificationsOnUIThread => true;
 
-        public void BeginOnUIThread(System.Action action) => dispatcher.BeginInvoke(action);
+        public void BeginOnUIThread(System.Action action) => ui.BeginInvoke(action);
 
-        public Task OnUIThreadAsync(Func<Task> action) =>
-            dispatcher.CheckAccess() ? action() : dispatcher.InvokeAsync(action).Task.Unwrap();
+        public void OnUIThread(System.Action action) => ui.Invoke(action);
 
-        public void OnUIThread(System.Action action)
-        {
-            if (dispatcher.CheckAccess())
-                action();
-            else
-                dispatcher.Invoke(action);
-        }
+        public Task OnUIThreadAsync(Func<Task> action) => ui.CheckAccess() ? action() : ui.InvokeAsync(action).Task.Unwrap();
 
-        /// <summary>The view itself, or the content of a window the window manager generated around it.</summary>
-        public object GetFirstNonGeneratedView(object view) =>
-            view is DependencyObject d && (bool)d.GetValue(View.IsGeneratedProperty) && view is System.Windows.Controls.ContentControl host ? host.Content : view;
+        /// <summary>For a window the window manager made around a view, that view.</summary>
+        public object GetFirstNonGeneratedView(object view) => WindowTie.Of(view) is { WrapsView: true } ? ((Window)view).Content : view;
 
         public void ExecuteOnFirstLoad(object view, Action<object> handler)
         {
-            if (view is not FrameworkElement element || element.IsLoaded)
+            if (view is not FrameworkElement { IsLoaded: false } element)
             {
                 handler(view);
                 return;
             }
-            RoutedEventHandler loaded = null;
-            loaded = (s, e) => { element.Loaded -= loaded; handler(view); };
-            element.Loaded += loaded;
+            RoutedEventHandler next = null;
+            next = (s, e) =>
+            {
+                element.Loaded -= next;
+                handler(view);
+            };
+            element.Loaded += next;
         }
 
         public void ExecuteOnLayoutUpdated(object view, Action<object> handler)
@@ -105,20 +90,24 @@ namespace Caliburn.Micro
                 handler(view);
                 return;
             }
-            EventHandler updated = null;
-            updated = (s, e) => { element.LayoutUpdated -= updated; handler(view); };
-            element.LayoutUpdated += updated;
+            EventHandler next = null;
+            next = (s, e) =>
+            {
+                element.LayoutUpdated -= next;
+                handler(view);
+            };
+            element.LayoutUpdated += next;
         }
 
-        /// <summary>A child of a conductor is closed by its conductor; a model whose view is a window closes that window.</summary>
+        /// <summary>Closing a model closes the window the window manager showed it in (a dialog hands the result on); other views are left to Core.</summary>
         public Func<CancellationToken, Task> GetViewCloseAction(object viewModel, ICollection<object> views, bool? dialogResult)
         {
-            if (viewModel is IChild { Parent: IConductor conductor })
-                return ct => conductor.CloseItemAsync(viewModel, ct);
-            var window = views.OfType<Window>().FirstOrDefault();
-            if (window != null)
-                return ct => { WindowManager.Close(window, dialogResult); return Task.CompletedTask; };
-            return ct => Task.CompletedTask;
+            var tie = views.Select(WindowTie.Of).FirstOrDefault(t => t != null);
+            return ct =>
+            {
+                tie?.Close(dialogResult);
+                return Task.CompletedTask;
+            };
         }
     }
 }

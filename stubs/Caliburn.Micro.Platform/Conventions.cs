@@ -1,7 +1,8 @@
 // Stands in for Caliburn.Micro's WPF view location, name conventions and actions (Caliburn.Micro.Platform).
 using System.ComponentModel;
+using System.Globalization;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -10,60 +11,43 @@ using System.Windows.Media;
 
 namespace Caliburn.Micro
 {
-    /// <summary>Finds the view of a view model: <c>…ViewModel</c> → <c>…View</c> in the same namespace and assembly.</summary>
-    public static class ViewLocator
+    /// <summary>Finds a model's view (<c>…ViewModel</c> → <c>…View</c>, same namespace and assembly) and binds the two.</summary>
+    internal static class ViewFinder
     {
-        public static UIElement LocateForModel(object model, DependencyObject displayLocation, object context)
+        private static readonly DependencyProperty ConventionsForProperty =
+            DependencyProperty.RegisterAttached("ConventionsFor", typeof(object), typeof(ViewFinder));
+
+        /// <summary>The model's earlier view while nothing holds it (never a window), else a new one; a note naming the missing class when there is none.</summary>
+        public static FrameworkElement ViewFor(object model, object context)
         {
-            if (model is IViewAware aware && aware.GetView(context) is UIElement cached && cached is not Window
-                && VisualTreeHelper.GetParent(cached) == null && LogicalTreeHelper.GetParent(cached) == null)
-                return cached;
-            var viewType = LocateTypeForModelType(model.GetType());
-            return viewType == null
-                ? new TextBlock { Text = $"Cannot find view for {model.GetType()}." }
-                : (UIElement)Activator.CreateInstance(viewType);
+            if ((model as IViewAware)?.GetView(context) is FrameworkElement earlier and not Window
+                && VisualTreeHelper.GetParent(earlier) == null && LogicalTreeHelper.GetParent(earlier) == null)
+                return earlier;
+            var name = model.GetType().FullName;
+            var wanted = name.EndsWith("ViewModel", StringComparison.Ordinal) ? name[..^"Model".Length] : null;
+            var viewType = wanted == null ? null : model.GetType().Assembly.GetType(wanted);
+            return viewType != null && typeof(FrameworkElement).IsAssignableFrom(viewType)
+                ? (FrameworkElement)Activator.CreateInstance(viewType)
+                : new TextBlock { Text = $"{name}: no view to show (wanted a UI class named {wanted ?? name + "View"})." };
         }
 
-        public static Type LocateTypeForModelType(Type modelType)
+        /// <summary>The model becomes the view's data context, the view's names are matched once per model, and the model learns its view.</summary>
+        public static void Bind(object model, FrameworkElement view, object context)
         {
-            var name = modelType.FullName;
-            if (name == null || !name.EndsWith("ViewModel", StringComparison.Ordinal))
-                return null;
-            var viewType = modelType.Assembly.GetType(name.Substring(0, name.Length - "Model".Length));
-            return viewType != null && typeof(UIElement).IsAssignableFrom(viewType) ? viewType : null;
-        }
-    }
-
-    /// <summary>Binds a view to its view model: data context, name conventions and view attach.</summary>
-    public static class ViewModelBinder
-    {
-        private static readonly DependencyProperty BoundModelProperty =
-            DependencyProperty.RegisterAttached("BoundModel", typeof(object), typeof(ViewModelBinder));
-
-        public static void Bind(object viewModel, DependencyObject view, object context)
-        {
-            if (view is FrameworkElement element)
+            view.DataContext = model;
+            var named = PlatformProvider.Current.GetFirstNonGeneratedView(view) as FrameworkElement ?? view;
+            if (!ReferenceEquals(named.GetValue(ConventionsForProperty), model))
             {
-                element.DataContext = viewModel;
-                var content = PlatformProvider.Current.GetFirstNonGeneratedView(view) as FrameworkElement ?? element;
-                if (!ReferenceEquals(content.GetValue(BoundModelProperty), viewModel))
-                {
-                    content.SetValue(BoundModelProperty, viewModel);
-                    ConventionManager.Apply(viewModel, content);
-                }
+                named.SetValue(ConventionsForProperty, model);
+                NameConventions.Apply(model, named);
             }
-            if (viewModel is IViewAware aware)
-                aware.AttachView(view, context);
+            (model as IViewAware)?.AttachView(view, context);
         }
     }
 
     /// <summary>Shows the view of the model set on a content control.</summary>
     public static class View
     {
-        /// <summary>Marks a window the window manager made around a view that is not a window.</summary>
-        internal static readonly DependencyProperty IsGeneratedProperty =
-            DependencyProperty.RegisterAttached("IsGenerated", typeof(bool), typeof(View), new PropertyMetadata(false));
-
         public static readonly DependencyProperty ModelProperty =
             DependencyProperty.RegisterAttached("Model", typeof(object), typeof(View), new PropertyMetadata(null, OnModelChanged));
 
@@ -73,149 +57,125 @@ namespace Caliburn.Micro
 
         private static void OnModelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (ReferenceEquals(e.OldValue, e.NewValue) || d is not ContentControl host)
+            if (d is not ContentControl host || ReferenceEquals(e.OldValue, e.NewValue))
                 return;
-            if (e.NewValue == null)
-            {
-                host.Content = null;
-                return;
-            }
-            var view = ViewLocator.LocateForModel(e.NewValue, d, null);
-            ViewModelBinder.Bind(e.NewValue, view, null);
+            FrameworkElement view = null;
+            if (e.NewValue != null)
+                ViewFinder.Bind(e.NewValue, view = ViewFinder.ViewFor(e.NewValue, null), null);
             host.Content = view;
         }
 
         /// <summary>An item template that shows each item's view.</summary>
-        internal static DataTemplate ModelTemplate()
+        internal static DataTemplate PerItemView()
         {
-            var factory = new FrameworkElementFactory(typeof(ContentControl));
-            factory.SetBinding(ModelProperty, new Binding());
-            factory.SetValue(Control.HorizontalContentAlignmentProperty, HorizontalAlignment.Stretch);
-            factory.SetValue(Control.VerticalContentAlignmentProperty, VerticalAlignment.Stretch);
-            factory.SetValue(Control.IsTabStopProperty, false);
-            return new DataTemplate { VisualTree = factory };
+            var host = new FrameworkElementFactory(typeof(ContentControl));
+            host.SetBinding(ModelProperty, new Binding());
+            host.SetValue(Control.HorizontalContentAlignmentProperty, HorizontalAlignment.Stretch);
+            host.SetValue(Control.VerticalContentAlignmentProperty, VerticalAlignment.Stretch);
+            host.SetValue(Control.IsTabStopProperty, false);
+            return new DataTemplate { VisualTree = host };
         }
     }
 
-    /// <summary>Binds the named elements of a view to the view model members of the same name.</summary>
-    internal static class ConventionManager
+    /// <summary>Ties the named elements of a view to the model members of the same name, unless the XAML already binds them.</summary>
+    internal static class NameConventions
     {
+        /// <summary>Element kinds whose one value shows a property; writable ones write back when the property has a public setter.</summary>
+        private static readonly (Type Kind, DependencyProperty Value, bool Writes)[] Plain =
+        {
+            (typeof(ToggleButton), ToggleButton.IsCheckedProperty, true),
+            (typeof(TextBox), TextBox.TextProperty, true),
+            (typeof(DatePicker), DatePicker.SelectedDateProperty, true),
+            (typeof(TextBlock), TextBlock.TextProperty, false),
+            (typeof(Image), Image.SourceProperty, false),
+        };
+
         public static void Apply(object model, FrameworkElement view)
         {
             if (NameScope.GetNameScope(view) is not IEnumerable<KeyValuePair<string, object>> names)
                 return;
             var type = model.GetType();
-            foreach (var (name, value) in names.ToList())
+            foreach (var (name, found) in names.ToList())
             {
-                if (value is not FrameworkElement element || ReferenceEquals(element, view))
+                if (found is not FrameworkElement element || element == view)
                     continue;
-                if (ActionMessage.FindMethod(type, name) != null)
+                if (EventCall.MethodOf(type, name, 0) != null)
                 {
                     if (Message.GetAttach(element) == null)
-                        ActionMessage.Hook(element, name, model);
-                    continue;
+                        new EventCall(element, name, model).Listen(null);
                 }
-                var property = type.GetProperties(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(p => p.Name == name);
-                if (property != null)
-                    BindProperty(type, element, property);
+                else if (type.GetProperties().FirstOrDefault(p => p.Name == name) is { } property)
+                    Show(type, element, property);
             }
         }
 
-        private static void BindProperty(Type modelType, FrameworkElement element, PropertyInfo property)
+        private static void Show(Type modelType, FrameworkElement element, PropertyInfo property)
         {
-            var name = property.Name;
-            switch (element)
+            var plain = Plain.FirstOrDefault(k => k.Kind.IsInstanceOfType(element));
+            if (plain.Kind != null)
+                Link(element, plain.Value, property.Name, plain.Writes && property.SetMethod?.IsPublic == true);
+            else if (element is ItemsControl list)
+                ShowItems(modelType, list, property);
+            else if (element is ContentControl host and not ButtonBase)
             {
-                case ItemsControl items:
-                    SetBinding(items, ItemsControl.ItemsSourceProperty, name, BindingMode.OneWay);
-                    var active = element is Selector ? SelectedName(modelType, name) : null;
-                    if (active != null)
-                        SetBinding(items, Selector.SelectedItemProperty, active, BindingMode.TwoWay);
-                    if (items.ItemTemplate != null || items.ItemTemplateSelector != null || !string.IsNullOrEmpty(items.DisplayMemberPath))
-                        return;
-                    var itemType = property.PropertyType.GetInterfaces().Append(property.PropertyType)
-                        .FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IEnumerable<>))?.GetGenericArguments()[0];
-                    if (itemType == null || !typeof(IViewAware).IsAssignableFrom(itemType))
-                        return;
-                    if (items is TabControl tabs)
-                    {
-                        tabs.DisplayMemberPath = nameof(IHaveDisplayName.DisplayName);
-                        tabs.ContentTemplate ??= View.ModelTemplate();
-                    }
-                    else if (active != null && typeof(IHaveDisplayName).IsAssignableFrom(itemType))
-                        items.DisplayMemberPath = nameof(IHaveDisplayName.DisplayName); // a list choosing the active item shows names
-                    else
-                        items.ItemTemplate = View.ModelTemplate();
+                // Text and values are shown as they are; anything else is a child model shown by its view.
+                if (property.PropertyType == typeof(string) || property.PropertyType.IsValueType)
+                {
+                    Link(host, ContentControl.ContentProperty, property.Name, false);
                     return;
-                case ContentControl content when element is not ButtonBase:
-                    if (property.PropertyType == typeof(string) || property.PropertyType.IsValueType)
-                        SetBinding(content, ContentControl.ContentProperty, name, BindingMode.OneWay);
-                    else if (!BindingOperations.IsDataBound(content, View.ModelProperty))
-                    {
-                        content.HorizontalContentAlignment = HorizontalAlignment.Stretch;
-                        content.VerticalContentAlignment = VerticalAlignment.Stretch;
-                        SetBinding(content, View.ModelProperty, name, BindingMode.OneWay);
-                    }
-                    return;
-                case TextBox:
-                    SetBinding(element, TextBox.TextProperty, name, Writable(property));
-                    return;
-                case TextBlock:
-                    SetBinding(element, TextBlock.TextProperty, name, BindingMode.OneWay);
-                    return;
-                case Image:
-                    SetBinding(element, Image.SourceProperty, name, BindingMode.OneWay);
-                    return;
-                case ToggleButton:
-                    SetBinding(element, ToggleButton.IsCheckedProperty, name, Writable(property));
-                    return;
-                case RangeBase:
-                    SetBinding(element, RangeBase.ValueProperty, name, Writable(property));
-                    return;
-                case DatePicker:
-                    SetBinding(element, DatePicker.SelectedDateProperty, name, Writable(property));
-                    return;
-                case PasswordBox:
-                    return;
-                default:
-                    SetBinding(element, FrameworkElement.DataContextProperty, name, BindingMode.OneWay);
-                    return;
+                }
+                host.HorizontalContentAlignment = HorizontalAlignment.Stretch;
+                host.VerticalContentAlignment = VerticalAlignment.Stretch;
+                Link(host, View.ModelProperty, property.Name, false);
             }
         }
 
-        /// <summary>The property a list selects into: Active…, Selected… or Current… with the singular of the list's name.</summary>
-        private static string SelectedName(Type modelType, string listName)
+        /// <summary>
+        /// A list shows the collection; a selecting list named <c>Xs</c> selects into a writable <c>ActiveX</c> (<c>Items</c>/<c>ActiveItem</c>).
+        /// Lists of child models with no template of their own show each child's view; tabs and selecting lists show their names.
+        /// </summary>
+        private static void ShowItems(Type modelType, ItemsControl list, PropertyInfo property)
         {
-            var singular = listName.EndsWith("ies") ? listName[..^3] + "y" : listName.EndsWith("s") ? listName[..^1] : listName;
-            return new[] { "Active", "Selected", "Current" }.Select(p => p + singular)
-                .FirstOrDefault(n => modelType.GetProperties().Any(p => p.Name == n && p.SetMethod?.IsPublic == true));
+            Link(list, ItemsControl.ItemsSourceProperty, property.Name, false);
+            var active = "Active" + property.Name.TrimEnd('s');
+            var selects = list is Selector && modelType.GetProperties().Any(p => p.Name == active && p.SetMethod?.IsPublic == true);
+            if (selects)
+                Link(list, Selector.SelectedItemProperty, active, true);
+            if (list.ItemTemplate != null || list.ItemTemplateSelector != null || !string.IsNullOrEmpty(list.DisplayMemberPath))
+                return;
+            var itemType = property.PropertyType.GetInterfaces().Append(property.PropertyType)
+                .FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IEnumerable<>))?.GetGenericArguments()[0];
+            if (itemType == null || !typeof(IViewAware).IsAssignableFrom(itemType))
+                return;
+            if (list is TabControl tabs)
+                tabs.ContentTemplate ??= View.PerItemView();
+            if (list is TabControl || selects && typeof(IHaveDisplayName).IsAssignableFrom(itemType))
+                list.DisplayMemberPath = nameof(IHaveDisplayName.DisplayName);
+            else
+                list.ItemTemplate = View.PerItemView();
         }
 
-        private static BindingMode Writable(PropertyInfo property) =>
-            property.SetMethod?.IsPublic == true ? BindingMode.TwoWay : BindingMode.OneWay;
-
-        private static void SetBinding(FrameworkElement element, DependencyProperty property, string path, BindingMode mode)
+        private static void Link(FrameworkElement element, DependencyProperty target, string path, bool writes)
         {
-            if (BindingOperations.IsDataBound(element, property))
-                return;
-            var binding = new Binding(path) { Mode = mode };
-            if (mode == BindingMode.TwoWay && element is TextBox)
-                binding.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
-            element.SetBinding(property, binding);
+            if (!BindingOperations.IsDataBound(element, target))
+                element.SetBinding(target, new Binding(path)
+                {
+                    Mode = writes ? BindingMode.TwoWay : BindingMode.OneWay,
+                    UpdateSourceTrigger = writes && element is TextBox ? UpdateSourceTrigger.PropertyChanged : UpdateSourceTrigger.Default,
+                });
         }
     }
 
     /// <summary>
     /// <c>cal:Message.Attach</c>: <c>Method</c>, <c>Method(args)</c> or <c>[Event E] = [Action Method(args)]</c>, several joined with <c>;</c>.
-    /// Without an event the element's default event triggers (Click, SelectionChanged for selectors, else MouseLeftButtonUp).
+    /// Without an event the element's usual one triggers (Click for buttons and menu items, SelectionChanged for selectors, else MouseLeftButtonUp).
     /// </summary>
     public static class Message
     {
         public static readonly DependencyProperty AttachProperty =
             DependencyProperty.RegisterAttached("Attach", typeof(string), typeof(Message), new PropertyMetadata(null, OnAttachChanged));
 
-        private static readonly System.Text.RegularExpressions.Regex Trigger =
-            new(@"^\[\s*Event\s+(\w+)\s*\]\s*=\s*\[\s*Action\s+(.+)\]$");
+        private static readonly Regex EventAction = new(@"^\[\s*Event\s+(\w+)\s*\]\s*=\s*\[\s*Action\s+(.+?)\s*\]$");
 
         public static string GetAttach(DependencyObject d) => (string)d.GetValue(AttachProperty);
 
@@ -225,156 +185,134 @@ namespace Caliburn.Micro
         {
             if (d is not FrameworkElement element || e.NewValue is not string text)
                 return;
-            foreach (var message in text.Split(';').Select(m => m.Trim()).Where(m => m.Length > 0))
+            foreach (var part in text.Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
             {
-                var match = Trigger.Match(message);
-                ActionMessage.Hook(element, match.Success ? match.Groups[2].Value.Trim() : message, null, match.Success ? match.Groups[1].Value : null);
+                var pair = EventAction.Match(part);
+                new EventCall(element, pair.Success ? pair.Groups[2].Value : part, null).Listen(pair.Success ? pair.Groups[1].Value : null);
             }
         }
     }
 
-    /// <summary>Calls a view model method from an element's event and keeps the element enabled as its <c>Can…</c> guard says.</summary>
-    internal sealed class ActionMessage
+    /// <summary>One element event calling one model method; the element is enabled only while the model's <c>Can…</c> property says yes.</summary>
+    internal sealed class EventCall
     {
-        private readonly FrameworkElement element;
-        private readonly string methodName;
-        private readonly string[] parameters;
-        private readonly object fixedTarget;
-        private INotifyPropertyChanged guardSource;
+        private static readonly MethodInfo RunMethod = typeof(EventCall).GetMethod(nameof(Run), BindingFlags.NonPublic | BindingFlags.Instance);
 
-        private ActionMessage(FrameworkElement element, string action, object fixedTarget)
+        private readonly FrameworkElement element;
+        private readonly string method;
+        private readonly string[] args;
+        private readonly object model;
+        private INotifyPropertyChanged watched;
+
+        /// <summary><paramref name="call"/> is <c>Name</c> or <c>Name(arg, …)</c>; with no <paramref name="model"/> the nearest data context up the tree that has the method is called.</summary>
+        public EventCall(FrameworkElement element, string call, object model)
         {
             this.element = element;
-            this.fixedTarget = fixedTarget;
-            var open = action.IndexOf('(');
-            methodName = (open < 0 ? action : action[..open]).Trim();
-            parameters = open < 0 ? Array.Empty<string>()
-                : action[(open + 1)..action.LastIndexOf(')')].Split(',').Select(a => a.Trim()).Where(a => a.Length > 0).ToArray();
+            this.model = model;
+            var parts = call.Split('(', 2);
+            method = parts[0].Trim();
+            args = parts.Length == 1 ? Array.Empty<string>()
+                : parts[1].TrimEnd().TrimEnd(')').Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
         }
 
-        public static void Hook(FrameworkElement element, string action, object target, string eventName = null)
+        public static MethodInfo MethodOf(Type type, string name, int argCount) =>
+            type.GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(m => m.Name == name && m.GetParameters().Length == argCount);
+
+        /// <summary>Listens to the named event, or to the element's usual one.</summary>
+        public void Listen(string eventName)
         {
-            var message = new ActionMessage(element, action, target);
-            if (eventName != null)
-            {
-                var info = element.GetType().GetEvent(eventName)
-                    ?? throw new InvalidOperationException($"{element.GetType().Name} has no event {eventName}.");
-                info.AddEventHandler(element, Delegate.CreateDelegate(info.EventHandlerType, message,
-                    typeof(ActionMessage).GetMethod(nameof(OnEvent), BindingFlags.NonPublic | BindingFlags.Instance)));
-            }
-            else if (element is ButtonBase button)
-                button.Click += message.OnEvent;
-            else if (element is MenuItem item)
-                item.Click += message.OnEvent;
-            else if (element is Selector selector)
-                selector.SelectionChanged += message.OnEvent;
-            else
-                element.MouseLeftButtonUp += message.OnEvent;
-            if (target == null)
-                element.DataContextChanged += (s, e) => message.UpdateGuard();
-            message.UpdateGuard();
+            eventName ??= element switch { ButtonBase or MenuItem => "Click", Selector => "SelectionChanged", _ => "MouseLeftButtonUp" };
+            var info = element.GetType().GetEvent(eventName)
+                ?? throw new InvalidOperationException($"cal:Message.Attach on {element.GetType().Name}: it raises no event named {eventName}.");
+            info.AddEventHandler(element, Delegate.CreateDelegate(info.EventHandlerType, this, RunMethod));
+            if (model == null)
+                element.DataContextChanged += (s, e) => Refresh();
+            Refresh();
         }
 
-        public static MethodInfo FindMethod(Type type, string name, int count = 0) =>
-            type.GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(m => m.Name == name && m.GetParameters().Length == count);
-
-        /// <summary>The given target, else the nearest data context up the tree that has the method.</summary>
         private object Target()
         {
-            if (fixedTarget != null)
-                return fixedTarget;
-            for (DependencyObject d = element; d != null; d = Parent(d))
-                if (d is FrameworkElement { DataContext: { } context } && FindMethod(context.GetType(), methodName, parameters.Length) != null)
+            if (model != null)
+                return model;
+            for (var d = (DependencyObject)element; d != null; d = Up(d))
+                if (d is FrameworkElement { DataContext: { } context } && MethodOf(context.GetType(), method, args.Length) != null)
                     return context;
             return null;
         }
 
-        private static DependencyObject Parent(DependencyObject d) => (d is Visual ? VisualTreeHelper.GetParent(d) : null) ?? LogicalTreeHelper.GetParent(d);
+        private static DependencyObject Up(DependencyObject d) => (d is Visual ? VisualTreeHelper.GetParent(d) : null) ?? LogicalTreeHelper.GetParent(d);
 
-        private PropertyInfo Guard(object target) => target?.GetType().GetProperty("Can" + methodName, BindingFlags.Public | BindingFlags.Instance);
+        private PropertyInfo Guard(object target) => target?.GetType().GetProperty("Can" + method);
 
-        private void UpdateGuard()
+        /// <summary>Follows the guarded target's changes and sets the element's enabled state from its guard.</summary>
+        private void Refresh()
         {
             var target = Target();
-            if (!ReferenceEquals(guardSource, target))
-            {
-                if (guardSource != null)
-                    guardSource.PropertyChanged -= OnTargetPropertyChanged;
-                guardSource = Guard(target) != null ? target as INotifyPropertyChanged : null;
-                if (guardSource != null)
-                    guardSource.PropertyChanged += OnTargetPropertyChanged;
-            }
             var guard = Guard(target);
+            var follow = guard == null ? null : target as INotifyPropertyChanged;
+            if (!ReferenceEquals(watched, follow))
+            {
+                if (watched != null)
+                    watched.PropertyChanged -= OnModelChanged;
+                if ((watched = follow) != null)
+                    watched.PropertyChanged += OnModelChanged;
+            }
             if (guard != null)
                 element.IsEnabled = guard.GetValue(target) is true;
         }
 
-        private void OnTargetPropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void OnModelChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == "Can" + methodName)
-                Execute.OnUIThread(UpdateGuard);
+            if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == "Can" + method)
+                Execute.OnUIThread(Refresh);
         }
 
-        /// <summary>$dataContext, $source, $this, $eventArgs, null, $this.Prop, ElementName.Prop, else a literal.</summary>
-        private object Resolve(string parameter, EventArgs args)
+        private void Run(object sender, EventArgs e)
         {
-            var lower = parameter.ToLowerInvariant();
-            if (lower == "$datacontext")
-                return element.DataContext;
-            if (lower == "$source" || lower == "$this")
-                return element;
-            if (lower == "$eventargs")
-                return args;
-            if (lower == "null")
-                return null;
-            if (parameter.Length > 1 && (parameter[0] == '\'' || parameter[0] == '"'))
-                return parameter[1..^1];
-            var dot = parameter.IndexOf('.');
-            if (dot > 0 && !double.TryParse(parameter, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _))
+            var target = Target();
+            var called = target == null ? null : MethodOf(target.GetType(), method, args.Length);
+            if (called == null || Guard(target)?.GetValue(target) is false)
+                return;
+            var types = called.GetParameters();
+            called.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args.Select((a, i) => To(types[i].ParameterType, Value(a, e))).ToArray(), null);
+        }
+
+        /// <summary>$eventArgs, $source/$this, $dataContext, null, 'text', $this.P or element.P, else the text itself.</summary>
+        private object Value(string arg, EventArgs e)
+        {
+            switch (arg.ToLowerInvariant())
             {
-                var source = lower.StartsWith("$this") ? element : FindElement(parameter[..dot]);
-                return source?.GetType().GetProperty(parameter[(dot + 1)..])?.GetValue(source);
+                case "$eventargs": return e;
+                case "$source" or "$this": return element;
+                case "$datacontext": return element.DataContext;
+                case "null": return null;
             }
-            return parameter;
+            if (arg.Length > 1 && arg[0] is '\'' or '"')
+                return arg[1..^1];
+            var dot = arg.IndexOf('.');
+            var owner = dot <= 0 ? null : arg[..dot].Equals("$this", StringComparison.OrdinalIgnoreCase) ? element : Named(arg[..dot]);
+            return owner == null ? arg : owner.GetType().GetProperty(arg[(dot + 1)..])?.GetValue(owner);
         }
 
-        private object FindElement(string name)
+        private object Named(string name)
         {
-            for (DependencyObject d = element; d != null; d = Parent(d))
+            for (var d = (DependencyObject)element; d != null; d = Up(d))
                 if (d is FrameworkElement fe && fe.FindName(name) is { } found)
                     return found;
             return null;
         }
 
-        private static object Coerce(object value, Type type)
+        private static object To(Type type, object value)
         {
-            if (value == null || type.IsInstanceOfType(value))
-                return value;
             var target = Nullable.GetUnderlyingType(type) ?? type;
+            if (value == null || target.IsInstanceOfType(value))
+                return value;
             if (target.IsEnum)
                 return Enum.Parse(target, value.ToString(), true);
             var converter = TypeDescriptor.GetConverter(target);
             return converter.CanConvertFrom(value.GetType())
-                ? converter.ConvertFrom(null, System.Globalization.CultureInfo.InvariantCulture, value)
-                : Convert.ChangeType(value, target, System.Globalization.CultureInfo.InvariantCulture);
-        }
-
-        private void OnEvent(object sender, EventArgs e)
-        {
-            var target = Target();
-            var method = target == null ? null : FindMethod(target.GetType(), methodName, parameters.Length);
-            if (method == null || Guard(target)?.GetValue(target) is false)
-                return;
-            var types = method.GetParameters();
-            var values = parameters.Select((p, i) => Coerce(Resolve(p, e), types[i].ParameterType)).ToArray();
-            try
-            {
-                method.Invoke(target, values);
-            }
-            catch (TargetInvocationException ex) when (ex.InnerException != null)
-            {
-                ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
-            }
+                ? converter.ConvertFrom(null, CultureInfo.InvariantCulture, value)
+                : Convert.ChangeType(value, target, CultureInfo.InvariantCulture);
         }
     }
 }

@@ -1,7 +1,6 @@
 // Stands in for Caliburn.Micro's WPF window manager (Caliburn.Micro.Platform): shows view models in windows and dialogs.
 using System.ComponentModel;
 using System.Windows;
-using System.Windows.Data;
 
 namespace Caliburn.Micro
 {
@@ -13,174 +12,141 @@ namespace Caliburn.Micro
         Task ShowWindowAsync(object rootModel, object context = null, IDictionary<string, object> settings = null);
     }
 
-    /// <summary>Locates the view of a model, binds it, wraps it in a window when needed and conducts the model's life with the window.</summary>
+    /// <summary>Puts a model's view in a window (its own, or a plain one made around it), activates the model and shows the window.</summary>
     public class WindowManager : IWindowManager
     {
-        private static readonly DependencyProperty IsDialogProperty =
-            DependencyProperty.RegisterAttached("IsDialog", typeof(bool), typeof(WindowManager), new PropertyMetadata(false));
+        /// <summary>Shows the model modally, over the window in use; returns the window's DialogResult.</summary>
+        public async Task<bool?> ShowDialogAsync(object rootModel, object context = null, IDictionary<string, object> settings = null) =>
+            (await OpenAsync(rootModel, context, settings, true)).ShowDialog();
 
-        public virtual async Task<bool?> ShowDialogAsync(object rootModel, object context = null, IDictionary<string, object> settings = null)
-        {
-            var window = await CreateWindowAsync(rootModel, true, context, settings);
-            window.SetValue(IsDialogProperty, true);
-            return window.ShowDialog();
-        }
+        public async Task ShowWindowAsync(object rootModel, object context = null, IDictionary<string, object> settings = null) =>
+            (await OpenAsync(rootModel, context, settings, false)).Show();
 
-        public virtual async Task ShowWindowAsync(object rootModel, object context = null, IDictionary<string, object> settings = null)
+        private static async Task<Window> OpenAsync(object model, object context, IDictionary<string, object> settings, bool modal)
         {
-            var window = await CreateWindowAsync(rootModel, false, context, settings);
-            window.Show();
-        }
-
-        protected virtual async Task<Window> CreateWindowAsync(object rootModel, bool isDialog, object context, IDictionary<string, object> settings)
-        {
-            var view = ViewLocator.LocateForModel(rootModel, null, context);
-            var window = view as Window;
-            if (window == null)
+            var view = ViewFinder.ViewFor(model, context);
+            var window = view as Window
+                ?? new Window { Content = view, SizeToContent = SizeToContent.WidthAndHeight, WindowStartupLocation = WindowStartupLocation.CenterScreen };
+            var tie = new WindowTie(model, window, modal, !ReferenceEquals(view, window));
+            ViewFinder.Bind(model, window, context);
+            // A window that names no title of its own shows the model's name.
+            if (model is IHaveDisplayName && window.ReadLocalValue(Window.TitleProperty) == DependencyProperty.UnsetValue)
+                window.SetBinding(Window.TitleProperty, nameof(IHaveDisplayName.DisplayName));
+            var app = Application.Current;
+            var owner = app?.Windows.Cast<Window>().FirstOrDefault(w => w.IsActive) ?? app?.MainWindow;
+            if (modal && owner != null && owner != window && owner.IsLoaded)
             {
-                window = new Window { Content = view, SizeToContent = SizeToContent.WidthAndHeight, WindowStartupLocation = WindowStartupLocation.CenterScreen };
-                window.SetValue(View.IsGeneratedProperty, true);
+                window.Owner = owner;
+                window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             }
-            ViewModelBinder.Bind(rootModel, window, context);
-            if (isDialog)
+            // Each setting goes to the window property of its name; a given position wins over centring.
+            foreach (var (name, value) in settings ?? new Dictionary<string, object>())
             {
-                var owner = InferOwnerOf(window);
-                if (owner != null)
-                {
-                    window.Owner = owner;
-                    window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                }
-            }
-            if (rootModel is IHaveDisplayName && !BindingOperations.IsDataBound(window, Window.TitleProperty)
-                && window.ReadLocalValue(Window.TitleProperty) == DependencyProperty.UnsetValue)
-                window.SetBinding(Window.TitleProperty, new Binding(nameof(IHaveDisplayName.DisplayName)) { Source = rootModel, Mode = BindingMode.OneWay });
-            ApplySettings(window, settings);
-            await new WindowConductor(rootModel, window).InitialiseAsync();
-            return window;
-        }
-
-        /// <summary>The active window of the application, else its main window; never the window itself nor one not shown yet.</summary>
-        protected virtual Window InferOwnerOf(Window window)
-        {
-            var application = Application.Current;
-            if (application == null)
-                return null;
-            var owner = application.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive) ?? application.MainWindow;
-            return owner == null || ReferenceEquals(owner, window) || !owner.IsLoaded ? null : owner;
-        }
-
-        /// <summary>Copies each setting onto the window property of the same name.</summary>
-        private static void ApplySettings(Window window, IDictionary<string, object> settings)
-        {
-            if (settings == null)
-                return;
-            foreach (var pair in settings)
-            {
-                var property = window.GetType().GetProperty(pair.Key);
-                if (property == null || !property.CanWrite)
-                    continue;
-                var value = pair.Value;
-                if (value != null && !property.PropertyType.IsInstanceOfType(value))
-                    value = Convert.ChangeType(value, Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType);
-                property.SetValue(window, value);
-                if (pair.Key is nameof(Window.Left) or nameof(Window.Top))
+                window.GetType().GetProperty(name)?.SetValue(window, value);
+                if (name is nameof(Window.Left) or nameof(Window.Top))
                     window.WindowStartupLocation = WindowStartupLocation.Manual;
             }
+            await tie.StartAsync();
+            return window;
+        }
+    }
+
+    /// <summary>
+    /// One model shown in one window, from activation to the end: the window's closing asks the model's guard,
+    /// the window's end deactivates (closes) the model, and a model deactivated with close takes its window with it.
+    /// </summary>
+    internal sealed class WindowTie
+    {
+        private static readonly DependencyProperty TieProperty =
+            DependencyProperty.RegisterAttached("Tie", typeof(WindowTie), typeof(WindowTie));
+
+        private enum Stage { Open, Agreed, Over }
+
+        private readonly object model;
+        private readonly Window window;
+        private readonly bool modal;
+        private Stage stage;
+
+        public WindowTie(object model, Window window, bool modal, bool wrapsView)
+        {
+            this.model = model;
+            this.window = window;
+            this.modal = modal;
+            WrapsView = wrapsView;
+            window.SetValue(TieProperty, this);
         }
 
-        /// <summary>Closes a window, handing the result on as DialogResult when the window is a dialog.</summary>
-        internal static void Close(Window window, bool? dialogResult)
+        /// <summary>The window was made by the window manager around a view that is not a window.</summary>
+        public bool WrapsView { get; }
+
+        /// <summary>The tie of a window the window manager showed, else null.</summary>
+        public static WindowTie Of(object view) => (view as Window)?.GetValue(TieProperty) as WindowTie;
+
+        public async Task StartAsync()
         {
-            if (dialogResult.HasValue && (bool)window.GetValue(IsDialogProperty))
-                window.DialogResult = dialogResult;
+            window.Closing += OnWindowClosing;
+            window.Closed += OnWindowClosed;
+            if (model is IDeactivate closable)
+                closable.Deactivated += OnModelDeactivated;
+            if (model is IActivate activatable)
+                await activatable.ActivateAsync(CancellationToken.None);
+        }
+
+        /// <summary>Ends the window; a modal one gets the result as its DialogResult.</summary>
+        public void Close(bool? result)
+        {
+            if (modal && result.HasValue)
+                window.DialogResult = result;
             else
                 window.Close();
         }
 
-        /// <summary>Activates the model with its window, asks its guard on Closing and deactivates it on Closed.</summary>
-        private sealed class WindowConductor
+        /// <summary>Until the model agrees the window stays; an answer still to come holds the close and repeats it on yes.</summary>
+        private void OnWindowClosing(object sender, CancelEventArgs e)
         {
-            private readonly object model;
-            private readonly Window view;
-            private bool deactivatingFromView;
-            private bool deactivateFromViewModel;
-            private bool actuallyClosing;
-
-            public WindowConductor(object model, Window view)
+            if (e.Cancel || stage != Stage.Open || model is not IGuardClose guard)
+                return;
+            var answer = guard.CanCloseAsync(CancellationToken.None);
+            if (answer.IsCompletedSuccessfully)
+                e.Cancel = !answer.Result;
+            else
             {
-                this.model = model;
-                this.view = view;
-            }
-
-            public async Task InitialiseAsync()
-            {
-                if (model is IActivate activator)
-                    await activator.ActivateAsync(CancellationToken.None);
-                if (model is IDeactivate deactivatable)
-                {
-                    view.Closed += Closed;
-                    deactivatable.Deactivated += Deactivated;
-                }
-                if (model is IGuardClose)
-                    view.Closing += Closing;
-            }
-
-            private async void Closed(object sender, EventArgs e)
-            {
-                view.Closed -= Closed;
-                view.Closing -= Closing;
-                if (deactivateFromViewModel)
-                    return;
-                var deactivatable = (IDeactivate)model;
-                deactivatable.Deactivated -= Deactivated;
-                deactivatingFromView = true;
-                try
-                {
-                    await deactivatable.DeactivateAsync(true, CancellationToken.None);
-                }
-                finally
-                {
-                    deactivatingFromView = false;
-                }
-            }
-
-            private Task Deactivated(object sender, DeactivationEventArgs e)
-            {
-                if (!e.WasClosed)
-                    return Task.CompletedTask;
-                ((IDeactivate)model).Deactivated -= Deactivated;
-                if (deactivatingFromView)
-                    return Task.CompletedTask;
-                deactivateFromViewModel = true;
-                actuallyClosing = true;
-                view.Close();
-                actuallyClosing = false;
-                deactivateFromViewModel = false;
-                return Task.CompletedTask;
-            }
-
-            private async void Closing(object sender, CancelEventArgs e)
-            {
-                if (e.Cancel)
-                    return;
-                if (actuallyClosing)
-                {
-                    actuallyClosing = false;
-                    return;
-                }
-                var guard = ((IGuardClose)model).CanCloseAsync(CancellationToken.None);
-                if (guard.IsCompletedSuccessfully)
-                {
-                    e.Cancel = !guard.Result;
-                    return;
-                }
                 e.Cancel = true;
-                var dialogResult = view.DialogResult;
-                if (!await guard)
-                    return;
-                actuallyClosing = true;
-                Close(view, dialogResult);
+                CloseOnYes(answer, window.DialogResult);
             }
+        }
+
+        private async void CloseOnYes(Task<bool> answer, bool? result)
+        {
+            if (!await answer || stage != Stage.Open)
+                return;
+            stage = Stage.Agreed;
+            Close(result);
+        }
+
+        private async void OnWindowClosed(object sender, EventArgs e)
+        {
+            window.Closing -= OnWindowClosing;
+            window.Closed -= OnWindowClosed;
+            if (stage == Stage.Over)
+                return;
+            stage = Stage.Over;
+            if (model is IDeactivate closable)
+            {
+                closable.Deactivated -= OnModelDeactivated;
+                await closable.DeactivateAsync(true, CancellationToken.None);
+            }
+        }
+
+        private Task OnModelDeactivated(object sender, DeactivationEventArgs e)
+        {
+            if (e.WasClosed && stage != Stage.Over)
+            {
+                stage = Stage.Over;
+                ((IDeactivate)model).Deactivated -= OnModelDeactivated;
+                window.Close();
+            }
+            return Task.CompletedTask;
         }
     }
 }

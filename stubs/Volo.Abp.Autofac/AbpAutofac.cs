@@ -11,8 +11,8 @@ namespace Volo.Abp.Autofac
     {
     }
 
-    /// <summary>Fills the builder that modules registered on with the service collection, then builds the container.</summary>
-    internal sealed class AbpAutofacServiceProviderFactory(ContainerBuilder builder) : IServiceProviderFactory<ContainerBuilder>
+    /// <summary>Hands ABP's service collection to the builder the modules registered on, and builds the Autofac container from it.</summary>
+    internal sealed class SharedBuilderFactory(ContainerBuilder builder) : IServiceProviderFactory<ContainerBuilder>
     {
         public ContainerBuilder CreateBuilder(IServiceCollection services)
         {
@@ -26,24 +26,26 @@ namespace Volo.Abp.Autofac
 
 namespace Volo.Abp
 {
-    public static class AbpAutofacAbpApplicationCreationOptionsExtensions
+    /// <summary>Switches an ABP application to Autofac.</summary>
+    public static class AutofacSwitch
     {
         public static void UseAutofac(this AbpApplicationCreationOptions options)
         {
             var builder = new ContainerBuilder();
             options.Services.AddObjectAccessor(builder);
-            options.Services.AddSingleton<IServiceProviderFactory<ContainerBuilder>>(new Autofac.AbpAutofacServiceProviderFactory(builder));
+            options.Services.AddSingleton<IServiceProviderFactory<ContainerBuilder>>(new Autofac.SharedBuilderFactory(builder));
         }
     }
 }
 
 namespace Microsoft.Extensions.DependencyInjection
 {
-    public static class AbpAutofacServiceCollectionExtensions
+    /// <summary>The Autofac builder of an application switched to Autofac.</summary>
+    public static class AutofacBuilderAccess
     {
         public static ContainerBuilder GetContainerBuilder(this IServiceCollection services)
         {
-            return services.GetObjectOrNull<ContainerBuilder>() ?? throw new Volo.Abp.AbpException("Call UseAutofac() on the application creation options first.");
+            return services.GetObjectOrNull<ContainerBuilder>() ?? throw new Volo.Abp.AbpException("No Autofac builder here: the application was created without options.UseAutofac().");
         }
     }
 }

@@ -305,7 +305,7 @@ namespace ETouch.Player
                                         {
                                             // Closing here goes through the PlayStatus callback,
                                             // which stops preview and releases resources.
-                                            PlayStatus = PlayStatus.Closed;
+                                            await Dispatcher.BeginInvoke(() => { PlayStatus = PlayStatus.Closed; });
                                         }
                                         await ToastService.ShowAsync(msg, code == 0 ? ToastType.Success : ToastType.Error, 2000);
                                     });
@@ -313,15 +313,13 @@ namespace ETouch.Player
                                 else
                                 {
                                     await ToastService.ShowAsync("创建连接失败", ToastType.Error, 2000);
-                                    PlayStatus = PlayStatus.Closed;
-                                    Loading = Visibility.Collapsed;
+                                    await Dispatcher.BeginInvoke(() => { PlayStatus = PlayStatus.Closed; Loading = Visibility.Collapsed; });
                                 }
                             }
                             else
                             {
                                 await ToastService.ShowAsync(msg, ToastType.Error, 2000);
-                                PlayStatus = PlayStatus.Closed;
-                                Loading = Visibility.Collapsed;
+                                await Dispatcher.BeginInvoke(() => { PlayStatus = PlayStatus.Closed; Loading = Visibility.Collapsed; });
                             }
                         });
                     }
@@ -330,15 +328,13 @@ namespace ETouch.Player
                         // An exception thrown while joining is only logged; no toast is shown. The
                         // callbacks inside handle their own failures.
                         LogHelper.Error("JoinRoomAsync:" + ex.Message);
-                        PlayStatus = PlayStatus.Closed;
-                        Loading = Visibility.Collapsed;
+                        await Dispatcher.BeginInvoke(() => { PlayStatus = PlayStatus.Closed; Loading = Visibility.Collapsed; });
                     }
                 }
                 else
                 {
                     await ToastService.ShowAsync(msg, ToastType.Error, 2000);
-                    PlayStatus = PlayStatus.Closed;
-                    Loading = Visibility.Collapsed;
+                    await Dispatcher.BeginInvoke(() => { PlayStatus = PlayStatus.Closed; Loading = Visibility.Collapsed; });
                 }
                 await Task.Yield();
             });

@@ -550,7 +550,8 @@ namespace CybeLix.RenbeNor
         public async Task CompareScreenEvent(VideoType video)
         {
             // Marking is exited before comparison starts so the two views are not open at once.
-            // The first use shows the compare window; after that it is only brought back.
+            // With no open window (first use, or closed by its button) the window manager shows
+            // it; a hidden window is only brought back.
             MarkMenuModel?.Exit();
             if (TimeBarModel != null)
             {
@@ -559,7 +560,7 @@ namespace CybeLix.RenbeNor
             var compareViewModel = VideoModels.OfType<CompareVideoViewModel>().FirstOrDefault();
             if (compareViewModel != null)
             {
-                if (compareViewModel.IsInitialized)
+                if (compareViewModel.GetView() is Window)
                 {
                     compareViewModel.ShowCompareEvent();
                 }
@@ -1091,8 +1092,8 @@ namespace CybeLix.RenbeNor
             };
 
             shortModel.Items = new List<ShortcutItemModel>();
-            // Every item is cast to RealPreViewModel, so this is written for a live layout only.
-            foreach (RealPreViewModel child in Items)
+            // Only live panes are saved, as in SaveCurrentToShortcutAsync; playback panes are skipped.
+            foreach (RealPreViewModel child in Items.OfType<RealPreViewModel>())
             {
                 // Number is the pane's position in Items, counting panes that are skipped. The
                 // numbers can have gaps, for example 0 and 2 when pane 1 is not playing.

@@ -355,9 +355,9 @@ namespace CybeLix.RenbeNor
 
         public async Task RefreshWindowEvent()
         {
-            // Pushes a refresh request to the video views, then confirms to the user; the toast
-            // does not wait for any feed to reload.
-            await _eventAggregator.PublishOnUIThreadAsync(new VedioOperatorMsg() { IsRefresh = false });
+            // Pushes a refresh request to the video views, then confirms to the user once every
+            // playing live pane has reopened.
+            await _eventAggregator.PublishOnUIThreadAsync(new VedioOperatorMsg() { IsRefresh = true });
             await _eventAggregator.PublishOnUIThreadAsync(new ToastMsg("刷新信号完成"));
         }
 

@@ -140,8 +140,8 @@ namespace CybeLix.RenbeNor
         /// </summary>
         protected override Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            // Privacy states step as follows: a page that was hidden (Activated) comes back as
-            // Default, and a first or otherwise idle activation becomes Idle. Nothing changes when
+            // Privacy states step as follows: a page that was hidden (Pause) comes back as
+            // Resume, and a first or any other activation becomes Start. Nothing changes when
             // protection is off.
             if (Setting.SettingConfig.EnablePrivacyProtection)
             {

@@ -325,6 +325,10 @@ namespace CybeLix.RenbeNor
 						EnablePrivacyProtection = false;
 					}
 				}
+				else
+				{
+					CUDAHelper.InitWithoutCheck();
+				}
 			}
 			else
 			{

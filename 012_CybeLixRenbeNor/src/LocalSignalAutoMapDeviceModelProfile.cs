@@ -32,7 +32,9 @@ public class LocalSignalAutoMapDeviceModelProfile : Profile
             .ForMember(d => d.DeviceName, opt => opt.MapFrom(s => s.Name))
             .ForMember(d => d.DeviceId, opt => opt.Ignore())
             .ForMember(d => d.IPAddress, opt => opt.MapFrom(s => s.IpAddress))
-            .ForMember(d => d.CatheterRoomName, opt => opt.MapFrom(s => "本地信号"));
+            .ForMember(d => d.CatheterRoomName, opt => opt.MapFrom(s => "本地信号"))
+            // A local recorder is its own playback device.
+            .AfterMap((s, d) => d.BackDevice = s.DeviceType == DeviceType.BackDevice ? d : null);
 
 
 

@@ -20,7 +20,7 @@ namespace CybeLix.RenbeNor;
 /// Sign-in screen view model. It registers itself as the network-change listener only while active,
 /// so network callbacks reach just the visible login screen.
 /// </summary>
-public class LoginViewModel : Screen, ISocketEventCallBack, INetChangeService
+public class LoginViewModel : Screen, ISocketEventCallBack, INetChangeService, IHandle<ToastMsg>
 {
     #region Properties
 
@@ -336,6 +336,7 @@ public class LoginViewModel : Screen, ISocketEventCallBack, INetChangeService
         // The handler is a single static slot. Deactivation clears it, so a closed screen never
         // receives later network events.
         NetworkChangeHelper.netChangeService = this;
+        lifetimeScope.Resolve<IEventAggregator>().SubscribeOnUIThread(this);
         IsSavePassword = SettingConfig.isSavePassword;
         await base.OnActivateAsync(cancellationToken);
     }
@@ -345,6 +346,7 @@ public class LoginViewModel : Screen, ISocketEventCallBack, INetChangeService
         // Without this reset, the static helper would keep the closed screen alive and keep
         // sending it network notifications.
         NetworkChangeHelper.netChangeService = null;
+        lifetimeScope.Resolve<IEventAggregator>().Unsubscribe(this);
         lifetimeScope.Resolve<QrCodeSocket>().Stop();
         await base.OnDeactivateAsync(close, cancellationToken);
     }
@@ -766,6 +768,8 @@ public class LoginViewModel : Screen, ISocketEventCallBack, INetChangeService
             case WSMessageType.Conected:
                 LoadingWaitText = "";
                 CodeStatusInfo.SetConected();
+                Execute.OnUIThread(() => QrCodeSource = System.Windows.Media.Imaging.BitmapFrame.Create(new System.IO.MemoryStream(
+                    QRCoder.PngByteQRCodeHelper.GetQRCode(SystemInfo.GetMacAddress(), QRCoder.QRCodeGenerator.ECCLevel.Q, 20))));
                 break;
             case WSMessageType.ScanCode:
                 CodeStatusInfo.SetScanCode();
@@ -784,6 +788,13 @@ public class LoginViewModel : Screen, ISocketEventCallBack, INetChangeService
                 CodeStatusInfo.SetRefresh();
                 break;
         }
+    }
+
+    // Register and find-password report through ToastMsg before any shell exists.
+    public async Task HandleAsync(ToastMsg message, CancellationToken cancellationToken)
+    {
+        MessageWindow.Show(message.Message);
+        await Task.CompletedTask;
     }
 
     public void ShowHelp()

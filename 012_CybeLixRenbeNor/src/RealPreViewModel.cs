@@ -52,7 +52,14 @@ namespace CybeLix.RenbeNor
 
         public async Task RefreshVideo()
         {
-            await Task.CompletedTask;
+            if (hikModule == null)
+            {
+                return;
+            }
+
+            // Reopens the same deviceModel as Clarity does, without changing the stream.
+            await Close(false);
+            await RealPlay(deviceModel);
         }
 
         //启动实时预览

@@ -490,18 +490,8 @@ namespace CybeLix.RenbeNor
                     if (customConsultationInfo != null)
                     {
                         customConsultationInfo.Call_Status = TIM.CallStatus.kTIMCallStatus_Cancel;
-
-                        if (string.IsNullOrWhiteSpace(customInfo.Sponsor))
-                        {
-                            for (int i = 0; i < customConsultationInfo.inviteList.Length; i++)
-                            {
-                                TIM.TImSdkService.GetInstance.TIMMsgSendConsultationMsg(customConsultationInfo.inviteList[i], customConsultationInfo);
-                            }
-                        }
-                        else
-                        {
-                            TIM.TImSdkService.GetInstance.TIMMsgSendConsultationMsg(customConsultationInfo.Sponsor, customConsultationInfo);
-                        }
+                        // The Cancel goes to the caller: Sponsor when present, otherwise the sender.
+                        TIM.TImSdkService.GetInstance.TIMMsgSendConsultationMsg(identifier, customConsultationInfo);
                         customConsultationInfo = null;
                         etouchConsulationInfo = null; //会诊结束清空
                         _message = null;

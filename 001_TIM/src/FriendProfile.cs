@@ -53,7 +53,7 @@ namespace TIM
         /// <summary>
         /// 自定义数据
         /// </summary>
-        [JsonProperty("friend_profile_item_custom_string_array")]
+        [JsonProperty("friend_profile_custom_string_array")]
         public List<FriendProfileCustemStringInfo> Friend_Profile_Custom_String_Array { get; set; }
     }
 }

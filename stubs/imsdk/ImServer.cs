@@ -329,7 +329,7 @@ namespace ImSdk
                 ["friend_profile_add_wording"] = wording ?? "",
                 ["friend_profile_add_time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
                 ["friend_profile_group_name_array"] = new JArray(),
-                ["friend_profile_item_custom_string_array"] = new JArray(),
+                ["friend_profile_custom_string_array"] = new JArray(),
             };
             if (owner == self) Notify(OnAddFriend, new JArray(id));
             FriendChange(owner, FriendAdd, "friend_change_elem_friend_add_identifier_array", new JArray(id));
@@ -432,7 +432,7 @@ namespace ImSdk
             if (!Friends(self).TryGetValue((string)param["identifier"] ?? "", out var friend) || !(param["json_modify_friend_info_param"] is JObject item)) return TIM_ERR_PARAM;
             if (item["friend_profile_item_remark"]?.Type == JTokenType.String) friend["friend_profile_remark"] = item["friend_profile_item_remark"];
             if (item["friend_profile_item_group_name_array"] is JArray groups) friend["friend_profile_group_name_array"] = groups;
-            if (item["friend_profile_item_custom_string_array"] is JArray custom) Merge((JArray)friend["friend_profile_item_custom_string_array"], custom, "friend_profile_custom_string_info_key");
+            if (item["friend_profile_item_custom_string_array"] is JArray custom) Merge((JArray)friend["friend_profile_custom_string_array"], custom, "friend_profile_custom_string_info_key");
             Reply(cb, ud, TIM_SUCC, "");
             return TIM_SUCC;
         }

@@ -102,6 +102,10 @@ namespace TIM.Tests
             item.UpdateRemark("Harold");
             Assert.Equal(0, tim.TIMFriendshipModifyFriendProfile("hal", item).Code);
             Assert.Equal("Harold", sdk.FriendList().Single().Friend_Profile_Remark);
+            item = new FriendProfileItem();
+            item.UpdateCustomStringArray(new List<FriendProfileCustemStringInfo> { new FriendProfileCustemStringInfo("Tag_SNS_Custom_Star", "1") });
+            Assert.Equal(0, tim.TIMFriendshipModifyFriendProfile("hal", item).Code);
+            Assert.Equal("1", sdk.FriendList().Single().Friend_Profile_Custom_String_Array.Single(c => c.Friend_Profile_Custom_String_Info_Key == "Tag_SNS_Custom_Star").Friend_Profile_Custom_String_Info_Value);
 
             Assert.Equal(0, tim.TIMFriendshipDeleteFriend(new FriendshipDeleteFriendParam(new[] { "hal" })).Code);
             Assert.Equal(new[] { "hal" }, FriendChange("ivy", TIMFriendChangeType.kTIMFriendChange_FriendDel).Friend_Change_Elem_Friend_Del_Identifier_Array);

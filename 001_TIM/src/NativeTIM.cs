@@ -68,6 +68,7 @@ namespace TIM
         public static OnTIMMsgSaveMsgCallbackDelegate onTIMMsgSaveMsgCallbackDelegate = null!;
         public static OnTIMMsgDeleteCallbackDelegate onTIMMsgDeleteCallbackDelegate = null!;
         public static OnTIMMsgBatchSendCallbackDelegate onTIMMsgBatchSendCallbackDelegate = null!;
+        public static OnTIMMsgRevokeCallbackDelegate onTIMMsgRevokeCallbackDelegate = null!;
 
         //group
         public static OnTIMGroupCreateCallbackDelegate onTIMGroupCreateCallbackDelegate = null!;
@@ -182,6 +183,8 @@ namespace TIM
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         public delegate void OnTIMMsgImportMsgListCallbackDelegate(UInt32 code, string desc, string json_params, IntPtr user_data);
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+        public delegate void OnTIMMsgRevokeCallbackDelegate(UInt32 code, string desc, string json_params, IntPtr user_data);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         public delegate void OnTIMMsgSaveMsgCallbackDelegate(UInt32 code, string desc, string json_params, IntPtr user_data);
         /// <summary>
         /// user_data here is Int32, not IntPtr. It must match TIMMsgSendNewMsg, which passes an
@@ -246,7 +249,7 @@ namespace TIM
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         public delegate void TIMRecvNewMsgCallbackDelegate(IntPtr json_msg_array, IntPtr user_data);
         /// <summary>
-        /// Separate delegate type used only for removal. The SDK can only match the pointer it was
+        /// Separate delegate type; the removal import takes TIMRecvNewMsgCallbackDelegate. The SDK can only match the pointer it was
         /// given, so pass the same delegate instance that was registered.
         /// </summary>
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
@@ -262,7 +265,7 @@ namespace TIM
         [DllImport(TIM_SDK_PATH, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
         public static extern void TIMAddRecvNewMsgCallback(TIMRecvNewMsgCallbackDelegate cb, IntPtr user_data);
         [DllImport(TIM_SDK_PATH, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
-        public static extern void TIMRemoveRecvNewMsgCallback(TIMRemoveRecvNewMsgCallbackDelegate cb);
+        public static extern void TIMRemoveRecvNewMsgCallback(TIMRecvNewMsgCallbackDelegate cb);
         [DllImport(TIM_SDK_PATH, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
         public static extern void TIMSetMsgReadedReceiptCallback(TIMMsgReadedReceiptCallbackDelegate cb, IntPtr user_data);
         [DllImport(TIM_SDK_PATH, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
@@ -350,7 +353,7 @@ namespace TIM
         [DllImport(TIM_SDK_PATH, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
         public static extern Int32 TIMMsgReportReaded(string conv_id, TIMConvType conv_type, string json_msg_param, OnTIMSendTIMMsgReportReadedDelegate tIMCommCallbackDelegate, IntPtr user_data);
         [DllImport(TIM_SDK_PATH, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
-        public static extern Int32 TIMMsgRevoke(string conv_id, TIMConvType conv_type, string json_msg_param, TIMMsgRevokeCallbackDelegate cb, IntPtr user_data);
+        public static extern Int32 TIMMsgRevoke(string conv_id, TIMConvType conv_type, string json_msg_param, OnTIMMsgRevokeCallbackDelegate cb, IntPtr user_data);
         [DllImport(TIM_SDK_PATH, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]
         public static extern Int32 TIMMsgFindByMsgLocatorList(string conv_id, TIMConvType conv_type, string json_msg_Locator_array, OnTIMMsgFindByMsgLocatorListCallbackDelegate cb, IntPtr user_data);
         [DllImport(TIM_SDK_PATH, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi)]

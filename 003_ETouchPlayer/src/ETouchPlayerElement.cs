@@ -590,9 +590,13 @@ namespace ETouch.Player
         private async void OnKeyDownEvent(KeyEventArgs args)
         {
             var commandPack = new KeyCommandPack();
-            // Each key-down builds a new pack with only that key, so earlier held keys are not
-            // combined into the report.
-            commandPack.KeyDown(args.Key);
+            // Each key-down builds a new pack with that key and the modifiers held with it; Alt and
+            // its combinations come as Key.System with the pressed key in SystemKey.
+            foreach (var modifier in new[] { Key.LeftCtrl, Key.LeftShift, Key.LeftAlt, Key.LWin, Key.RightCtrl, Key.RightShift, Key.RightAlt, Key.RWin }.Where(Keyboard.IsKeyDown))
+            {
+                commandPack.KeyDown(modifier);
+            }
+            commandPack.KeyDown(args.Key == Key.System ? args.SystemKey : args.Key);
             var data = commandPack.ToCommand();
             LogHelper.Info($"{nameof(OnKeyDownEvent),-20}:{args.Key,-10},Command:{string.Join(" ", data)}");
             await ETouchNative.SendHidCommandAsync(DeviceId, data);

@@ -52,6 +52,10 @@ namespace ETouch.Player
             // Any key up clears slot 0 whichever key was released. Only one non-modifier key is
             // held at a time.
             Keys[0] = 0;
+            if (UsbHIdVkCode.VkKeys.TryGetValue(key, out var code) && code >= 0xE0 && code <= 0xE7)
+            {
+                SysKey &= (byte)~(1 << (code - 0xE0));
+            }
         }
 
         /// <summary>
@@ -63,10 +67,17 @@ namespace ETouch.Player
             // Keys missing from the table send 0, meaning no key, rather than a stale code.
             if (UsbHIdVkCode.VkKeys.ContainsKey(key))
             {
-                // Modifiers such as LeftCtrl also land here as 0xE0–0xE7 codes in slot 0, not as
-                // bits in SysKey.
+                // Modifiers such as LeftCtrl (0xE0–0xE7 codes) are set as bits in SysKey, not in
+                // slot 0.
                 var code = UsbHIdVkCode.VkKeys[key];
-                Keys[0] = code;
+                if (code >= 0xE0 && code <= 0xE7)
+                {
+                    SysKey |= (byte)(1 << (code - 0xE0));
+                }
+                else
+                {
+                    Keys[0] = code;
+                }
             }
             else
             {
@@ -102,7 +113,7 @@ namespace ETouch.Player
     public static class UsbHIdVkCode
     {
         /// <summary>
-        /// Key.System maps to 0xE0 like LeftCtrl. Adding a duplicate key here throws on type
+        /// Key.System maps to 0xE2 like LeftAlt. Adding a duplicate key here throws on type
         /// initialisation.
         /// </summary>
         public static System.Collections.Generic.Dictionary<Key, byte> VkKeys { get; set; } = new()
@@ -206,7 +217,7 @@ namespace ETouch.Player
             {Key.Subtract, 0x56},
             {Key.Add, 0x57},
             {Key.LeftCtrl, 0xE0 },
-            {Key.System, 0xE0 },
+            {Key.System, 0xE2 },
             {Key.LeftShift,0xe1  },
             {Key.LeftAlt, 0xe2 },
             {Key.LWin, 0xe3  },

@@ -19,7 +19,7 @@ namespace ETouch.Player
     {
         /// <summary>
         /// Open toasts. The count gives each new toast its stacking slot. The list is touched from
-        /// several toast threads without locking.
+        /// several toast threads, so every access locks on the list.
         /// </summary>
         internal static readonly List<ToastWindow> toastWindows = [];
 
@@ -51,7 +51,7 @@ namespace ETouch.Player
                     // With no active window and no MainWindow the handle is zero, so the DPI comes
                     // from that.
                     dpi = DpiHelper.GetDpiFromHwnd(new WindowInteropHelper(ownerWindow).Handle);
-                    totalNum = toastWindows?.Count;
+                    lock (toastWindows) totalNum = toastWindows?.Count;
                 });
 
             // Each toast gets its own STA thread and dispatcher, so it shows even while the main
@@ -59,7 +59,7 @@ namespace ETouch.Player
             var thread = new Thread(() =>
             {
                 var toastWindow = new ToastWindow();
-                toastWindows.Add(toastWindow);
+                lock (toastWindows) { totalNum = toastWindows.Count; toastWindows.Add(toastWindow); }
                 // Converts screen pixels to WPF units, e.g. X 1920 at 144 DPI becomes 1280.
                 toastWindow.SetParams(
                     toastType,
@@ -84,7 +84,7 @@ namespace ETouch.Player
 
         internal static void Remove(ToastWindow view)
         {
-            toastWindows?.Remove(view);
+            lock (toastWindows) toastWindows?.Remove(view);
         }
     }
 }

@@ -16,6 +16,7 @@ namespace Albevan.Privacy.WPF;
 public class MosaicVisualElement : FrameworkElement
 {
     private AutoResetEvent _predictResetEvent;
+    private Task _pauseTask;
 
     private DrawingVisual _captureDrawingVisual;
     private RenderTargetBitmap _targetBitmap;
@@ -159,6 +160,7 @@ public class MosaicVisualElement : FrameworkElement
         // Created signalled so the capture loop runs its first frame straight away; each pass sets
         // it again to run the next one.
         _predictResetEvent = new AutoResetEvent(true);
+        _pauseTask = null;
         _captureDrawingVisual = new DrawingVisual();
 
         var task = Task.Run(async () =>
@@ -167,6 +169,8 @@ public class MosaicVisualElement : FrameworkElement
             // pass, once the current frame finishes.
             while (_predictResetEvent?.WaitOne() == true)
             {
+                try
+                {
                 if (GetCaptureVisualData())
                 {
                     // Copies the struct before awaiting, so a resize that changes the fields does
@@ -194,6 +198,11 @@ public class MosaicVisualElement : FrameworkElement
                         await Dispatcher.BeginInvoke((Action)(() => _visuals?.Clear()));
                     }
                 }
+                }
+                catch (Exception ex)
+                {
+                    System.Diagnostics.Debug.WriteLine(ex);
+                }
 
                 // Re-signals so the next WaitOne returns at once and the loop carries on frame
                 // after frame.
@@ -204,13 +213,14 @@ public class MosaicVisualElement : FrameworkElement
 
     private async void StopCaptureThread()
     {
-        await Task.Run(() =>
+        await (_pauseTask ?? Task.Run(() =>
         {
             // Reset followed by WaitOne blocks until the loop's next Set, so the method waits for
             // the current pass to finish before returning.
             _predictResetEvent?.Reset();
             _predictResetEvent?.WaitOne();
-        });
+        }));
+        _pauseTask = null;
 
         // Runs on the UI thread after the await, because the visuals and bitmap belong to that
         // thread.
@@ -223,22 +233,23 @@ public class MosaicVisualElement : FrameworkElement
         }
 
         _visuals?.Clear();
-        Array.Clear(_captureFrame.Data);
+        if (_captureFrame.Data != null) Array.Clear(_captureFrame.Data);
     }
 
     private async void PauseCaptureThread()
     {
-        await Task.Run(() =>
+        await (_pauseTask = Task.Run(() =>
         {
             _predictResetEvent?.Reset();
             _predictResetEvent?.WaitOne();
-        });
+        }));
 
         _visuals?.Clear();
     }
 
     private async void ResumeCaptureThread()
     {
+        _pauseTask = null;
         await Task.Run(() =>
         {
             _predictResetEvent?.Reset();
@@ -345,7 +356,7 @@ public class MosaicVisualElement : FrameworkElement
                     _boundBoxs.Items.Add(new PrivacyBoundBox()
                     {
                         Image = temp,
-                        Rectangle = box.Bounds
+                        Rectangle = rectangle
                     });
                 }
             }
@@ -355,17 +366,18 @@ public class MosaicVisualElement : FrameworkElement
     }
     
     /// <summary>
-    /// The margin widens the box to the left and top, clamped at zero, and adds to its width and
-    /// height, capped at the frame size.
+    /// The margin widens the box to the left and top, clamped at zero, and to the right and
+    /// bottom, capped at the frame edges.
     /// </summary>
     private Rectangle GetBlockMarginBounds(Rectangle rectangle, Rect rect, CaptureFrame frame)
     {
-        
+        var left = (int)Math.Max(rectangle.X - rect.Left, 0);
+        var top = (int)Math.Max(rectangle.Y - rect.Top, 0);
         return new Rectangle(
-            (int)Math.Max(rectangle.X - rect.Left, 0),
-            (int)Math.Max(rectangle.Y - rect.Top, 0),
-            (int)Math.Min(rectangle.Width + rect.Right, frame.Width),
-            (int)Math.Min(rectangle.Height + rect.Bottom, frame.Height)
+            left,
+            top,
+            (int)Math.Min(rectangle.Right + rect.Width, frame.Width) - left,
+            (int)Math.Min(rectangle.Bottom + rect.Height, frame.Height) - top
         );
     }
 

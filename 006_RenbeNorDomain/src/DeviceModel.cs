@@ -203,10 +203,9 @@ namespace RenbeNor.Domain
         }
 
         /// <summary>
-        /// Uses the reference hash, so two equal channels usually hash differently; the rule that
-        /// equal objects share a hash does not hold for hashed collections.
+        /// Combines the same five fields that Equals compares, so equal channels share a hash.
         /// </summary>
-        public override int GetHashCode() => base.GetHashCode();
+        public override int GetHashCode() => HashCode.Combine(IPAddress, Port, UserName, Password, Channel);
     }
 
     /// <summary>

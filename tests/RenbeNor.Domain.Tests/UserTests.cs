@@ -74,6 +74,7 @@ namespace RenbeNor.Domain.Tests
         {
             Assert.Equal(Channel(1), Channel(1));
             Assert.NotEqual(Channel(1), Channel(2));
+            Assert.Single(new HashSet<VoiceChannel> { Channel(1), Channel(1) });
         }
     }
 }

@@ -30,8 +30,8 @@ namespace Albevan.FFMPEG
         通常取默认值: SAR = 0/1*/
     }
     /// <summary>
-    /// Builds a graph with several buffer sources named from DefaultBufferSrcName and one sink. The
-    /// parameterless constructor must be used, because only it allocates the graph and the sink.
+    /// Builds a graph with several buffer sources named from DefaultBufferSrcName and one sink. Both
+    /// constructors allocate the graph and the sink.
     /// </summary>
     public sealed class FilterContext
     {
@@ -49,13 +49,24 @@ namespace Albevan.FFMPEG
         private readonly unsafe AVFilterGraph* _filterGraph;
         private readonly unsafe AVFrame* _pFrame;
         /// <summary>
-        /// This constructor allocates no graph, so calling CreateBufferSrc or InitFilter on such an
-        /// instance dereferences null pointers.
+        /// This constructor sets the names first and then allocates the graph, the sink and the frame.
         /// </summary>
-        public FilterContext(string bufferSrcName, string bufferSinkName)
+        public unsafe FilterContext(string bufferSrcName, string bufferSinkName)
         {
             DefaultBufferSinkName = bufferSinkName;
             DefaultBufferSrcName = bufferSrcName;
+            _filterGraph = avfilter_graph_alloc();
+            if (_filterGraph == null)
+            {
+                throw new InvalidOperationException("Codec avfilter graph alloc.");
+            }
+            _input = avfilter_inout_alloc();
+            if (_input == null)
+            {
+                throw new InvalidOperationException("Codec avfilter inout alloc.");
+            }
+            CreateBufferSink();
+            _pFrame = av_frame_alloc();
         }
         public unsafe FilterContext()
         {

@@ -78,6 +78,9 @@ namespace Albevan.FFMPEG.Tests
             var filter = new FilterContext();
             filter.CreateBufferSrc(new List<BufferSrcArgs> { new() { Width = 64, Height = 48, PixelFormat = AVPixelFormat.AV_PIX_FMT_YUV420P } });
             filter.InitFilter(string.Format(FilterDesConst.PadFilterDes, "in0", 80, 60, 8, 6, "out").TrimEnd(';'));
+            var named = new FilterContext("src{0}", "sink");
+            named.CreateBufferSrc(new List<BufferSrcArgs> { new() { Width = 64, Height = 48, PixelFormat = AVPixelFormat.AV_PIX_FMT_YUV420P } });
+            named.InitFilter(string.Format(FilterDesConst.PadFilterDes, "src0", 80, 60, 8, 6, "sink").TrimEnd(';'));
 
             using var complex = new FilterComplexContext();
             AVFilterContext* src;

@@ -219,7 +219,7 @@ namespace LorvaVel
                 }
 
                 // This blocks the calling thread until every session task ends.
-                Task.WaitAll(tasks);
+                Task.WaitAll(tasks.Where(t => t != null).ToArray());
 
                 _sessionManager.Dispose();
 

@@ -62,6 +62,11 @@ namespace LorvaVel
                 // instance instead of creating another.
                 _hubConnection ??= new HubConnectionBuilder().WithAutomaticReconnect().WithUrl(serverUrl).Build();
 
+                if (IsConnected)
+                {
+                    return 0;
+                }
+
                 // Handlers are registered before StartAsync so no server message that arrives
                 // right after connecting goes unhandled.
                 AddEventHandler();

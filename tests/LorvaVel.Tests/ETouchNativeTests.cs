@@ -108,6 +108,8 @@ namespace LorvaVel.Tests
             Assert.Equal(-1, await ETouchNative.InitAsync("http://127.0.0.1:1/hub"));
             await ETouchNative.UnInitAsync();
             Assert.Equal(0, await ETouchNative.InitAsync());
+            // A second init while connected keeps the live connection and its handlers.
+            Assert.Equal(0, await ETouchNative.InitAsync());
             Assert.Equal(new[] { Device }, await Answer<string[]>(cb => ETouchNative.GetDeviceListAsync(cb)));
             var signalr = (ETouchSignalrNative)typeof(ETouchNative).GetField("_signalrNative", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             Assert.NotNull(signalr.OnReceiveRemoteSdpMsgCallback);

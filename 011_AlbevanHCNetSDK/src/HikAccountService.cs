@@ -101,16 +101,19 @@ public class HikAccountService : IHikAccountService, IDisposable
     }
 
     /// <summary>
-    /// Runs without hikLock and leaves the list intact; entries remain after their sessions are
-    /// closed.
+    /// Runs under hikLock and empties the list once every session is closed.
     /// </summary>
     public async Task<HikDoResult> CleanUpAsync()
     {
         await Task.Run(() =>
         {
-            foreach (var x in LoginedList)
+            lock (hikLock)
             {
-                CHCNetSDK.NET_DVR_Logout(x.LoginId);
+                foreach (var x in LoginedList)
+                {
+                    CHCNetSDK.NET_DVR_Logout(x.LoginId);
+                }
+                LoginedList?.Clear();
             }
         }).ConfigureAwait(false);
         return await Task.FromResult(new HikDoResult());

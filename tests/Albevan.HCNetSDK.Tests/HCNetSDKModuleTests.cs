@@ -70,6 +70,8 @@ public class HCNetSDKModuleTests : IAsyncLifetime
         Assert.True((await accounts.TryLoginOutAsync((int)first.Data)).Success);
         Assert.Null(await accounts.TryGetDvrDeviceAsync((int)first.Data));
         Assert.NotEqual(first.Data, (await accounts.TryLoginAsync(Ip, Port, User, Pwd)).Data);
+        await accounts.CleanUpAsync();
+        Assert.Equal((byte)1, (await Get<IRealPlayModule>().CheckSignalStaticAsync(await Login(), 4)).Data);
     }
 
     [Fact]

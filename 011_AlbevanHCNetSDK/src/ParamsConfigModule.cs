@@ -207,10 +207,11 @@ public class ParamsConfigModule : IParamsConfigModule
             CHCNetSDK.NET_DVR_WORKSTATE_V40 netDvrWorkStateV40 = new();
             int workStateSize = Marshal.SizeOf(netDvrWorkStateV40);
             var ptrWorkState = Marshal.AllocHGlobal(workStateSize);
+            IntPtr statusList = IntPtr.Zero;
             try
             {
                 Marshal.StructureToPtr(netDvrWorkStateV40, ptrWorkState, true);
-                IntPtr statusList = Marshal.UnsafeAddrOfPinnedArrayElement(new byte[4], 0);
+                statusList = Marshal.AllocHGlobal(4);
                 // The condition buffer is the input and ptrWorkState receives the output. Both
                 // sizes are passed in bytes.
                 var result =
@@ -230,6 +231,7 @@ public class ParamsConfigModule : IParamsConfigModule
             finally
             {
                 Marshal.FreeHGlobal(ptrWorkState);
+                Marshal.FreeHGlobal(statusList);
             }
         }
         finally

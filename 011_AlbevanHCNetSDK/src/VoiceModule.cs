@@ -54,6 +54,7 @@ public class VoiceModule : IVoiceModule
 			return CHCNetSDK.NET_DVR_StopVoiceCom(voiceHandle);
 		}).ConfigureAwait(false))
 		{
+			voiceHandle = -1;
 			return new HikDoResult();
 		}
 		else

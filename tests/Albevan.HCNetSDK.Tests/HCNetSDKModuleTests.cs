@@ -234,6 +234,8 @@ public class HCNetSDKModuleTests : IAsyncLifetime
         var intercom = Assert.IsType<VoiceIntercomMdoule>(Get<IVoiceModule>());
         Assert.Equal("服务器语音对讲被占用", (await intercom.OpenVoice(login, 1)).Message);
         Assert.True((await g711.CloseVoice()).Success);
+        Assert.True((await g711.CloseVoice()).Success);
+        Assert.False(g711.GetVoiceHandle().Success);
         Assert.True((await intercom.OpenVoice(login, 1)).Success);
     }
 

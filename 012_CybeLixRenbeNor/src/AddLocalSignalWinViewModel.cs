@@ -74,13 +74,16 @@ public class AddLocalSignalWinViewModel : Screen
     }
 
     /// <summary>
-    /// Both properties are set to null on deactivate, so a reused instance needs LocalSignal and
+    /// Both properties are set to null when the dialog closes, so a reused instance needs LocalSignal and
     /// SignalTypeCollections assigned again before SaveLocalDevice or InitUpdate runs.
     /// </summary>
     protected override Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
     {
-        SignalTypeCollections = null;
-        LocalSignal = null;
+        if (close)
+        {
+            SignalTypeCollections = null;
+            LocalSignal = null;
+        }
         return base.OnDeactivateAsync(close, cancellationToken);
     }
 

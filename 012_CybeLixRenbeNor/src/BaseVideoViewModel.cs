@@ -1077,26 +1077,32 @@ public abstract class BaseVideoViewModel : Screen, IHaveDisplayName, IModeType, 
         {
             if(_nvrWriteableBitmap != null)
             {
+                _nvrWriteableBitmap.Lock();
                 try
                 {
-                    _nvrWriteableBitmap.Lock();
                     // The copy length is the converter's output stride times the height. The
                     // bitmap was created with the first frame's size, so a later resolution change
                     // would overrun or underfill the back buffer.
                     NativeMethods.RtlMoveMemory(_nvrWriteableBitmap.BackBuffer, (IntPtr)outputFrame.data[0], outputFrame.linesize[0] * height);
                     _nvrWriteableBitmap.AddDirtyRect(new Int32Rect(0, 0, width, height));
-                    // Unlock is inside the try. If the copy throws, the bitmap stays locked, and
-                    // every error here is swallowed.
+                    // Unlock runs in finally, so a failed copy does not leave the bitmap locked;
+                    // errors here are logged.
+                }
+                catch(AccessViolationException ex)
+                {
+                    Log.Error(ex, "视频帧渲染异常");
+                }
+                catch(Win32Exception ex)
+                {
+                    Log.Error(ex, "视频帧渲染异常");
+                }
+                catch(Exception ex)
+                {
+                    Log.Error(ex, "视频帧渲染异常");
+                }
+                finally
+                {
                     _nvrWriteableBitmap.Unlock();
-                }
-                catch(AccessViolationException)
-                {
-                }
-                catch(Win32Exception)
-                {
-                }
-                catch(Exception)
-                {
                 }
             }
         });
@@ -1383,12 +1389,27 @@ public abstract class BaseVideoViewModel : Screen, IHaveDisplayName, IModeType, 
             if(disposing)
             {
                 //释放托管状态(托管对象)
+                StopRealtimeSignalStateMonitor(resetNoSignalState: false);
+                // As in Close, the native preview stops before the module, converter and decode
+                // callback are released.
+                if(hikModule != null)
+                {
+                    Task.Run(() => hikModule.ClosePreviewAsync()).Wait();
+                    hikModule.Dispose();
+                    hikModule = null;
+                }
+                HikExceptionCallbackDispatcher.Unsubscribe(ExceptionCallback);
 
                 VideoSource = null;
                 _nvrWriteableBitmap = null;
 
                 _vfc?.Dispose();
                 _vfc = null;
+                if(_av_frame_handle.IsAllocated)
+                {
+                    _av_frame_handle.Free();
+                }
+                _fnDEC = null;
             }
             GC.Collect();
             GC.WaitForPendingFinalizers();

@@ -275,7 +275,7 @@ namespace CybeLix.RenbeNor
                     }
                     await Task.Run(DownloadCompelet);
                     CompleteAction?.Invoke(true);
-                });
+                }).Unwrap();
             }
             catch (Exception ex)
             {

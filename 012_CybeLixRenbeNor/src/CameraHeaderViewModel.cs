@@ -439,6 +439,10 @@ namespace CybeLix.RenbeNor
             var userList = view.AllContacts.Where(x => x.IsSelected).Select(d => d.UserProfile.Idenitifer).ToList();
 
             // 创建并建立SignalR会话
+            if (_clientHub != null)
+            {
+                await _clientHub.DisposeAsync();
+            }
             _clientHub = new HubConnectionBuilder()
                 .WithUrl($"{_ebsConfig.TrtcVoiceChannelUrl}?trtc_user={_user.Mobile}")
                 .WithAutomaticReconnect()

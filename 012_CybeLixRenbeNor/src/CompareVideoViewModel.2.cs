@@ -254,8 +254,6 @@ public class CompareVideoViewModel : BaseVideoViewModel
             // Zoom is reset before switching so the next item opens unzoomed.
             ZoomIsChecked = IsZoom = false;
             var info = GetCurCompareFileInfo();
-            // Ratio is taken from the item being left, before the cursor moves.
-            Ratio = info.Ratio;
             if (info.FileType == FileType.Video)
             {
                 // A playing video is closed before the cursor moves so its preview module does not
@@ -265,6 +263,8 @@ public class CompareVideoViewModel : BaseVideoViewModel
 
             CompareFileNumCtrlModel.CurrentNum--;
             info = GetCurCompareFileInfo();
+            // Ratio is taken from the item being shown, after the cursor moves.
+            Ratio = info.Ratio;
             if (info.FileType != FileType.Video)
             {
                 VideoSource = PlayImageFile(info.FilePath);
@@ -313,9 +313,7 @@ public class CompareVideoViewModel : BaseVideoViewModel
         else
         {
             ZoomIsChecked = IsZoom = false;
-            // Ratio is read from the item being left, as in PreviousCompareFile.
             var info = GetCurCompareFileInfo();
-            Ratio = info.Ratio;
             if (info.FileType == FileType.Video)
             {
                 await ReleaseVideo();
@@ -323,6 +321,8 @@ public class CompareVideoViewModel : BaseVideoViewModel
 
             CompareFileNumCtrlModel.CurrentNum++;
             info = GetCurCompareFileInfo();
+            // Ratio is read from the item being shown, as in PreviousCompareFile.
+            Ratio = info.Ratio;
             if (info.FileType != FileType.Video)
             {
                 VideoSource = PlayImageFile(info.FilePath);
@@ -461,8 +461,12 @@ public class CompareVideoViewModel : BaseVideoViewModel
             if (info.FileType == FileType.Video)
             {
                 ConsoleManager.WriteDebug("尝试关闭对比屏幕播放的文件==" + info.FilePath);
-                // Awaiting a null result throws when hikModule is null.
-                var res = await hikModule?.ClosePreviewAsync();
+                // With no preview module there is nothing to close.
+                if (hikModule == null)
+                {
+                    return true;
+                }
+                var res = await hikModule.ClosePreviewAsync();
                 ConsoleManager.WriteDebug($"尝试关闭对比屏幕播放的文件==结果=={res}");
                 return res.Success;
             }

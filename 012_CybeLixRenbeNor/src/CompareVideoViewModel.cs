@@ -251,9 +251,6 @@ public class CompareVideoViewModel : BaseVideoViewModel
             // Zoom is reset before switching so the next item opens unzoomed.
             ZoomIsChecked = IsZoom = false;
             var info = GetCurCompareFileInfo();
-            // Ratio is taken from the item being left, before the cursor moves, not from the item
-            // that becomes current.
-            Ratio = info.Ratio;
             if (info.FileType == FileType.Video)
             {
                 // A playing video is closed before the cursor moves, otherwise its preview module
@@ -263,6 +260,8 @@ public class CompareVideoViewModel : BaseVideoViewModel
 
             CompareFileNumCtrlModel.CurrentNum--;
             info = GetCurCompareFileInfo();
+            // Ratio is taken from the item that becomes current, after the cursor moves.
+            Ratio = info.Ratio;
             if (info.FileType != FileType.Video)
             {
                 VideoSource = PlayImageFile(info.FilePath);
@@ -311,9 +310,7 @@ public class CompareVideoViewModel : BaseVideoViewModel
         else
         {
             ZoomIsChecked = IsZoom = false;
-            // Ratio is read from the item being left, as in PreviousCompareFile.
             var info = GetCurCompareFileInfo();
-            Ratio = info.Ratio;
             if (info.FileType == FileType.Video)
             {
                 await ReleaseVideo();
@@ -321,6 +318,8 @@ public class CompareVideoViewModel : BaseVideoViewModel
 
             CompareFileNumCtrlModel.CurrentNum++;
             info = GetCurCompareFileInfo();
+            // Ratio is read from the item that becomes current, as in PreviousCompareFile.
+            Ratio = info.Ratio;
             if (info.FileType != FileType.Video)
             {
                 VideoSource = PlayImageFile(info.FilePath);
@@ -463,8 +462,12 @@ public class CompareVideoViewModel : BaseVideoViewModel
             if (info.FileType == FileType.Video)
             {
                 ConsoleManager.WriteDebug("尝试关闭对比屏幕播放的文件==" + info.FilePath);
-                // If hikModule is null, awaiting the null task throws.
-                var res = await hikModule?.ClosePreviewAsync();
+                // With no open preview module there is nothing to close.
+                if (hikModule == null)
+                {
+                    return true;
+                }
+                var res = await hikModule.ClosePreviewAsync();
                 ConsoleManager.WriteDebug($"尝试关闭对比屏幕播放的文件==结果=={res}");
                 return res.Success;
             }

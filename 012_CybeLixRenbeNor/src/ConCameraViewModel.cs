@@ -175,6 +175,7 @@ namespace CybeLix.RenbeNor
             // next consultation starts empty. CatheterRoomId returns to its "no room" value of -1.
             VideoIds = null;
             ConferenceUtils.RealDeviceList = null;
+            _firstLoad = true;
             ConferenceUtils.BackDeviceList = null;
             OrganizerUserPhone = null;
             CatheterRoomId = -1;

@@ -195,21 +195,22 @@ namespace CybeLix.RenbeNor
         private async Task SendSignalRMessage(ConsultationInfoEx consultationInfoEx,
             ConsulationStatusInfo consulationStatusInfo)
         {
-            // Each call replaces the field with a new connection; the handler below reads the
-            // field, so it acts on the latest connection.
-            _clientHub = new HubConnectionBuilder().WithUrl($"{_config.TrtcVoiceChannelUrl}?trtc_user={userInfo.Mobile}").WithAutomaticReconnect().Build();
+            // Each call replaces the field with a new connection; the handler below acts on the
+            // connection created by this call.
+            var hub = new HubConnectionBuilder().WithUrl($"{_config.TrtcVoiceChannelUrl}?trtc_user={userInfo.Mobile}").WithAutomaticReconnect().Build();
+            _clientHub = hub;
        
             // One reply is expected, so the connection is stopped and disposed before the reply is
             // handled.
             _clientHub.On<string,uint>( "ReceiveClientMessage",  async (userId, message) =>
             {
-                if (_clientHub != null)
+                if (hub != null)
                 {
-                    if (_clientHub.State != HubConnectionState.Disconnected)
+                    if (hub.State != HubConnectionState.Disconnected)
                     {
-                        await _clientHub.StopAsync();
+                        await hub.StopAsync();
                     }
-                    await _clientHub.DisposeAsync();
+                    await hub.DisposeAsync();
                 }
                 
                 //假如医生忙禁止入会
@@ -248,11 +249,11 @@ namespace CybeLix.RenbeNor
 
             // The request is sent only when the connection is up right after starting; otherwise
             // no reply can arrive and nothing opens.
-            await _clientHub.StartAsync();
-            if (_clientHub.State == HubConnectionState.Connected)
+            await hub.StartAsync();
+            if (hub.State == HubConnectionState.Connected)
             {
                 // Sends the channel room id with value 1 to the host.
-                await _clientHub.InvokeAsync("SendToHost", consulationStatusInfo.TrtcChannel.RoomId,1u);
+                await hub.InvokeAsync("SendToHost", consulationStatusInfo.TrtcChannel.RoomId,1u);
             }
         }
     }

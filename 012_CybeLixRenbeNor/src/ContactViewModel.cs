@@ -363,14 +363,14 @@ namespace CybeLix.RenbeNor
             // last value.
             SearchIDisposable = this.
                    WhenValueChanged(d => d.SearchBox, true).Throttle(TimeSpan.FromMilliseconds(250))
-                   .Subscribe(HandleSearchBoxChanged);
+                   .Subscribe(input => Execute.OnUIThread(() => HandleSearchBoxChanged(input)));
             base.OnViewLoaded(view);
 
         }
 
         /// <summary>
-        /// Throttle delivers input on a timer thread, not the dispatcher, yet this method changes
-        /// Items directly.
+        /// Throttle delivers input on a timer thread, so the subscription marshals this method to
+        /// the dispatcher before it changes Items.
         /// </summary>
         private void HandleSearchBoxChanged(string input)
         {
@@ -387,10 +387,9 @@ namespace CybeLix.RenbeNor
             {
                  Items.Clear();
                  Items.AddRange(_allFriendInfoTemps);
-                 // After a search is cleared, AllFriendInfos and _allFriendInfoTemps become the
-                 // same list. A later Add or Remove on either one then changes both, and the
-                 // setter raises no change when it gets back the same reference.
-                 AllFriendInfos = _allFriendInfoTemps;
+                 // After a search is cleared, AllFriendInfos is replaced with a copy of
+                 // _allFriendInfoTemps, so the two lists stay separate.
+                 AllFriendInfos = _allFriendInfoTemps.ToList();
             }
         }
     }

@@ -23,8 +23,7 @@ namespace CybeLix.RenbeNor
         private readonly CosXml cosXml;
         /// <summary>
         /// Credentials and bucket come from conf.CosOptions. When that Region is null, the client
-        /// uses "ap-nanjing", but the region field still takes the null, and it is used in
-        /// GetAbsoluteUrl.
+        /// and the region field, which is used in GetAbsoluteUrl, both keep "ap-nanjing".
         /// </summary>
         public CosAccessor(EbsConfig conf)
         {
@@ -34,7 +33,7 @@ namespace CybeLix.RenbeNor
                 .Build();
             string secretId = conf.CosOptions.SecretId;
             string secretKey = conf.CosOptions.SecretKey;
-            region = conf.CosOptions.Region;
+            region = conf.CosOptions.Region ?? region;
             default_bucket = conf.CosOptions.PutBucket;
             // Duration of the credentials, in seconds, for the default provider (600 s).
             long duration = 600;

@@ -25,6 +25,7 @@ namespace CybeLix.RenbeNor.DicomModule
         private string? _searchPatientName;
         private DateTime? _searchStudyDate;
         private bool _isLoading;
+        private int _examSelectionVersion;
         /// <summary>
         /// Paging is 1-based; LoadHistoryDataAsync resets it to 1 and LoadMoreHistory advances it
         /// one page at a time.
@@ -74,6 +75,7 @@ namespace CybeLix.RenbeNor.DicomModule
                     return;
                 }
                 _selectedExam = value;
+                _examSelectionVersion++;
                 NotifyOfPropertyChange(() => SelectedExam);
                 // IsExamDetailVisible is computed from SelectedExam and raises no change of its
                 // own, so it is notified here.
@@ -93,12 +95,17 @@ namespace CybeLix.RenbeNor.DicomModule
             // Cleared before the fetch, so images from the previously selected exam never stay
             // beside the new ones, even when the config or id is missing.
             CurrentExamImages.Clear();
+            var version = _examSelectionVersion;
 
             if (_dicomConfig != null && !string.IsNullOrEmpty(exam.Id))
             {
                 try
                 {
                     var series = await _dicomRepository.GetDicomSeriesAsync(_dicomConfig, exam.Id);
+                    if (version != _examSelectionVersion)
+                    {
+                        return;
+                    }
                     foreach (var s in series)
                     {
                         CurrentExamImages.Add(MapSeriesToDicomImageModel(s, exam));

@@ -98,6 +98,10 @@ namespace CybeLix.RenbeNor
                 //文件保存在dataPath中
                 var env = await Microsoft.Web.WebView2.Core.CoreWebView2Environment.CreateAsync(null,
                     ConfigPath.WebViewCachePublicPath);
+                if (_communityWebBrowser == null)
+                {
+                    return;
+                }
                 // Both handlers are attached before EnsureCoreWebView2Async so the initialization
                 // event cannot fire before anyone is listening.
                 _communityWebBrowser.CoreWebView2InitializationCompleted += WebView_CoreWebView2InitializationCompleted;

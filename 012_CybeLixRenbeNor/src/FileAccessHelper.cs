@@ -18,8 +18,8 @@ namespace CybeLix.RenbeNor
             FileSystemAccessRule rule_Users = new FileSystemAccessRule("Users", FileSystemRights.FullControl, inherits, PropagationFlags.None, AccessControlType.Allow);
             FileSystemAccessRule rule_User = new FileSystemAccessRule(Environment.UserName, FileSystemRights.FullControl, inherits, PropagationFlags.None, AccessControlType.Allow);
             bool isSucess = false;
-            dirSecurity.ModifyAccessRule(AccessControlModification.Add, rule_Everyone, out isSucess);
-            dirSecurity.ModifyAccessRule(AccessControlModification.Add, rule_Users, out isSucess);
+            dirSecurity.ModifyAccessRule(AccessControlModification.RemoveSpecific, rule_Everyone, out isSucess);
+            dirSecurity.ModifyAccessRule(AccessControlModification.RemoveSpecific, rule_Users, out isSucess);
             dirSecurity.ModifyAccessRule(AccessControlModification.Add, rule_User, out isSucess);
             dirInfo.SetAccessControl(dirSecurity);
         }
@@ -32,8 +32,8 @@ namespace CybeLix.RenbeNor
         {
             FileInfo fileInfo = new FileInfo(filePath);
             FileSecurity fileSecurity = fileInfo.GetAccessControl();
-            fileSecurity.AddAccessRule(new FileSystemAccessRule("Everyone", FileSystemRights.FullControl, AccessControlType.Allow));
-            fileSecurity.AddAccessRule(new FileSystemAccessRule("Users", FileSystemRights.FullControl, AccessControlType.Allow));
+            fileSecurity.RemoveAccessRuleSpecific(new FileSystemAccessRule("Everyone", FileSystemRights.FullControl, AccessControlType.Allow));
+            fileSecurity.RemoveAccessRuleSpecific(new FileSystemAccessRule("Users", FileSystemRights.FullControl, AccessControlType.Allow));
             fileSecurity.AddAccessRule(new FileSystemAccessRule(Environment.UserName, FileSystemRights.FullControl, AccessControlType.Allow));
             fileInfo.SetAccessControl(fileSecurity);
         }

@@ -266,7 +266,7 @@ namespace CybeLix.RenbeNor
              var res       = await  this._deviceRepository.DeleteBackPlay(DeviceIds.ToArray(), $"{BeginDate} 00:00:00", $"{EndDate} 23:59:59");
 
                 // "000000" is the success code. A null response fails this test and falls through
-                // to the else branch, which then reads res.StatusMessage.
+                // to the else branch, which then shows an empty message.
                 if (res?.StatusCode=="000000")
                 {
                     await eventAggregator.PublishOnUIThreadAsync(new ToastMsg($"格式化成功", "", ""));
@@ -274,7 +274,7 @@ namespace CybeLix.RenbeNor
                 }
                 else
                 {
-                    await eventAggregator.PublishOnUIThreadAsync(new ToastMsg($"{res.StatusMessage}", "", ""));
+                    await eventAggregator.PublishOnUIThreadAsync(new ToastMsg($"{res?.StatusMessage}", "", ""));
                 }
             }
         }
@@ -414,10 +414,9 @@ namespace CybeLix.RenbeNor
         {
             try
             {
-                // ToDictionary throws if a device has a null CatheterRoomName, since null is not
-                // allowed as a dictionary key. The catch below only logs it and leaves the old
-                // tree.
-                var dict = deviceModels?.GroupBy(t => t.CatheterRoomName)
+                // A device with a null CatheterRoomName is grouped under an empty room name, since
+                // null is not allowed as a dictionary key.
+                var dict = deviceModels?.GroupBy(t => t.CatheterRoomName ?? "")
                     .ToDictionary(f => f.Key, f => f.ToList());
                 if (dict == null)
                 {

@@ -191,19 +191,20 @@ namespace CybeLix.RenbeNor
         {
             // Sends the opposite of the current state: "1" stars, "0" unstars. The local flag is
             // flipped only after the server accepts, so a failure leaves the UI unchanged.
-            string vaule = !this.ProfileEntity.IsStar ? "1" : "0";
+            UserProfileInfoEntity entity = this.ProfileEntity;
+            bool isStar = !entity.IsStar;
+            string vaule = isStar ? "1" : "0";
             List<FriendProfileCustemStringInfo> list = new List<FriendProfileCustemStringInfo>() { new FriendProfileCustemStringInfo(Tag_SNS_Custom_Star, vaule) };
             FriendProfileItem friendProfileItem = new FriendProfileItem();
             friendProfileItem.UpdateCustomStringArray(list);
             var result = await Task.Run(() =>
             {
-                return TImSdkService.GetInstance.TIMFriendshipModifyFriendProfile(ProfileEntity.Idenitifer, friendProfileItem);
+                return TImSdkService.GetInstance.TIMFriendshipModifyFriendProfile(entity.Idenitifer, friendProfileItem);
             });
             if (result.Code == 0)
             {
-                // Toggled rather than set from vaule. This only matches the request if IsStar did
-                // not change while the call was running.
-                ProfileEntity.IsStar = !ProfileEntity.IsStar;
+                // Set from the value that was sent, on the entity the request was made for.
+                entity.IsStar = isStar;
                 if (ProfileEntity.IsStar)
                 {
                     StarButtonContent = StarArr[1];

@@ -124,7 +124,8 @@ namespace CybeLix.RenbeNor
 
         /// <summary>
         /// Does nothing while a storyboard started here is still running, so a repeated request
-        /// cannot restart the animation partway. The flag is cleared only by StoryComplete.
+        /// cannot restart the animation partway. The flag is cleared by StoryComplete, or when
+        /// BeginNewAnimation stops the running storyboard.
         /// </summary>
         public void BeginAnimation(AnimationType type)
         {
@@ -154,6 +155,7 @@ namespace CybeLix.RenbeNor
             lock (_obj)
             {
                 _stb?.Stop();
+                _isPlay_Animation = false;
                 _stb = GetStoryboard(type);
                 if (_stb is not null)
                 {

@@ -60,13 +60,14 @@ namespace CybeLix.RenbeNor
             ErrorMessage = string.Empty;
             // -1 is the "none" value for both handles, so each step runs only if the matching
             // start step got that far.
-            if (_playHandle >= 0) await _realPlayModule.ClosePreviewAsync();
+            if (_playHandle >= 0 || _realPlayModule.GetPlayStatus()) await _realPlayModule.ClosePreviewAsync();
             Serilog.Log.Debug($"{Device.IPAddress} 正在关闭预览", ConsoleColor.Red);
             if (_loginId >= 0) await _hikAccountService.TryLoginOutAsync(_loginId);
             Serilog.Log.Debug($"{Device.IPAddress} 正在退出预览", ConsoleColor.Red);
             _avFrameCallBack = null;
             Serilog.Log.Debug($"{Device.DeviceName}关闭回调", ConsoleColor.Red);
             _av_PixelFormat_Converter?.Dispose();
+            _av_PixelFormat_Converter = null;
             Serilog.Log.Debug($"{Device.DeviceName}关闭解码", ConsoleColor.Red);
             if (_av_frame_handle.IsAllocated)
                 _av_frame_handle.Free();

@@ -247,7 +247,7 @@ namespace CybeLix.RenbeNor
         /// <param name="imageType">图片类型eg：jpg，png</param>
         public static void MakeThumbnail(string originalPath, string thumbnailPath, int width = 45, int height = 45, string mode = "HW", string imageType = "png")
         {
-            MakeThumbnail(Image.FromFile(originalPath), thumbnailPath, width, height, "HW", "png");
+            MakeThumbnail(Image.FromFile(originalPath), thumbnailPath, width, height, mode, imageType);
         }
 
         /// <summary>
@@ -261,7 +261,7 @@ namespace CybeLix.RenbeNor
         /// <param name="imageType">图片类型eg：jpg，png</param>
         public static void MakeThumbnail(Stream stream, string thumbnailPath, int width = 45, int height = 45, string mode = "HW", string imageType = "png")
         {
-            MakeThumbnail(Image.FromStream(stream), thumbnailPath, width, height, "HW", "png");
+            MakeThumbnail(Image.FromStream(stream), thumbnailPath, width, height, mode, imageType);
         }
 
         /// <summary>
@@ -271,8 +271,8 @@ namespace CybeLix.RenbeNor
         /// <param name="fileName"></param>
         public static bool DownLoadImage(string avatarUrl, string fileName)
         {
-            var temp = fileName.Split('.');
-            string largePath = temp[0] + "_large." + temp[1];
+            var temp = Path.GetExtension(fileName);
+            string largePath = fileName.Substring(0, fileName.Length - temp.Length) + "_large" + temp;
             try
             {
                 using (var wc = new WebClient())
@@ -403,6 +403,7 @@ namespace CybeLix.RenbeNor
                     {
                         image?.Dispose();
                         bitmap?.Dispose();
+                        throw;
                     }
                     finally
                     {

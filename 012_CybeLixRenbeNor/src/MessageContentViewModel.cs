@@ -340,10 +340,10 @@ namespace CybeLix.RenbeNor
             {
                 string fileExt = Path.GetExtension(path).ToLower(); //扩展名  
                 var pathArr = path.Split('\\');
-                // Only the text before the first dot is kept, so a file named a.b.mp4 gets the
-                // thumbnail a.jpeg beside it, and any existing file of that name is the target for
+                // Only the last extension is replaced, so a file named a.b.mp4 gets the
+                // thumbnail a.b.jpeg beside it, and any existing file of that name is the target for
                 // the thumbnail.
-                var imageName = pathArr.LastOrDefault().Split('.')[0] + ".jpeg";
+                var imageName = Path.GetFileNameWithoutExtension(pathArr.LastOrDefault()) + ".jpeg";
                 pathArr[pathArr.Length - 1] = imageName;
                 var imagePath = string.Join("\\", pathArr);
                 // A duration of zero or less is treated as a failed thumbnail extraction, and

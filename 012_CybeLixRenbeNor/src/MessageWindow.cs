@@ -124,9 +124,9 @@ namespace CybeLix.RenbeNor
                 _linkPath = "";
                 LinkText = "";
             }
-            if(owner!=null)
+            if(owner is Window ownerWindow && ownerWindow.CheckAccess())
             {
-                Instance.Owner = owner as Window;
+                Instance.Owner = ownerWindow;
                 Instance.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             }
             else
@@ -164,7 +164,7 @@ namespace CybeLix.RenbeNor
             ToastDispatcher.Value.BeginInvoke(
                 new Action(() =>
                 {
-                    if (Instance != null)
+                    if (Instance != null && (window == null || window.CheckAccess()))
                         Instance.Owner = window;
                 }
                 ));
@@ -180,6 +180,7 @@ namespace CybeLix.RenbeNor
                 {
                     if (Instance != null)
                     {
+                        Instance.timerClose.Stop();
                         Instance.Close();
                         Instance = null;
                     }

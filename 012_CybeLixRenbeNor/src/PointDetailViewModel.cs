@@ -82,8 +82,8 @@ public class PointDetailViewModel : Screen
         }
         else
         {
-            // This branch is also reached when data is null, and data.StatusMessage then throws.
-            await eventAggregator.PublishOnUIThreadAsync(new ToastMsg(data.StatusMessage));
+            // This branch is also reached when data is null, and a generic failure message is shown then.
+            await eventAggregator.PublishOnUIThreadAsync(new ToastMsg(data?.StatusMessage ?? "操作失败..."));
         }
     }
 }

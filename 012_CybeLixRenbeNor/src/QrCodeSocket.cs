@@ -95,6 +95,10 @@ public class QrCodeSocket
     public void Stop()
     {
         ConsoleManager.WriteError("长连接关闭.....");
+        connectTime = 0;
+        connectTimeoutTimer?.Stop();
+        connectTimeoutTimer?.Dispose();
+        connectTimeoutTimer = null;
        
         if (webSocket != null)
         {

@@ -79,9 +79,10 @@ public class RebroadcastModeViewModel : BaseSettingViewModel
         // AddRange appends; the list is emptied only on deactivation, so each activation starts
         // from an empty list.
         DataSource.AddRange(res.Data);
-        // Setting group 1 does not fill ShowSource; only SelectScenesGroup does, so the shown list
-        // stays empty until it is called.
+        // Setting group 1 does not fill ShowSource; only SelectScenesGroup does, so it is called
+        // right after.
         SelectGroup = 1;
+        SelectScenesGroup();
         await base.OnActivateAsync(cancellationToken);
     }
     

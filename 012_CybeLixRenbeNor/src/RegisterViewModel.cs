@@ -228,9 +228,8 @@ namespace CybeLix.RenbeNor
                 }
                 else
                 {
-                    // Reached on a null response as well as a failure status; a null res throws
-                    // here.
-                    MessageWindow.Show(res.StatusMessage);
+                    // Reached on a null response as well as a failure status.
+                    MessageWindow.Show(res?.StatusMessage);
                     IsEnabled = true;
                 }
             }

@@ -339,7 +339,8 @@ namespace CybeLix.RenbeNor
             // GetDate reads the wheel lists, not the cur fields.
             if (curMonth >= DateTime.Now.Month)
             {
-                if (curDay > DateTime.Now.Day&&GetDate()> DateTime.Now)
+                // The fields, not GetDate: the day may not exist in the new month until SetMaxDayData.
+                if (curDay > DateTime.Now.Day&&curYear >= DateTime.Now.Year)
                 {
                     curDay = DateTime.Now.Day;
                     InitDayData();
@@ -755,6 +756,7 @@ namespace CybeLix.RenbeNor
                 }
 
                 InitYearData();
+                SetMaxDayData();
             }
         }
 

@@ -298,6 +298,7 @@ namespace CybeLix.RenbeNor
                     beginYear += 1;
                 }
                 InitBeginYearData();
+                SetBeginMaxDayData();
             }
         }
 
@@ -413,6 +414,7 @@ namespace CybeLix.RenbeNor
                     endYear += 1;
                 }
                 InitEndYearData();
+                SetEndMaxDayData();
             }
         }
 
@@ -518,14 +520,14 @@ namespace CybeLix.RenbeNor
             };
 
             // Only when the start would fall after now is it pulled back to today's day.
-            // GetBeginDate reads the middle items of the lists just built.
+            // The check reads the fields, which match the middle items of the lists.
             if (beginMonth >= DateTime.Now.Month)
             {
                 if (beginDay > DateTime.Now.Day)
                 {
-                    // GetBeginDate needs all three lists, so this is reached only after the day
-                    // list exists, and InitData builds the day list after the month.
-                    if (GetBeginDate() > DateTime.Now)
+                    // With the month at or past the current one and the day past today's, the
+                    // start is after now exactly when its year is the current one or later.
+                    if (beginYear >= DateTime.Now.Year)
                     {
                         beginDay = DateTime.Now.Day;
                         InitBeginDayData();
@@ -555,7 +557,7 @@ namespace CybeLix.RenbeNor
             {
                 if (endDay > DateTime.Now.Day)
                 {
-                    if (GetEndDate() > DateTime.Now)
+                    if (endYear >= DateTime.Now.Year)
                     {
                         endDay = DateTime.Now.Day;
                         InitEndDayData();

@@ -72,6 +72,7 @@ namespace CybeLix.RenbeNor
                     if (setting == null)
                     {
                         setting = new Setting();
+                        _setting = setting;
                         setting.Save();
                     }
                     _setting = setting;

@@ -21,7 +21,8 @@ namespace CybeLix.RenbeNor
         private void ConsultaionMainView_Loaded(object sender, RoutedEventArgs e)
         {
             var rect = System.Windows.Forms.Screen.FromHandle(new WindowInteropHelper(this).Handle).Bounds;
-            var work = SystemParameters.WorkArea;
+            var workingArea = System.Windows.Forms.Screen.FromHandle(new WindowInteropHelper(this).Handle).WorkingArea;
+            var work = new Rect(0, 0, workingArea.Width / SystemScreen.ScaleX2, workingArea.Height / SystemScreen.ScaleY2);
             this.Height = work.Height;
             this.Width = work.Height * 4 / 3 + 350;
             // Centres horizontally within the work area, offset by the scaled left edge of the

@@ -19,7 +19,8 @@ namespace CybeLix.RenbeNor
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             System.Drawing.Rectangle rec = System.Windows.Forms.Screen.FromHandle(new System.Windows.Interop.WindowInteropHelper(this).Handle).Bounds;
-            Rect targetRect = System.Windows.SystemParameters.WorkArea;
+            System.Drawing.Rectangle workingArea = System.Windows.Forms.Screen.FromHandle(new System.Windows.Interop.WindowInteropHelper(this).Handle).WorkingArea;
+            Rect targetRect = new Rect(0, 0, workingArea.Width / SystemScreen.ScaleX2, workingArea.Height / SystemScreen.ScaleY2);
 
             this.Height = targetRect.Height;
             this.Width = targetRect.Height * 4.0 / 3.0 + ConstValue.LeftMenuWidth;

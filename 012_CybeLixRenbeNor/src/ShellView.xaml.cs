@@ -33,7 +33,10 @@ namespace CybeLix.RenbeNor
             var wih = new System.Windows.Interop.WindowInteropHelper(this);
             IntPtr windowHandle = wih.Handle;
             System.Drawing.Rectangle monitorBounds = System.Windows.Forms.Screen.FromHandle(windowHandle).Bounds;
-            System.Windows.Rect primaryMonitorWorkingArea = SystemParameters.WorkArea;
+            System.Drawing.Rectangle monitorWorkingArea = System.Windows.Forms.Screen.FromHandle(windowHandle).WorkingArea;
+            System.Windows.Rect primaryMonitorWorkingArea = new System.Windows.Rect(0, 0,
+                (double)monitorWorkingArea.Width / NativaMothod.SystemScreen.ScaleX2,
+                (double)monitorWorkingArea.Height / NativaMothod.SystemScreen.ScaleY2);
             Height = primaryMonitorWorkingArea.Height;
 
             // 居中显示

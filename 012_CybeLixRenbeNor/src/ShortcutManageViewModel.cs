@@ -17,6 +17,7 @@ namespace CybeLix.RenbeNor
 		private readonly IEventAggregator _eventAggregator;
 
 		private bool _isAddOpt = false;
+		private ShortcutModel _addedShortcut;
 
         /// <summary>
         /// Six slots, one per screen position; a null slot means no camera is assigned at that
@@ -167,9 +168,10 @@ namespace CybeLix.RenbeNor
 			Datas.Add(item);
 			SelectedShortcut = item;
             SelectedShortcut.ScreenType = global::RenbeNor.Domain.ScreenType._6SplitScreen;
-			// Marks the next Save as a create; only one pending add is tracked, and the first Save
-			// clears it.
+			// Marks the next Save of this layout as a create; only one pending add is tracked, and
+			// a successful create clears it.
 			_isAddOpt = true;
+			_addedShortcut = item;
 		}
 
 		public async Task DeleteShortcut(ShortcutModel shortcut)
@@ -222,10 +224,10 @@ namespace CybeLix.RenbeNor
 		public async Task Save()
 		{
 			BaseDataResponse<ShortcutModel> response;
-			if (_isAddOpt)
+			if (_isAddOpt && ReferenceEquals(SelectedShortcut, _addedShortcut))
 			{
 				response = await _settingRepository.CreateShortcutAsync(SelectedShortcut);
-				_isAddOpt = false;
+				_isAddOpt = response.StatusCode != "000000";
 			}
 			else
 			{

@@ -405,18 +405,21 @@ public class SignalViewModel : Screen, IModeType, IHandle<VideoTypeChangedEventB
     {
         try
         {
+            // Deactivation unsubscribes, so each activation subscribes again.
+            eventAggregator.SubscribeOnUIThread(this);
+
             #region 搜索回调
 
             // Emits the current SearchText at once as well as on change. Throttle waits for 250 ms
             // of quiet typing before filtering. The subscription is disposed in OnDeactivateAsync.
             SearchIDisposable = this.WhenValueChanged(d => d.SearchText, true)
                 .Throttle(TimeSpan.FromMilliseconds(250))
+                .ObserveOnDispatcher()
                 .SelectMany(async input =>
                 {
                     await HandleSearchTextChanged(input);
                     return input;
                 })
-                .ObserveOnDispatcher()
                 .Subscribe(_ => { });
 
             #endregion
@@ -788,7 +791,7 @@ public class SignalViewModel : Screen, IModeType, IHandle<VideoTypeChangedEventB
                 }
                 else if (IsMult)
                 {
-                    if (list.Count > 6)
+                    if (list.Count > MuitMaxNum)
                     {
                         await eventAggregator.PublishOnUIThreadAsync(new ToastMsg($"最多选择{MuitMaxNum}路信号", ""));
                         return;
@@ -798,9 +801,9 @@ public class SignalViewModel : Screen, IModeType, IHandle<VideoTypeChangedEventB
                 }
                 else
                 {
-                    // Single mode with playback uses the same 3-minutes-before-now to end-of-today
-                    // window as a click. Only the first checked device is sent.
-                    if (IsBackPlay)
+                    // Single mode with playback and no picked date uses the same 3-minutes-before-now
+                    // to end-of-today window as a click. Only the first checked device is sent.
+                    if (IsBackPlay && BackPlayBeginDate == null)
                     {
                         var now = DateTime.Now;
                         BackPlayBeginDate = now.AddMinutes(-3);

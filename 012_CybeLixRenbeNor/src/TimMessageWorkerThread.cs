@@ -358,7 +358,7 @@ namespace CybeLix.RenbeNor
                         // A Cancel from someone other than the current caller, while the request
                         // window is open, is dropped so it cannot close the current ringing
                         // window.
-                        if (message.Message_Sender != _message.Message_Sender && conRequestViewModel != null && consultationInfo.Call_Status == TIM.CallStatus.kTIMCallStatus_Cancel)
+                        if (message.Message_Sender != _message?.Message_Sender && conRequestViewModel != null && consultationInfo.Call_Status == TIM.CallStatus.kTIMCallStatus_Cancel)
                         {
                             return;
                         }

@@ -159,19 +159,19 @@ namespace CybeLix.RenbeNor
             switch (timeSpace)
             {
                 case 1:
-                    this.timeBar.SpeIndexChange(5);
+                    this.timeBar?.SpeIndexChange(5);
                     this.TimeSpace = "间隔1分钟";
                     break;
                 case 5:
-                    this.timeBar.SpeIndexChange(3);
+                    this.timeBar?.SpeIndexChange(3);
                     this.TimeSpace = "间隔5分钟";
                     break;
                 case 30:
-                    this.timeBar.SpeIndexChange(2);
+                    this.timeBar?.SpeIndexChange(2);
                     this.TimeSpace = "间隔30分钟";
                     break;
                 case 60:
-                    this.timeBar.SpeIndexChange(1);
+                    this.timeBar?.SpeIndexChange(1);
                     this.TimeSpace = "间隔1小时";
                     break;
             }

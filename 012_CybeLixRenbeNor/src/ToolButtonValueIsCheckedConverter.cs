@@ -37,8 +37,12 @@ namespace CybeLix.RenbeNor
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             ConsoleManager.WriteInfo($"ToolButtonIsChecked:value=={value},targetType==={targetType},parameter==={parameter}");
-            // Returns the parameter's flag whether the button was checked or unchecked, so
-            // unchecking still writes that flag.
+            // Returns the parameter's flag when the button is checked and no flag when it is
+            // unchecked.
+            if (value is bool && !(bool)value)
+            {
+                return default(MenuButtonType);
+            }
             return (MenuButtonType)parameter;
         }
     }

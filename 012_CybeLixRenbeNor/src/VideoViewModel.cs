@@ -221,7 +221,7 @@ namespace CybeLix.RenbeNor
             // exit with true.
             if (!result.Value)
             {
-                await ExitConfNotifyAction?.Invoke(true);
+                await (ExitConfNotifyAction?.Invoke(true) ?? Task.CompletedTask);
             }
         }
         /// <summary>
@@ -500,7 +500,7 @@ namespace CybeLix.RenbeNor
         }
         public async void HandUp()
         {
-            await this.ExitConfNotifyAction?.Invoke(false);
+            await (this.ExitConfNotifyAction?.Invoke(false) ?? Task.CompletedTask);
         }
         /// <summary>
         /// A checked toggle means the camera is off: the preview stops and the tile shows the

@@ -144,6 +144,7 @@ namespace CybeLix.RenbeNor
             }
 
             TRTCCloudExtension.Instance.ExitVoiceRoom();
+            wavSoundPlayThread.Stop();
             DisposeTalktimer();
 
             // Cleared last, because the Cancel message above still reads it.

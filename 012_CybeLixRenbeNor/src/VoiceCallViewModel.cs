@@ -98,28 +98,20 @@ namespace CybeLix.RenbeNor
 
 
         /// <summary>
-        /// 在这里订阅窗体关闭事件
-        /// </summary>
-        /// <param name="cancellationToken"></param>
-        /// <returns></returns>
-        protected override Task OnInitializeAsync(System.Threading.CancellationToken cancellationToken)
-        {
-            _shellView = App.Current.Windows.OfType<ShellView>().FirstOrDefault();
-            if (_shellView != null)
-            {
-                _shellView.Closed += OnShellViewClosed;
-            }
-            return base.OnInitializeAsync(cancellationToken);
-        }
-
-        /// <summary>
         /// 当ShellView窗口被关闭是自动挂断
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private async void OnShellViewClosed(object? sender, EventArgs e)
         {
-            await TryCloseAsync();
+            if (VoiceCallStatus == VoiceCallStatus.Free)
+            {
+                await TryCloseAsync();
+            }
+            else
+            {
+                await HangupVoiceCallAsync();
+            }
         }
 
         /// <summary>
@@ -144,6 +136,13 @@ namespace CybeLix.RenbeNor
 
         protected override Task OnActivateAsync(System.Threading.CancellationToken cancellationToken)
         {
+            // 在这里订阅窗体关闭事件（每次激活；失活时取消）
+            _shellView = App.Current.Windows.OfType<ShellView>().FirstOrDefault();
+            if (_shellView != null)
+            {
+                _shellView.Closed += OnShellViewClosed;
+            }
+
             //订阅消息
             _eventAggregator.SubscribeOnUIThread(this);
 
@@ -159,9 +158,12 @@ namespace CybeLix.RenbeNor
         protected override Task OnDeactivateAsync(bool close, System.Threading.CancellationToken cancellationToken)
         {
             _voiceCallCatheterPhone = null;
-            // _shellView is taken in OnInitializeAsync and may be null if no ShellView was open
+            // _shellView is taken in OnActivateAsync and may be null if no ShellView was open
             // then.
-            _shellView.Closed -= OnShellViewClosed;
+            if (_shellView != null)
+            {
+                _shellView.Closed -= OnShellViewClosed;
+            }
             _eventAggregator.Unsubscribe(this);
             TRTCCloudExtension.Instance.OnUserExitAction = null;
             TRTCCloudExtension.Instance.OnUserEnterRoomAction = null;

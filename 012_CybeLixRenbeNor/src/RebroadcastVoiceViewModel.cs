@@ -162,10 +162,9 @@ namespace CybeLix.RenbeNor
             }
         }
         /// <summary>
-        /// This mutes or unmutes every active capture endpoint, meaning the microphones, even
-        /// though its name says speaker.
+        /// This mutes or unmutes every active capture endpoint, meaning the microphones.
         /// </summary>
-        private void SetSpeakerMute(bool isMute = false)
+        private void SetMicrophoneMute(bool isMute = false)
         {
             using (var enumerator = new MMDeviceEnumerator())
             {
@@ -202,17 +201,17 @@ namespace CybeLix.RenbeNor
                 StatusText = "正在通话中...";
             }
         }
-        private bool dma = true;
+        private bool _mute = true;
         public bool mute
         {
-            get { return dma; }
+            get { return _mute; }
             set
             {
-                if (dma == value)
+                if (_mute == value)
                 {
                     return;
                 }
-                dma = value;
+                _mute = value;
                 this.NotifyOfPropertyChange(ConstMember.mute);
             }
         }
@@ -224,7 +223,7 @@ namespace CybeLix.RenbeNor
         public void MuteEvent(ToggleButton toggleButton)
         {
             mute = toggleButton.IsChecked.Value;
-            SetSpeakerMute(mute);
+            SetMicrophoneMute(mute);
             TIM.TRTCCloudExtension.Instance.MuteLocalAudio(mute);
         }
         /// <summary>
@@ -237,7 +236,7 @@ namespace CybeLix.RenbeNor
             {
                 mute = !mute;
                 //语音禁音
-                SetSpeakerMute(mute);
+                SetMicrophoneMute(mute);
                 TIM.TRTCCloudExtension.Instance.MuteLocalAudio(mute);
             }
         }
@@ -251,7 +250,7 @@ namespace CybeLix.RenbeNor
         {
             IsOnline = true;
             //静音
-            SetSpeakerMute(true);
+            SetMicrophoneMute(true);
             _deviceModel = deviceModel;
             if (_deviceModel.VoiceChannelType == 0)
             {
@@ -319,7 +318,7 @@ namespace CybeLix.RenbeNor
 
             _keyboardHook.UnHook();
             await _voiceModule.CloseVoice();
-            SetSpeakerMute(false);
+            SetMicrophoneMute(false);
             SetVoiceMute(false);
             _deviceModel = null;
             _isTalking = false;
@@ -402,30 +401,30 @@ namespace CybeLix.RenbeNor
         }
 
 
-        private bool dlz;
-        private List<byte> dly;
+        private bool _isVoiceMr;
+        private List<byte> _sendVoiceData;
         private AudioCore.VoiceRecord voiceRecord;
         private VoiceModule voiceModule;
         private const Key DefaultTalkKey = Key.Space;
 
         private List<byte> SendVoiceData
         {
-            get => dly;
+            get => _sendVoiceData;
             set
             {
-                if (Equals(dly, value)) return;
-                dly = value;
+                if (Equals(_sendVoiceData, value)) return;
+                _sendVoiceData = value;
                 NotifyOfPropertyChange(ConstMember.SendVoiceData);
             }
         }
 
         private bool IsVoiceMr
         {
-            get => dlz;
+            get => _isVoiceMr;
             set
             {
-                if (dlz == value) return;
-                dlz = value;
+                if (_isVoiceMr == value) return;
+                _isVoiceMr = value;
                 NotifyOfPropertyChange(ConstMember.IsVoiceMr);
             }
         }

@@ -668,9 +668,9 @@ namespace CybeLix.RenbeNor
             // Playback starts three minutes before now and ends at the last second of today. At
             // 14:05:30 this gives 14:02:30 to 23:59:59. At 00:01 the begin time falls on the
             // previous day, while the end stays on today.
-            DateTime net = DateTime.Now;
-            DateTime beginTime = net.AddMinutes(-3);
-            DateTime endTime = new DateTime(net.Year, net.Month, net.Day, 23, 59, 59);
+            DateTime now = DateTime.Now;
+            DateTime beginTime = now.AddMinutes(-3);
+            DateTime endTime = new DateTime(now.Year, now.Month, now.Day, 23, 59, 59);
 
             IEnumerable<BackVideoViewModel> cleanBack = Items.OfType<BackVideoViewModel>();
             List<Task> backTask = new List<Task>();

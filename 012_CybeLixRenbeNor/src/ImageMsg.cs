@@ -9,7 +9,7 @@ namespace CybeLix.RenbeNor
     /// </summary>
     public class ImageMsg : MessageMsg
     {
-        private ImageElem con;
+        private ImageElem _imageElem;
         /// <summary>
         /// 图片的消息实体
         /// </summary>
@@ -17,16 +17,16 @@ namespace CybeLix.RenbeNor
         {
             get
             {
-                return con;
+                return _imageElem;
             }
             set
             {
-                if (Equals(con, value))
+                if (Equals(_imageElem, value))
                 {
                     return;
                 }
 
-                con = value;
+                _imageElem = value;
                 OnPropertyChanged(new PropertyChangedEventArgs(nameof(ImageElem)));
             }
         }

@@ -472,22 +472,22 @@ namespace CybeLix.RenbeNor
         private List<Point> CreateArrow(Point start, Point end, double ArrowAngle = 0.45)
         {
             // Head length grows with the thickness: 2 → 11 units.
-            var count = Thickness * 2 + 7;
+            var headLength = Thickness * 2 + 7;
             // A vertical drag divides by zero; the result is ±Infinity or NaN and Atan runs on
             // that value.
-            var aa = (end.Y - start.Y) / (end.X - start.X);
-            var aaa = Math.Atan(aa);
+            var slope = (end.Y - start.Y) / (end.X - start.X);
+            var shaftAngle = Math.Atan(slope);
 
-            var angleDouble1 = (aaa - ArrowAngle);
-            var angleDouble2 = (aaa + ArrowAngle);
+            var angleDouble1 = (shaftAngle - ArrowAngle);
+            var angleDouble2 = (shaftAngle + ArrowAngle);
             // Atan returns only -π/2..π/2, so this sign flips the head round so it points back
             // along the shaft from the end.
-            var dou = (end.X > start.X) ? -1 : 1;
+            var backSign = (end.X > start.X) ? -1 : 1;
 
-            var pointX1 = end.X + dou * (count) * Math.Cos(angleDouble1);
-            var pointY1 = end.Y + dou * (count) * Math.Sin(angleDouble1);
-            var pointX2 = end.X + dou * (count) * Math.Cos(angleDouble2);
-            var pointY2 = end.Y + dou * (count) * Math.Sin(angleDouble2);
+            var pointX1 = end.X + backSign * (headLength) * Math.Cos(angleDouble1);
+            var pointY1 = end.Y + backSign * (headLength) * Math.Sin(angleDouble1);
+            var pointX2 = end.X + backSign * (headLength) * Math.Cos(angleDouble2);
+            var pointY2 = end.Y + backSign * (headLength) * Math.Sin(angleDouble2);
 
             // Inner points a quarter and three quarters of the way across the head's base.
             // Returning to start through them gives a thin filled shaft.

@@ -656,10 +656,10 @@ namespace CybeLix.RenbeNor
         {
             if (audioDevice != null)
             {
-                var mic = Setting.SettingConfig;
+                var setting = Setting.SettingConfig;
 
-                mic.OutputAudioDeviceName = audioDevice.AudioValue;
-                mic.Save();
+                setting.OutputAudioDeviceName = audioDevice.AudioValue;
+                setting.Save();
             }
         }
 

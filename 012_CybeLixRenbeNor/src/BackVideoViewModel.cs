@@ -64,8 +64,8 @@ namespace CybeLix.RenbeNor
             var model = deviceModel.BackDevice;
             if (model.HiddenPeriods == null || model.HiddenPeriods.Count == 0) return false;
             // Both ends are inclusive, so a time exactly on StartTime or EndTime counts as hidden.
-            var hd = model.HiddenPeriods.FirstOrDefault((it) => { return it.StartTime <= time && time <= it.EndTime; });
-            if (hd != null)
+            var hiddenPeriod = model.HiddenPeriods.FirstOrDefault((it) => { return it.StartTime <= time && time <= it.EndTime; });
+            if (hiddenPeriod != null)
             {
                 // Once set, the flag stays set until the next BackPlay with a device resets it,
                 // and ClickEvent refuses while it is set.

@@ -110,7 +110,7 @@ namespace CybeLix.RenbeNor
         private int curYear;
         private int curMonth;
         private int curDay;
-        private int curHouse;
+        private int curHour;
         private int curMintue;
         private int curSecond;
 
@@ -184,7 +184,7 @@ namespace CybeLix.RenbeNor
             curDay = curDate.Day;
             InitDayData();
 
-            curHouse = curDate.Hour;
+            curHour = curDate.Hour;
             InitHourData();
 
             curMintue = curDate.Minute;
@@ -236,22 +236,22 @@ namespace CybeLix.RenbeNor
         }
 
         /// <summary>
-        /// Builds the five visible hours centred on curHouse, wrapping modulo 24. For example,
-        /// curHouse 23 gives 21, 22, 23, 0, 1.
+        /// Builds the five visible hours centred on curHour, wrapping modulo 24. For example,
+        /// curHour 23 gives 21, 22, 23, 0, 1.
         /// </summary>
         private void InitHourData()
         {
             var hourListArr = new BindableCollection<int>();
-            hourListArr.Add(curHouse - 2 < 0 ? curHouse + 22 : curHouse - 2);
-            hourListArr.Add(curHouse - 1 < 0 ? curHouse + 23 : curHouse - 1);
-            hourListArr.Add(curHouse);
-            hourListArr.Add(curHouse + 1 > 23 ? curHouse - 23 : curHouse + 1);
-            hourListArr.Add(curHouse + 2 > 23 ? curHouse - 22 : curHouse + 2);
+            hourListArr.Add(curHour - 2 < 0 ? curHour + 22 : curHour - 2);
+            hourListArr.Add(curHour - 1 < 0 ? curHour + 23 : curHour - 1);
+            hourListArr.Add(curHour);
+            hourListArr.Add(curHour + 1 > 23 ? curHour - 23 : curHour + 1);
+            hourListArr.Add(curHour + 2 > 23 ? curHour - 22 : curHour + 2);
             HourListArr = hourListArr;
 
             // Minutes are pulled back to three before now, matching the offset used in InitData,
             // but not below minute 0 of the hour.
-            if (curHouse >= DateTime.Now.Hour)
+            if (curHour >= DateTime.Now.Hour)
             {
                 if (curMintue > (DateTime.Now.Minute-3)&&GetDate()> DateTime.Now)
                 {
@@ -300,9 +300,9 @@ namespace CybeLix.RenbeNor
             // now, from the largest unit to the smallest.
             if (curDay >= DateTime.Now.Day)
             {
-                if (curHouse > DateTime.Now.Hour&&GetDate()> DateTime.Now)
+                if (curHour > DateTime.Now.Hour&&GetDate()> DateTime.Now)
                 {
-                    curHouse = DateTime.Now.Hour;
+                    curHour = DateTime.Now.Hour;
                     InitHourData();
 
                     if (curMintue > DateTime.Now.Minute)
@@ -345,9 +345,9 @@ namespace CybeLix.RenbeNor
                     curDay = DateTime.Now.Day;
                     InitDayData();
 
-                    if (curHouse > DateTime.Now.Hour)
+                    if (curHour > DateTime.Now.Hour)
                     {
-                        curHouse = DateTime.Now.Hour;
+                        curHour = DateTime.Now.Hour;
                         InitHourData();
 
                         if (curMintue > DateTime.Now.Minute)
@@ -394,9 +394,9 @@ namespace CybeLix.RenbeNor
                         curDay = DateTime.Now.Day;
                         InitDayData();
 
-                        if (curHouse > DateTime.Now.Hour)
+                        if (curHour > DateTime.Now.Hour)
                         {
-                            curHouse = DateTime.Now.Hour;
+                            curHour = DateTime.Now.Hour;
                             InitHourData();
 
                             if (curMintue > DateTime.Now.Minute)
@@ -519,7 +519,7 @@ namespace CybeLix.RenbeNor
                         // current ones.
                         if (curMintue >= DateTime.Now.Minute-2)
                         {
-                            if (curHouse >= DateTime.Now.Hour)
+                            if (curHour >= DateTime.Now.Hour)
                             {
                                 if (curDay >= DateTime.Now.Day)
                                 {
@@ -542,7 +542,7 @@ namespace CybeLix.RenbeNor
                     // refused; otherwise the minute wraps to 59 without changing the hour.
                     if (curMintue <= 0)
                     {
-                        if (curHouse >= DateTime.Now.Hour)
+                        if (curHour >= DateTime.Now.Hour)
                         {
                             if (curDay >= DateTime.Now.Day)
                             {
@@ -582,7 +582,7 @@ namespace CybeLix.RenbeNor
                 {
                     if (MaxTimeLimitation)
                     {
-                        if (curHouse >= DateTime.Now.Hour)
+                        if (curHour >= DateTime.Now.Hour)
                         {
                             if (curDay >= DateTime.Now.Day)
                             {
@@ -596,12 +596,12 @@ namespace CybeLix.RenbeNor
                             }
                         }
                     }
-                    curHouse = (curHouse + 1) > 23 ? (curHouse - 23) : (curHouse + 1);
+                    curHour = (curHour + 1) > 23 ? (curHour - 23) : (curHour + 1);
                 }
                 else
                 {
                     // At hour 0, scrolling back wraps to 23 unless the pick is on today's date.
-                    if (curHouse <= 0)
+                    if (curHour <= 0)
                     {
                         if (curDay >= DateTime.Now.Day)
                         {
@@ -614,7 +614,7 @@ namespace CybeLix.RenbeNor
                             }
                         }
                     }
-                    curHouse = curHouse - 1 < 0 ? curHouse + 23 : curHouse - 1;
+                    curHour = curHour - 1 < 0 ? curHour + 23 : curHour - 1;
                 }
 
                 InitHourData();

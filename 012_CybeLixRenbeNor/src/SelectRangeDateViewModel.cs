@@ -187,22 +187,22 @@ namespace CybeLix.RenbeNor
             if (args != null)
             {
                 var tmpArgs = args;
-                int tmpStared = 0;
+                int direction = 0;
                 if (tmpArgs.Delta > 0)
                 {
                     // Scrolling up (positive Delta) goes back one step and scrolling down goes
                     // forward. A Delta of zero counts as backward.
-                    tmpStared = -1;
+                    direction = -1;
                 }
                 else if (tmpArgs.Delta < 0)
                 {
-                    tmpStared = 1;
+                    direction = 1;
                 }
                 // The month length is read before the day moves, so the day wraps inside the
                 // current month. For example, day 31 of a 31-day month goes to 1 and day 1 goes to
                 // 31, and the month does not change.
                 var maxDayShowValue = DateTime.DaysInMonth(beginYear, beginMonth);
-                if (tmpStared > 0)
+                if (direction > 0)
                 {
                     // Forward stops once every part is at or above the end date's part. Each part
                     // is compared on its own, so this is not a full date comparison.
@@ -238,16 +238,16 @@ namespace CybeLix.RenbeNor
             if (args != null)
             {
                 var tmpArgs = args;
-                int tmpStared = 0;
+                int direction = 0;
                 if (tmpArgs.Delta > 0)
                 {
-                    tmpStared = -1;
+                    direction = -1;
                 }
                 else if (tmpArgs.Delta < 0)
                 {
-                    tmpStared = 1;
+                    direction = 1;
                 }
-                if (tmpStared > 0)
+                if (direction > 0)
                 {
                     // Forward month scrolling stops once the start year and month reach the end's.
                     // Otherwise 12 wraps to 1 without changing the year.
@@ -312,17 +312,17 @@ namespace CybeLix.RenbeNor
             if (args != null)
             {
                 var tmpArgs = args;
-                int tmpStared = 0;
+                int direction = 0;
                 if (tmpArgs.Delta > 0)
                 {
-                    tmpStared = -1;
+                    direction = -1;
                 }
                 else if (tmpArgs.Delta < 0)
                 {
-                    tmpStared = 1;
+                    direction = 1;
                 }
                 var maxDayShowValue = DateTime.DaysInMonth(endYear, endMonth);
-                if (tmpStared > 0)
+                if (direction > 0)
                 {
                     // The end date is capped at today, part by part, in the same way the start is
                     // capped by the end.
@@ -357,16 +357,16 @@ namespace CybeLix.RenbeNor
             if (args != null)
             {
                 var tmpArgs = args;
-                int tmpStared = 0;
+                int direction = 0;
                 if (tmpArgs.Delta > 0)
                 {
-                    tmpStared = -1;
+                    direction = -1;
                 }
                 else if (tmpArgs.Delta < 0)
                 {
-                    tmpStared = 1;
+                    direction = 1;
                 }
-                if (tmpStared > 0)
+                if (direction > 0)
                 {
                     // The end month cannot go past the current month in the current year.
                     if (endYear >= DateTime.Now.Year && endMonth >= DateTime.Now.Month)

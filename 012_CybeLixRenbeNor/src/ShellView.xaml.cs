@@ -34,17 +34,17 @@ namespace CybeLix.RenbeNor
             IntPtr windowHandle = wih.Handle;
             System.Drawing.Rectangle monitorBounds = System.Windows.Forms.Screen.FromHandle(windowHandle).Bounds;
             System.Drawing.Rectangle monitorWorkingArea = System.Windows.Forms.Screen.FromHandle(windowHandle).WorkingArea;
-            System.Windows.Rect primaryMonitorWorkingArea = new System.Windows.Rect(0, 0,
+            System.Windows.Rect workingArea = new System.Windows.Rect(0, 0,
                 (double)monitorWorkingArea.Width / NativaMothod.SystemScreen.ScaleX2,
                 (double)monitorWorkingArea.Height / NativaMothod.SystemScreen.ScaleY2);
-            Height = primaryMonitorWorkingArea.Height;
+            Height = workingArea.Height;
 
             // 居中显示
-            Width = ((primaryMonitorWorkingArea.Height - 40) * 4.0 / 3.0) + ConstValue.LeftMenuWidth;
+            Width = ((workingArea.Height - 40) * 4.0 / 3.0) + ConstValue.LeftMenuWidth;
             // Monitor bounds are in device pixels and are divided by the screen scale to get WPF
             // units, while the work area is already in WPF units.
-            Left = (monitorBounds.Left / NativaMothod.SystemScreen.ScaleX2) + (primaryMonitorWorkingArea.Width - Width) / 2;
-            Top = (monitorBounds.Top / NativaMothod.SystemScreen.ScaleY2) + (primaryMonitorWorkingArea.Height - Height) / 2;
+            Left = (monitorBounds.Left / NativaMothod.SystemScreen.ScaleX2) + (workingArea.Width - Width) / 2;
+            Top = (monitorBounds.Top / NativaMothod.SystemScreen.ScaleY2) + (workingArea.Height - Height) / 2;
 
             if (RenbeNorImage.EnableAppSecurity)
             {

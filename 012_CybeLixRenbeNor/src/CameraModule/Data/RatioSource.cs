@@ -38,8 +38,8 @@ namespace CybeLix.RenbeNor.CameraModule.Data
         /// </summary>
         public static double GetRatioValue(this int? id)
         {
-            var tt = new RatioSource().FirstOrDefault(t => t.Id == id);
-            if (tt != null) return tt.Value;
+            var ratio = new RatioSource().FirstOrDefault(t => t.Id == id);
+            if (ratio != null) return ratio.Value;
             return double.NaN;
         }
     }

@@ -211,7 +211,7 @@ namespace Albevan.HCNetSDK
             CHCNetSDK.NET_DVR_VOD_PARA struVodPara = CreateVodPara(channel, dateTimeStart, dateTimeEnd); 
             HikDoResult doResult= await Task.Run(() =>
             {
-                _playHandle = CHCNetSDK.NET_DVR_PlayBackByTime_V40((int)loginId, ref struVodPara);
+                _playHandle = CHCNetSDK.NET_DVR_PlayBackByTime_V40(loginId, ref struVodPara);
                 if (_playHandle < 0)
                 {
                     return errorService.GetError();

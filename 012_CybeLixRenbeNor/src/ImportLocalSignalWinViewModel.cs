@@ -112,7 +112,7 @@ namespace CybeLix.RenbeNor
                             LocalSignalModel localSignalModel = new LocalSignalModel
                             {
                                 DeviceId=Guid.NewGuid().ToString("N"),
-                                SignalType = ((string)configArry[0]).GetEnumByDescription<global::RenbeNor.Domain.DeviceType>(),
+                                SignalType = configArry[0].GetEnumByDescription<global::RenbeNor.Domain.DeviceType>(),
                                 DeviceName = configArry[1],
                                 IPAddress = configArry[2],
                                 DPort = int.Parse(configArry[3]),

@@ -459,13 +459,12 @@ namespace CybeLix.RenbeNor
         {
             if (args != null)
             {
-                var eventArgs = (MouseWheelEventArgs)args;
                 var value = 0;
-                if (eventArgs.Delta > 0)
+                if (args.Delta > 0)
                 {
                     value = -1;
                 }
-                else if (eventArgs.Delta < 0)
+                else if (args.Delta < 0)
                 {
                     value = 1;
                 }
@@ -499,13 +498,12 @@ namespace CybeLix.RenbeNor
         {
             if (args != null)
             {
-                var eventArgs = (MouseWheelEventArgs)args;
                 var value = 0;
-                if (eventArgs.Delta > 0)
+                if (args.Delta > 0)
                 {
                     value = -1;
                 }
-                else if (eventArgs.Delta < 0)
+                else if (args.Delta < 0)
                 {
                     value = 1;
                 }
@@ -567,13 +565,12 @@ namespace CybeLix.RenbeNor
         {
             if (args != null)
             {
-                var eventArgs = (MouseWheelEventArgs)args;
                 var value = 0;
-                if (eventArgs.Delta > 0)
+                if (args.Delta > 0)
                 {
                     value = -1;
                 }
-                else if (eventArgs.Delta < 0)
+                else if (args.Delta < 0)
                 {
                     value = 1;
                 }
@@ -625,13 +622,12 @@ namespace CybeLix.RenbeNor
         {
             if (args != null)
             {
-                var eventArgs = (MouseWheelEventArgs)args;
                 var value = 0;
-                if (eventArgs.Delta > 0)
+                if (args.Delta > 0)
                 {
                     value = -1;
                 }
-                else if (eventArgs.Delta < 0)
+                else if (args.Delta < 0)
                 {
                     value = 1;
                 }
@@ -683,13 +679,12 @@ namespace CybeLix.RenbeNor
         {
             if (args != null)
             {
-                var eventArgs = (MouseWheelEventArgs)args;
                 var value = 0;
-                if (eventArgs.Delta > 0)
+                if (args.Delta > 0)
                 {
                     value = -1;
                 }
-                else if (eventArgs.Delta < 0)
+                else if (args.Delta < 0)
                 {
                     value = 1;
                 }
@@ -738,12 +733,11 @@ namespace CybeLix.RenbeNor
         {
             if (args != null)
             {
-                var eventArgs = (MouseWheelEventArgs)args;
-                if (eventArgs.Delta > 0)
+                if (args.Delta > 0)
                 {
                     curYear += -1;
                 }
-                else if (eventArgs.Delta < 0)
+                else if (args.Delta < 0)
                 {
                     if (MaxTimeLimitation)
                     {

@@ -186,15 +186,14 @@ namespace CybeLix.RenbeNor
         {
             if (args != null)
             {
-                var tmpArgs = args;
                 int direction = 0;
-                if (tmpArgs.Delta > 0)
+                if (args.Delta > 0)
                 {
                     // Scrolling up (positive Delta) goes back one step and scrolling down goes
                     // forward. A Delta of zero counts as backward.
                     direction = -1;
                 }
-                else if (tmpArgs.Delta < 0)
+                else if (args.Delta < 0)
                 {
                     direction = 1;
                 }
@@ -237,13 +236,12 @@ namespace CybeLix.RenbeNor
         {
             if (args != null)
             {
-                var tmpArgs = args;
                 int direction = 0;
-                if (tmpArgs.Delta > 0)
+                if (args.Delta > 0)
                 {
                     direction = -1;
                 }
-                else if (tmpArgs.Delta < 0)
+                else if (args.Delta < 0)
                 {
                     direction = 1;
                 }
@@ -282,13 +280,12 @@ namespace CybeLix.RenbeNor
         {
             if (args != null)
             {
-                var tmpArgs = args;
-                if (tmpArgs.Delta > 0)
+                if (args.Delta > 0)
                 {
                     // Going back in years has no lower limit.
                     beginYear += -1;
                 }
-                else if (tmpArgs.Delta < 0)
+                else if (args.Delta < 0)
                 {
                     // The start year never passes the end year.
                     if (beginYear >= endYear)
@@ -311,13 +308,12 @@ namespace CybeLix.RenbeNor
         {
             if (args != null)
             {
-                var tmpArgs = args;
                 int direction = 0;
-                if (tmpArgs.Delta > 0)
+                if (args.Delta > 0)
                 {
                     direction = -1;
                 }
-                else if (tmpArgs.Delta < 0)
+                else if (args.Delta < 0)
                 {
                     direction = 1;
                 }
@@ -356,13 +352,12 @@ namespace CybeLix.RenbeNor
         {
             if (args != null)
             {
-                var tmpArgs = args;
                 int direction = 0;
-                if (tmpArgs.Delta > 0)
+                if (args.Delta > 0)
                 {
                     direction = -1;
                 }
-                else if (tmpArgs.Delta < 0)
+                else if (args.Delta < 0)
                 {
                     direction = 1;
                 }
@@ -399,12 +394,11 @@ namespace CybeLix.RenbeNor
         {
             if (args != null)
             {
-                var tmpArgs = args;
-                if (tmpArgs.Delta > 0)
+                if (args.Delta > 0)
                 {
                     endYear += -1;
                 }
-                else if (tmpArgs.Delta < 0)
+                else if (args.Delta < 0)
                 {
                     // The end year cannot pass the current year.
                     if (endYear >= DateTime.Now.Year)

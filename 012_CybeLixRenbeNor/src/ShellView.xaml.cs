@@ -35,8 +35,8 @@ namespace CybeLix.RenbeNor
             System.Drawing.Rectangle monitorBounds = System.Windows.Forms.Screen.FromHandle(windowHandle).Bounds;
             System.Drawing.Rectangle monitorWorkingArea = System.Windows.Forms.Screen.FromHandle(windowHandle).WorkingArea;
             System.Windows.Rect workingArea = new System.Windows.Rect(0, 0,
-                (double)monitorWorkingArea.Width / NativaMothod.SystemScreen.ScaleX2,
-                (double)monitorWorkingArea.Height / NativaMothod.SystemScreen.ScaleY2);
+                monitorWorkingArea.Width / NativaMothod.SystemScreen.ScaleX2,
+                monitorWorkingArea.Height / NativaMothod.SystemScreen.ScaleY2);
             Height = workingArea.Height;
 
             // 居中显示
@@ -79,7 +79,7 @@ namespace CybeLix.RenbeNor
             if (columnWidth < formattedText.Width + 100)
             {
                 columnWidth = formattedText.Width + 100;
-                rowHeight = (double)columnWidth / Math.Sqrt(3);
+                rowHeight = columnWidth / Math.Sqrt(3);
             }
 
             //开始的top偏移,较小一半水印的宽度,避免第一行出现半个水印

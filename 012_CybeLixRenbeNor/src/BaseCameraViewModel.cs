@@ -1081,7 +1081,7 @@ namespace CybeLix.RenbeNor
         {
             var shortModel = new ShortcutModel()
             {
-                ShortcutId = -1,
+                ShortcutId = ConstValue.LocalShortcut_Id,
                 Name = "恢复播放",
                 ScreenType = screenType switch
                 {

@@ -214,7 +214,7 @@ namespace CybeLix.RenbeNor
                 }
                 
                 //假如医生忙禁止入会
-                if (message == 15)
+                if (message == (uint)WebsocketAction.Reject)
                 {
                     await _eventAggregator.PublishOnBackgroundThreadAsync(new ToastMsg("当前会诊不允许回拨","","",0));
                     return;
@@ -253,7 +253,7 @@ namespace CybeLix.RenbeNor
             if (hub.State == HubConnectionState.Connected)
             {
                 // Sends the channel room id with value 1 to the host.
-                await hub.InvokeAsync("SendToHost", consulationStatusInfo.TrtcChannel.RoomId,1u);
+                await hub.InvokeAsync("SendToHost", consulationStatusInfo.TrtcChannel.RoomId,(uint)WebsocketAction.Consultation);
             }
         }
     }

@@ -305,7 +305,7 @@ namespace CybeLix.RenbeNor
                     if (material.GetPlayStatus())
                     {
                         //验证是否配置语音资源
-                        if (device.VoiceChannelType == 0)
+                        if (device.VoiceChannelType == VoicChannelType.Dahua)
                         {
                             if (device.VoiceChannel == null)
                             {
@@ -315,7 +315,7 @@ namespace CybeLix.RenbeNor
                                 return;
                             }
                         }
-                        else if (device.VoiceChannelType == 1)
+                        else if (device.VoiceChannelType == VoicChannelType.Trtc)
                         {
                             if (device.TrtcChannel == null)
                             {

@@ -252,7 +252,7 @@ namespace CybeLix.RenbeNor
             //静音
             SetMicrophoneMute(true);
             _deviceModel = deviceModel;
-            if (_deviceModel.VoiceChannelType == 0)
+            if (_deviceModel.VoiceChannelType == VoicChannelType.Dahua)
             {
                 //开启对讲
                 var voiceResult = await RequestVoiceMr();
@@ -267,7 +267,7 @@ namespace CybeLix.RenbeNor
                 }
                 StartDuration();
             }
-            else if (_deviceModel.VoiceChannelType == 1)
+            else if (_deviceModel.VoiceChannelType == VoicChannelType.Trtc)
             {
                 if (await ConnectAsync() == false)
                     return false;

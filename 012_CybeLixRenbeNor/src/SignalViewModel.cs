@@ -829,7 +829,7 @@ public class SignalViewModel : Screen, IModeType, IHandle<VideoTypeChangedEventB
         ShortcutModel? shortcutModel;
         // Id -1 marks the locally saved recent scene, which is used as loaded. Other ids are
         // re-fetched from the server, and a failure stops with the server's message.
-        if (SelectedItem.ShortcutId != -1)
+        if (SelectedItem.ShortcutId != ConstValue.LocalShortcut_Id)
         {
             var res = await settingRepository.CheckShortcutAsync(SelectedItem.ShortcutId);
             if (res.StatusCode != "000000")

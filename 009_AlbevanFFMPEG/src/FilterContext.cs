@@ -65,25 +65,13 @@ namespace Albevan.FFMPEG
             {
                 throw new InvalidOperationException("Codec avfilter inout alloc.");
             }
-            CreateBufferSink();
-            _pFrame = av_frame_alloc();
-        }
-        public unsafe FilterContext()
-        {
-            _filterGraph = avfilter_graph_alloc();
-            if (_filterGraph == null)
-            {
-                throw new InvalidOperationException("Codec avfilter graph alloc.");
-            }
-            _input = avfilter_inout_alloc();
-            if (_input == null)
-            {
-                throw new InvalidOperationException("Codec avfilter inout alloc.");
-            }
             // The sink is created in the constructor with the name set at that moment. Changing
             // DefaultBufferSinkName afterwards does not rename it.
             CreateBufferSink();
             _pFrame = av_frame_alloc();
+        }
+        public FilterContext() : this("in{0}", "out")
+        {
         }
         // 创建buffersink，这是结果输出
         private unsafe void CreateBufferSink()

@@ -22,6 +22,7 @@ namespace TIM
         private static WaveOut waveOut {
             get;set;
         }
+        private static AudioFileReader audioFile { get; set; }
         public WaveInEvent mWavIn { get; set; }
 
         public WaveFileWriter mWavWriter { get; set; }
@@ -66,7 +67,7 @@ namespace TIM
                 // callback before the new callback replaces it.
                 Close();
                 waveOut = new WaveOut();
-                AudioFileReader audioFile = new AudioFileReader(soundPath);
+                audioFile = new AudioFileReader(soundPath);
                 waveOut.Init(audioFile);
                 //绑定播放完成事件
                 waveOut.PlaybackStopped += WaveOut_PlaybackStopped;
@@ -98,6 +99,8 @@ namespace TIM
                 waveOut.PlaybackStopped -= WaveOut_PlaybackStopped;
                 waveOut?.Dispose();
                 waveOut = null;
+                audioFile?.Dispose();
+                audioFile = null;
 
                 stoppedAction = null;
             }
@@ -142,33 +145,44 @@ namespace TIM
         /// </summary>
         public void StopRecord(bool needCallBack = true)
         {
-            //先执行完成回调，再释放对象
-            if (needCallBack && mWavWriter != null)
-                _soundRecordCallback?.OnStopRecordingCallabck(mWavWriter.Filename, mWavWriter.Length, (int)mWavWriter.TotalTime.TotalSeconds); 
-
-            //释放对象
-            if (mWavIn != null)
+            // Taken with the data handler's lock, so a buffer is never written while the writer
+            // closes.
+            lock (lockobj)
             {
-                mWavIn?.StopRecording();
-                mWavIn?.Dispose();
-                mWavIn = null;
-            }
+                //先执行完成回调，再释放对象
+                if (needCallBack && mWavWriter != null)
+                    _soundRecordCallback?.OnStopRecordingCallabck(mWavWriter.Filename, mWavWriter.Length, (int)mWavWriter.TotalTime.TotalSeconds); 
 
-            //完成写入
-            if (mWavWriter != null)
-            {
-                mWavWriter?.Close();
-                mWavWriter = null;
+                //释放对象
+                if (mWavIn != null)
+                {
+                    mWavIn?.StopRecording();
+                    mWavIn?.Dispose();
+                    mWavIn = null;
+                }
+
+                //完成写入
+                if (mWavWriter != null)
+                {
+                    mWavWriter?.Close();
+                    mWavWriter = null;
+                }
             }
         }
         private void MWavIn_DataAvailable(object sender, WaveInEventArgs e)
         {
-            // The buffer is written before the size check, so the file can end up to one buffer
-            // past the cap.
-            mWavWriter.Write(e.Buffer, 0, e.BytesRecorded);
-            if (mWavWriter.Position > mWavIn.WaveFormat.AverageBytesPerSecond * MaxTime)
+            lock (lockobj)
             {
-                StopRecord(true);
+                // Buffers the capture thread still delivers after a stop find no writer and are
+                // dropped.
+                if (mWavWriter == null) return;
+                // The buffer is written before the size check, so the file can end up to one buffer
+                // past the cap.
+                mWavWriter.Write(e.Buffer, 0, e.BytesRecorded);
+                if (mWavWriter.Position > mWavIn.WaveFormat.AverageBytesPerSecond * MaxTime)
+                {
+                    StopRecord(true);
+                }
             }
         }
     }

@@ -780,7 +780,7 @@ namespace TIM
         public DoTIMResult TIMGroupGetGroupInfoList(string[] groupid)
         {
             // The JSON body is just the array of group ids.
-            return GetTIMResult<DoTIMResult>(NativeTIM.TIMGroupGetGroupInfoList(JsonExtension.ToJsonString(groupid).ToUTF8Bytes(), NativeTIM.onTIMGroupGetGroupInfoListCallbackDelegate, (IntPtr)0));
+            return GetTIMResult<TIMResult>(NativeTIM.TIMGroupGetGroupInfoList(JsonExtension.ToJsonString(groupid).ToUTF8Bytes(), NativeTIM.onTIMGroupGetGroupInfoListCallbackDelegate, (IntPtr)0));
         }
 
         private void OnTIMGroupGetGroupInfoListCallback(uint code, string desc, IntPtr jsonParams, IntPtr user_data)

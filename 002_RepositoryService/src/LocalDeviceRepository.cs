@@ -23,8 +23,8 @@ namespace RepositoryService
         {
             try
             {
-                _connStr = $"Filename={dbPath}; Password={_pwd}";
                 _locker.Wait();
+                _connStr = $"Filename={dbPath}; Password={_pwd}";
                return await Task.Run(() =>
                 {
                     using var db = new LiteDatabase(_connStr, LiteDB.BsonMapper.Global);

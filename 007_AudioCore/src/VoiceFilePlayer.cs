@@ -26,9 +26,8 @@ namespace AudioCore
 
             wavePlayer = new WaveOut();
             audioFileReader = new AudioFileReader(fileName);
-            // The reader's volume multiplies samples, so values above 1 boost them as well as
-            // raising loudness.
-            audioFileReader.Volume = 50;
+            // The reader's volume multiplies samples (1 is the file's own level), so 50% is 0.5.
+            audioFileReader.Volume = 0.5f;
             wavePlayer.Init(audioFileReader);
             // When playback ends by itself, this handler releases the reader and output device.
             wavePlayer.PlaybackStopped += OnPlaybackStopped;

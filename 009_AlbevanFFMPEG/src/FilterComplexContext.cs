@@ -84,12 +84,13 @@ namespace Albevan.FFMPEG
             av_frame_unref(_pFrame);
 
             //av_buffersink_get_frame') indicating end of file (EOF
-            var ret = av_buffersink_get_frame(_bufferSinkCtx, _pFrame).ThrowExceptionIfError();
+            var ret = av_buffersink_get_frame(_bufferSinkCtx, _pFrame);
             if (ret == AVERROR(EAGAIN) || ret == AVERROR_EOF)
             {
                 filt_frame = *_pFrame;
                 return;
             }
+            ret.ThrowExceptionIfError();
             filt_frame = *_pFrame;
             Serilog.Log.Debug($"GetBuffersinkFrame av_buffersink_get_frame:{ret}");
         }

@@ -31,9 +31,9 @@ namespace Albevan.FFMPEG
     }
     /// <summary>
     /// Builds a graph with several buffer sources named from DefaultBufferSrcName and one sink. Both
-    /// constructors allocate the graph and the sink.
+    /// constructors allocate the graph and the sink; Dispose frees them.
     /// </summary>
-    public sealed class FilterContext
+    public sealed class FilterContext : IDisposable
     {
         public string DefaultBufferSinkName { get; set; }= "out";
         /// <summary>
@@ -42,6 +42,7 @@ namespace Albevan.FFMPEG
         /// </summary>
         public string DefaultBufferSrcName { get; set; } = "in{0}";
 
+        bool isDisposed = false;
         private unsafe AVFilterInOut*[] _outputs;
         private unsafe AVFilterContext*[] _buffersrc_cxts;
         private unsafe AVFilterContext* _bufferSinkCtx;
@@ -139,7 +140,12 @@ namespace Albevan.FFMPEG
             AVFilterInOut* input1 = _input;
             // CreateBufferSrc must have run with at least one source, otherwise this index fails.
             AVFilterInOut* output2 = _outputs[0];
-            Console.WriteLine(avfilter_graph_parse_ptr(_filterGraph, filterDes, &input1, &output2, null).ThrowExceptionIfError());
+            // Parsing frees the entries it links and leaves the rest in the locals, which the
+            // fields take so that Dispose frees only those.
+            var ret = avfilter_graph_parse_ptr(_filterGraph, filterDes, &input1, &output2, null);
+            _input = input1;
+            _outputs[0] = output2;
+            Console.WriteLine(ret.ThrowExceptionIfError());
             Console.WriteLine(avfilter_graph_config(_filterGraph, null).ThrowExceptionIfError());
         }
 
@@ -150,7 +156,8 @@ namespace Albevan.FFMPEG
             Console.WriteLine($"av_buffersrc_add_frame_flags:{ret}");
         }
         /// <summary>
-        /// Works like GetBuffersinkFrame. Any negative result throws, and the frame returned shares
+        /// Works like GetBuffersinkFrame. With no frame ready yet or at the end of the stream the
+        /// frame returned is empty; any other negative result throws. The frame returned shares
         /// the internal buffers until the next read.
         /// </summary>
         public unsafe void ReadFrame(out AVFrame filt_frame)
@@ -158,14 +165,33 @@ namespace Albevan.FFMPEG
             av_frame_unref(_pFrame);
 
             //av_buffersink_get_frame') indicating end of file (EOF
-            var ret = av_buffersink_get_frame(_bufferSinkCtx, _pFrame).ThrowExceptionIfError();
+            var ret = av_buffersink_get_frame(_bufferSinkCtx, _pFrame);
             if (ret == AVERROR(EAGAIN) | ret == AVERROR_EOF)
             {
                 filt_frame = *_pFrame;
                 return;
             }
+            ret.ThrowExceptionIfError();
             filt_frame = *_pFrame;
             Console.WriteLine($"av_buffersrc_write_frame:{ret}");
+        }
+
+        public unsafe void Dispose()
+        {
+            if (isDisposed)
+                return;
+            isDisposed = true;
+            AVFrame* frame = _pFrame;
+            av_frame_free(&frame);
+            AVFilterInOut* input = _input;
+            avfilter_inout_free(&input);
+            if (_outputs?.Length > 0)
+            {
+                AVFilterInOut* outputs = _outputs[0];
+                avfilter_inout_free(&outputs);
+            }
+            AVFilterGraph* filterGraph = _filterGraph;
+            avfilter_graph_free(&filterGraph);
         }
     }
 }

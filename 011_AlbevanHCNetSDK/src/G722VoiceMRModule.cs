@@ -71,6 +71,8 @@ public class G722VoiceMRModule : VoiceModule, IVoiceMrModule
 
 	protected override void Dispose(bool disposing)
 	{
+		// The session is stopped first, so no callback decodes with a released decoder.
+		base.Dispose(disposing);
 		// Either handle may be zero if its init call failed, so each is released on its own.
 		if (decoderIntPtr != IntPtr.Zero)
 		{
@@ -80,6 +82,5 @@ public class G722VoiceMRModule : VoiceModule, IVoiceMrModule
 		{
 			CHCNetSDK.NET_DVR_ReleaseG722Encoder(encoderIntPtr);
 		}
-		base.Dispose(disposing);
 	}
 }

@@ -150,8 +150,8 @@ public class VoiceModule : IVoiceModule
 	/// <param name="disposing"></param>
 	protected virtual void Dispose(bool disposing)
 	{
-		// Dropping the delegate while a session is still running leaves the SDK with a callback
-		// that may be collected, so CloseVoice should come first.
+		// An open session is stopped first, so the SDK no longer holds the callback dropped below.
+		if (voiceHandle >= 0) CHCNetSDK.NET_DVR_StopVoiceCom(voiceHandle);
 		voiceDataCallBackEvent = null;
 		ReceivedVoiceDataAction = null;
 		voiceHandle = -1;

@@ -318,12 +318,11 @@ namespace CybeLix.RenbeNor
             // The object key is the user's mobile number, a folder separator, a new GUID and the
             // original extension, e.g. "<mobile>/<guid>.png".
             var fileName = $"{userInfo.Mobile}/{Guid.NewGuid().ToString()}{System.IO.Path.GetExtension(openFileDialog.FileName)}";
-            // The URL is inserted before the upload finishes and stays in the list even when the
-            // upload fails.
-            urls.Insert(0, cosAccessor.GetAbsoluteUrl(fileName));
+            // Only an uploaded file's URL goes first in the list that is submitted.
             var isSuccess = await cosAccessor.UploadObjectAsync(openFileDialog.FileName, fileName);
             if (isSuccess)
             {
+                urls.Insert(0, cosAccessor.GetAbsoluteUrl(fileName));
                 _isUploadAuthenFile = true;
                 DefaultUrl = urls[0];
             }

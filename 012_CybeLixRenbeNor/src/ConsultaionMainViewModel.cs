@@ -368,9 +368,8 @@ namespace CybeLix.RenbeNor
             // A sender missing from the avatar map (or a map not yet filled) keeps the current face.
             if (ConferenceUtils.UserListAvatarDic?.TryGetValue(message.Message_Sender, out var faceUrl) == true) ConMessageContent.MessageConvInfo.ConvFaceUrl = faceUrl;
            
-            // The indexer also throws for an element type with no registered handler. The ?. only
-            // covers a null entry.
-            ConMessageContent.ElemTypeEventDic[elem.Elem_Type]?.Invoke(message, elem);
+            // An element type with no registered handler (a file, say) is ignored.
+            if (ConMessageContent.ElemTypeEventDic.TryGetValue(elem.Elem_Type, out var handler)) handler?.Invoke(message, elem);
         }
 
         /// <summary>

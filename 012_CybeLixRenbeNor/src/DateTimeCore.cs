@@ -10,9 +10,8 @@ namespace CybeLix.RenbeNor
         /// <returns></returns>
         public static int GetTimeStamp()
         {
-            // Uses local time against a 1970 epoch with no kind, so the result is off from UTC by
-            // the local offset.
-            TimeSpan ts = DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0);
+            // Seconds since 1970-01-01 UTC, the same on every time zone.
+            TimeSpan ts = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0);
             return Convert.ToInt32(ts.TotalSeconds);
         }
 

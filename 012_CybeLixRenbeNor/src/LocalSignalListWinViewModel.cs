@@ -79,12 +79,11 @@ namespace CybeLix.RenbeNor
         /// <summary>
         /// 删除
         /// </summary>
-        public void DelLocalSignal(LocalSignalModel localSignal)
+        public async void DelLocalSignal(LocalDeviceModel localDevice)
         {
-            // Edits LocalSignals and saves to LocalSignalPath, while the grid shows LocalDevices
-            // from NewLocalSignalPath.
-            LocalSignals.Remove(localSignal);
-            FileHelper.Save(ConfigPath.LocalSignalPath, LocalSignals.ToList().ToJsonString());
+            // The grid's LocalDevices are the signals stored at NewLocalSignalPath.
+            LocalDevices.Remove(localDevice);
+            await _localDeviceRepository.SaveLocalDeviceAsync(LocalDevices, ConfigPath.NewLocalSignalPath);
         }
         /// <summary>
         /// 导入

@@ -470,8 +470,7 @@ public class LoginViewModel : Screen, ISocketEventCallBack, INetChangeService, I
                     if (userInfo?.StatusCode == "000000")
                     {
                         this.userInfo.Update(userInfo.Data);
-                        // The history file is rewritten as a list holding only this account.
-                        // Earlier saved accounts are lost once a login succeeds.
+                        // The history file keeps the other saved accounts, with this one last.
                         AddHistoryAccount();
                     }
                     else
@@ -609,7 +608,12 @@ public class LoginViewModel : Screen, ISocketEventCallBack, INetChangeService, I
     }
     private void AddHistoryAccount()
     {
-        var accounts = new List<HistoryAccount>();
+        var accounts = LoginAccounts.Where(t => t.UserPhone != userInfo.Mobile).Select(t => new HistoryAccount
+        {
+            Avatar = t.Avatar,
+            UserPhone = t.UserPhone,
+            UserPassword = ProtectPassword(t.UserPassword)
+        }).ToList();
         accounts.Add(new HistoryAccount
         {
             Avatar = userInfo.Avatar,

@@ -381,10 +381,10 @@ namespace CybeLix.RenbeNor
             YearListArr = yearListArr;
 
             // In the current or a later year, any later month, day or time is cut back to now,
-            // cascading down the units.
+            // cascading down the units; in the current month InitMonthData cuts the day.
             if (curYear >= DateTime.Now.Year)
             {
-                if (curMonth > DateTime.Now.Month)
+                if (curMonth >= DateTime.Now.Month)
                 {
                     curMonth = DateTime.Now.Month;
                     InitMonthData();

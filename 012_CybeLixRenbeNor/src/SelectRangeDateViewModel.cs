@@ -576,11 +576,11 @@ namespace CybeLix.RenbeNor
 
             };
 
-            // A start in the current or a later year with its month past the current month is
-            // pulled back to this month, and the day is pulled back too.
+            // A start in the current or a later year with its month at or past the current month
+            // is pulled back to this month, and the day is pulled back too.
             if (beginYear >= DateTime.Now.Year)
             {
-                if (beginMonth > DateTime.Now.Month)
+                if (beginMonth >= DateTime.Now.Month)
                 {
                     beginMonth = DateTime.Now.Month;
                     InitBeginMonthData();
@@ -613,7 +613,7 @@ namespace CybeLix.RenbeNor
             // current year.
             if (endYear >= DateTime.Now.Year)
             {
-                if (endMonth > DateTime.Now.Month)
+                if (endMonth >= DateTime.Now.Month)
                 {
                     endMonth = DateTime.Now.Month;
                     InitEndMonthData();

@@ -75,10 +75,13 @@ namespace Albevan.FFMPEG.Tests
         [Fact]
         public void BuildsFilterGraphs()
         {
-            var filter = new FilterContext();
+            using var filter = new FilterContext();
             filter.CreateBufferSrc(new List<BufferSrcArgs> { new() { Width = 64, Height = 48, PixelFormat = AVPixelFormat.AV_PIX_FMT_YUV420P } });
             filter.InitFilter(string.Format(FilterDesConst.PadFilterDes, "in0", 80, 60, 8, 6, "out").TrimEnd(';'));
-            var named = new FilterContext("src{0}", "sink");
+            // No frame pushed yet: the sink answers "try again", which is not an error.
+            filter.ReadFrame(out var none);
+            Assert.Equal(0, none.width);
+            using var named = new FilterContext("src{0}", "sink");
             named.CreateBufferSrc(new List<BufferSrcArgs> { new() { Width = 64, Height = 48, PixelFormat = AVPixelFormat.AV_PIX_FMT_YUV420P } });
             named.InitFilter(string.Format(FilterDesConst.PadFilterDes, "src0", 80, 60, 8, 6, "sink").TrimEnd(';'));
 
@@ -89,6 +92,8 @@ namespace Albevan.FFMPEG.Tests
             output->name = av_strdup("in");
             output->filter_ctx = src;
             complex.InitFilter("[in]scale=32:24[out]", output);
+            complex.GetBuffersinkFrame(out var empty);
+            Assert.Equal(0, empty.width);
         }
     }
 }

@@ -237,6 +237,9 @@ public class HCNetSDKModuleTests : IAsyncLifetime
         Assert.True((await g711.CloseVoice()).Success);
         Assert.False(g711.GetVoiceHandle().Success);
         Assert.True((await intercom.OpenVoice(login, 1)).Success);
+        // Disposing an open intercom ends its session, so the channel is free again.
+        intercom.Dispose();
+        Assert.True((await g711.OpenVoice(login, 1)).Success);
     }
 
     [Fact]

@@ -608,12 +608,7 @@ public class LoginViewModel : Screen, ISocketEventCallBack, INetChangeService, I
     }
     private void AddHistoryAccount()
     {
-        var accounts = LoginAccounts.Where(t => t.UserPhone != userInfo.Mobile).Select(t => new HistoryAccount
-        {
-            Avatar = t.Avatar,
-            UserPhone = t.UserPhone,
-            UserPassword = ProtectPassword(t.UserPassword)
-        }).ToList();
+        var accounts = LoginAccounts.Where(t => t.UserPhone != userInfo.Mobile).Select(ToHistoryAccount).ToList();
         accounts.Add(new HistoryAccount
         {
             Avatar = userInfo.Avatar,
@@ -622,6 +617,16 @@ public class LoginViewModel : Screen, ISocketEventCallBack, INetChangeService, I
         });
         FileHelper.Save(ConfigPath.HistoryFilePath, TIM.JsonExtension.ToJsonString(accounts));
     }
+
+    /// <summary>
+    /// A saved account as the history file stores it, its password protected.
+    /// </summary>
+    private static HistoryAccount ToHistoryAccount(AccountInfo account) => new HistoryAccount
+    {
+        Avatar = account.Avatar,
+        UserPhone = account.UserPhone,
+        UserPassword = ProtectPassword(account.UserPassword)
+    };
 
     /// <summary>
     /// The password is encrypted with DPAPI under the current Windows user. Only the same user on
@@ -684,12 +689,7 @@ public class LoginViewModel : Screen, ISocketEventCallBack, INetChangeService, I
         // Clears the selection before rewriting the file, so the combo box never points at the
         // removed item.
         SelectedIndex = -1;
-        var accounts = LoginAccounts.Select(t => new HistoryAccount
-        {
-            Avatar = t.Avatar,
-            UserPhone = t.UserPhone,
-            UserPassword = ProtectPassword(t.UserPassword)
-        }).ToList();
+        var accounts = LoginAccounts.Select(ToHistoryAccount).ToList();
         FileHelper.Save(ConfigPath.HistoryFilePath, TIM.JsonExtension.ToJsonString(accounts));
         LogoAvatar = ConstValue.Logo_Big;
     }
